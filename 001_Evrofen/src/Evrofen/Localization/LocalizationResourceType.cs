@@ -1,0 +1,17 @@
+using UnityEngine;
+
+using Evrofen;
+
+namespace Evrofen.Localization
+{
+    /// <summary>
+    /// The kind of asset a localisation entry resolves to.
+    /// </summary>
+    public enum LocalizationResourceType
+    {
+        Text,
+        Image,
+        Texture,
+        Audio,
+    }
+}

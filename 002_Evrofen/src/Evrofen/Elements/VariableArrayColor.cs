@@ -1,0 +1,15 @@
+using DorvoRix;
+using UnityEngine;
+
+namespace Evrofen.Elements
+{
+
+    /// <summary>
+    /// Empty body; Variable&lt;Color[]&gt; supplies everything, only the attribute is specific
+    /// here.
+    /// </summary>
+    [ElementDefinition(Name = "Color []", Path = "Variable/Array", Tooltip = "Variable of Color[] type", Color = "#00FFFFFF")]
+    public class VariableArrayColor : Variable<Color[]>
+    { }
+
+}

@@ -1,0 +1,14 @@
+using DorvoRix;
+using UnityEngine;
+
+namespace Evrofen.Elements
+{
+
+    /// <summary>
+    /// Empty body; Variable&lt;int[]&gt; supplies everything, only the attribute is specific here.
+    /// </summary>
+    [ElementDefinition(Name = "Int []", Path = "Variable/Array", Tooltip = "Variable of int[] type", Color = "#00FFFFFF")]
+    public class VariableArrayInt : Variable<int[]>
+    { }
+
+}
