@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Reflection;
+using Evrofen;
 using Evrofen.DragDrop;
 using UnityEngine;
 using Debug = UnityEngine.Debug;

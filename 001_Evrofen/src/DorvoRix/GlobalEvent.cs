@@ -46,6 +46,8 @@ namespace DorvoRix
         {
             Required,
             NonRequired,
+            Obligatory = Required,
+            Multiple,
         }
 
         private Dictionary<Type, List<HandlerParameter>> m_subscribers = new Dictionary<Type, List<HandlerParameter>>();

@@ -72,3 +72,5 @@ namespace DorvoRix
         }
     }
 }
+
+namespace DorvoRix.Variables { }

@@ -3,7 +3,6 @@ using UnityEngine;
 
 namespace Evrofen
 {
-    //多个参数时需要重载对应构造函数
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = false)]
     public class ElementDefinitionAttribute : Attribute
     {
@@ -15,15 +14,24 @@ namespace Evrofen
         /// check.
         /// </summary>
         public string Color = "";
+
+        public ElementDefinitionAttribute() { }
+
+        public ElementDefinitionAttribute(string name, string path, string tooltip)
+        {
+            Name = name;
+            Path = path;
+            Tooltip = tooltip;
+        }
     }
 
-    [AttributeUsage(AttributeTargets.Property, AllowMultiple = false)]
+    [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property, AllowMultiple = false)]
     public class ViewInDiagramAttribute : Attribute
     {
 
     }
 
-    [AttributeUsage(AttributeTargets.Property, AllowMultiple = false)]
+    [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property, AllowMultiple = false)]
     public class HideInDiagramAttribute : Attribute
     {
 

@@ -26,5 +26,10 @@ namespace Evrofen
                 return _instance;
             }
         }
+
+        protected virtual void Awake()
+        {
+            _instance = this as T;
+        }
     }
 }

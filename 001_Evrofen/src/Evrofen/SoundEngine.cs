@@ -32,7 +32,7 @@ namespace Evrofen
 				}
 				else
 				{
-					Debug.LogErrorFormat("duplicate sound name [{0}], clip [{1}] }",
+					Debug.LogErrorFormat("duplicate sound name [{0}], clip [{1}]",
 						item.name, item.clip.name);
 				}
 			}

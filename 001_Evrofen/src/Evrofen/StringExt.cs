@@ -8,3 +8,5 @@ namespace Evrofen
         }
     }
 }
+
+namespace DorvoRix.Extensions { }

@@ -1,3 +1,4 @@
+global using VSCore = DorvoRix;
 using System;
 using UnityEngine;
 
@@ -26,6 +27,25 @@ namespace Evrofen
 
                 return _obj;
             }
+        }
+
+        /// <summary>
+        /// The object itself when it is a T, the component T of its GameObject (or the GameObject
+        /// of a component), else null.
+        /// </summary>
+        public T Get<T>() where T : UnityEngine.Object
+        {
+            var obj = Obj;
+            if (obj == null || obj is T)
+            {
+                return obj as T;
+            }
+            var gameObject = obj as GameObject ?? (obj as Component)?.gameObject;
+            if (gameObject == null)
+            {
+                return null;
+            }
+            return typeof(T) == typeof(GameObject) ? gameObject as T : gameObject.GetComponent(typeof(T)) as T;
         }
 
         public VSObject() { }

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using DorvoRix.GlobalEvent;
+using static DorvoRix.GlobalEvent;
 using UnityEngine;
 
 

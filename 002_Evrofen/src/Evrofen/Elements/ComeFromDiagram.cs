@@ -34,9 +34,9 @@ namespace Evrofen.Elements
         [GlobalEvent.HandlerEvent]
         void OnGoToDiagramEvent(GoToDiagramEvent ev)
         {
-            // Ordinal, case-sensitive match of the event's ToDiagramId against DiagramId.FromId;
-            // String.Compare returns 0 when both are null.
-            if (String.Compare(ev.ToDiagramId, DiagramId.FromId, StringComparison.Ordinal) == 0 && String.Compare(ev.FromDiagramId, ev.FromDiagramId,StringComparison.Ordinal) == 0)
+            // Ordinal, case-sensitive match of the event's ToDiagramId against DiagramId.FromId and
+            // of its FromDiagramId against DiagramId.ToId; String.Compare returns 0 when both are null.
+            if (String.Compare(ev.ToDiagramId, DiagramId.FromId, StringComparison.Ordinal) == 0 && String.Compare(ev.FromDiagramId, DiagramId.ToId,StringComparison.Ordinal) == 0)
             {
                 // A null payload goes to Empty, so sending null through Data arrives as Empty.
                 if (ev.Data == null)

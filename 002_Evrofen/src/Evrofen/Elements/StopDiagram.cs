@@ -22,11 +22,12 @@ namespace Evrofen.Elements
 
         /// <summary>
         /// Forwards the instance id unchanged to the DiagramController singleton, which does the
-        /// stopping; no check on the id is made here.
+        /// stopping; no check on the id is made here. Complete fires after the stop.
         /// </summary>
         private void InstanceIdHandler(string value)
         {
             MonoBehaviourSingleton<DiagramController>.Instance.StopDiagramInstance(value);
+            Complete.Execute();
         }
     }
     

@@ -1,0 +1,11 @@
+namespace Evrofen.Elements
+{
+    public enum BranchingConditionType
+    {
+        Equal,
+        Less,
+        More,
+        LessEqual,
+        MoreEqual,
+    }
+}

@@ -1,0 +1,10 @@
+namespace Evrofen.Elements
+{
+    public enum PassThroughConditionType
+    {
+        AllTrue,
+        AllFalse,
+        OneTrue,
+        OneFalse,
+    }
+}

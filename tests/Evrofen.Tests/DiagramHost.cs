@@ -1,0 +1,105 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using DorvoRix;
+using Evrofen.Elements;
+using Newtonsoft.Json;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Evrofen.Tests
+{
+    /// <summary>
+    /// Builds a diagram with DiagramStorage's API as the editor would, runs it as the scene diagram of the Player's
+    /// DiagramController, and records what the diagram's SendMessage elements (the tests' probes) send. A test fails
+    /// when anything logs an error or an exception.
+    /// </summary>
+    public sealed class DiagramHost : IDisposable
+    {
+        public readonly DiagramStorage Diagram = Player.FirstScene.NewDiagram("Test");
+        public readonly List<KeyValuePair<int, object>> Received = new List<KeyValuePair<int, object>>();
+        public readonly List<string> Errors = new List<string>();
+        public readonly List<string> Log = new List<string>();
+        public DiagramController Controller;
+
+        public DiagramHost()
+        {
+            EngineLoop.Reset();
+            Application.writeLogToConsole = false;
+            Application.logMessageReceived += OnLog;
+        }
+
+        private void OnLog(string condition, string stackTrace, LogType type)
+        {
+            Log.Add(condition);
+            if (type == LogType.Error || type == LogType.Exception)
+            {
+                Errors.Add(condition + "\n" + stackTrace);
+            }
+        }
+
+        public string Add(string type, object settings = null)
+        {
+            var fullName = type.Contains('.') ? type : "Evrofen.Elements." + type;
+            return Diagram.Elements.AddElement(fullName, Vector2.zero, JsonConvert.SerializeObject(settings ?? new { })).Id;
+        }
+
+        public string Link(string source, string output, string target, string input, int callOrder = -1)
+        {
+            var link = Diagram.Links.AddLink(source, target, output, input);
+            if (callOrder >= 0)
+            {
+                Diagram.Links.ModifyLinkByDiagram(link.Id, callOrder);
+            }
+            return link.Id;
+        }
+
+        public void LinkVariable(string source, string variableName, string variable)
+        {
+            Diagram.Links.AddLink(source, variable, variableName);
+        }
+
+        /// <summary>A SendMessage element with this message id; link an output to its DataMessage or EmptyMessage.</summary>
+        public string Probe(int id)
+        {
+            return Add("SendMessageElement", new { Message = new { Id = id } });
+        }
+
+        /// <summary>Loads the scene, listens for the probes' messages, runs the first frame (Start) and then the given time.</summary>
+        public DiagramController Run(float seconds = 0f)
+        {
+            Controller = Player.FirstScene.Load(Diagram);
+            Listen();
+            EngineLoop.Frame();
+            if (seconds > 0f)
+            {
+                EngineLoop.Run(seconds);
+            }
+            return Controller;
+        }
+
+        public void Listen()
+        {
+            GlobalEvent.Instance.Subscribe<DiagramMessage>(m => Received.Add(new KeyValuePair<int, object>(m.MessageId, m.Data)));
+        }
+
+        public object[] Values(int id)
+        {
+            return Received.Where(m => m.Key == id).Select(m => m.Value).ToArray();
+        }
+
+        public int Count(int id)
+        {
+            return Values(id).Length;
+        }
+
+        public void Dispose()
+        {
+            Application.logMessageReceived -= OnLog;
+            EngineLoop.Reset();
+            Assert.Empty(Errors);
+        }
+    }
+}
