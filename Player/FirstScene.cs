@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using DorvoRix;
 using Evrofen;
@@ -30,12 +31,20 @@ namespace Player
             return Load(BuildDiagram());
         }
 
-        /// <summary>Creates the scene root and its DiagramController with these scene diagrams; Awake builds them.</summary>
         public static DiagramController Load(params DiagramStorage[] diagrams)
+        {
+            return Load(new DiagramController.ObjectLinkData[0], diagrams);
+        }
+
+        /// <summary>
+        /// Creates the scene root and its DiagramController with these object links and scene diagrams; Awake builds them.
+        /// </summary>
+        public static DiagramController Load(IEnumerable<DiagramController.ObjectLinkData> links, params DiagramStorage[] diagrams)
         {
             var root = new GameObject("DiagramController");
             root.SetActive(false);
             var controller = root.AddComponent<DiagramController>();
+            controller.ObjectLinks.AddRange(links);
             foreach (var diagram in diagrams)
             {
                 controller.SceneDiagrams.Add(new DiagramController.SceneDiagramData(diagram.Id, diagram.Name, ToAsset(diagram)));

@@ -22,6 +22,7 @@ namespace Evrofen.Tests
         public readonly List<KeyValuePair<int, object>> Received = new List<KeyValuePair<int, object>>();
         public readonly List<string> Errors = new List<string>();
         public readonly List<string> Log = new List<string>();
+        public readonly List<DiagramController.ObjectLinkData> Objects = new List<DiagramController.ObjectLinkData>();
         public DiagramController Controller;
 
         public DiagramHost()
@@ -61,6 +62,14 @@ namespace Evrofen.Tests
             Diagram.Links.AddLink(source, variable, variableName);
         }
 
+        /// <summary>Adds a scene object to the controller's object links; elements name it with { Id = id } as a VSObject.</summary>
+        public object Object(UnityEngine.Object obj)
+        {
+            var id = Guid.NewGuid().ToString();
+            Objects.Add(new DiagramController.ObjectLinkData { Obj = obj, Id = id });
+            return new { Id = id };
+        }
+
         /// <summary>A SendMessage element with this message id; link an output to its DataMessage or EmptyMessage.</summary>
         public string Probe(int id)
         {
@@ -70,7 +79,7 @@ namespace Evrofen.Tests
         /// <summary>Loads the scene, listens for the probes' messages, runs the first frame (Start) and then the given time.</summary>
         public DiagramController Run(float seconds = 0f)
         {
-            Controller = Player.FirstScene.Load(Diagram);
+            Controller = Player.FirstScene.Load(Objects, Diagram);
             Listen();
             EngineLoop.Frame();
             if (seconds > 0f)
