@@ -1,0 +1,9 @@
+namespace Evrofen.Elements
+{
+    public enum HideSetGetFlags
+    {
+        None,
+        HideSet,
+        HideGet,
+    }
+}
