@@ -12,11 +12,11 @@ namespace Evrofen.Elements
         /// Vector2 or Vector4 throws on unboxing.
         /// </summary>
         protected override void HandlerResult(object result) => Result.Execute((Vector3)result);
-        protected override object Vector2Operation(Vector2 first, Vector2 second) => Vector2.zero;
+        protected override object Vector2Operation(Vector2 first, Vector2 second) => Vector3.zero;
         /// <summary>
         /// Cross product order matters: swapping first and second negates the result.
         /// </summary>
         protected override object Vector3Operation(Vector3 first, Vector3 second) => Vector3.Cross(first, second);
-        protected override object Vector4Operation(Vector4 first, Vector4 second) => Vector4.zero;
+        protected override object Vector4Operation(Vector4 first, Vector4 second) => Vector3.zero;
     }
 }

@@ -1,0 +1,12 @@
+namespace Evrofen.Elements
+{
+    public enum DirectionTypeEnum
+    {
+        Left,
+        Right,
+        Up,
+        Down,
+        Forward,
+        Back,
+    }
+}

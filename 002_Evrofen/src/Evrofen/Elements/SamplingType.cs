@@ -1,0 +1,9 @@
+namespace Evrofen.Elements
+{
+    public enum SamplingType
+    {
+        Sequence,
+        Random,
+        Shuffle,
+    }
+}
