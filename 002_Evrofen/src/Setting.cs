@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using SQLite4Unity3d;
-using DorvoRix.GlobalEvent;
+using static DorvoRix.GlobalEvent;
 using Evrofen;
 
 /// <summary>
