@@ -10,6 +10,10 @@ namespace Evrofen
         /// </summary>
         Default,
         /// <summary>
+        /// no limit: the same as Default
+        /// </summary>
+        NO = Default,
+        /// <summary>
         /// один и тот же клип можно запустить много раз - будет остановлен последний клип
         /// но можно много разных звуков в любой момент
         /// </summary>
@@ -17,6 +21,10 @@ namespace Evrofen
         /// <summary>
         /// нельзя ни один звук одновременно запустить - будет остановлен последний клип
         /// </summary>
-        ForbiddenAnyMultiply
+        ForbiddenAnyMultiply,
+        /// <summary>
+        /// the clip waits until the clips playing on the channel have ended, then plays
+        /// </summary>
+        Queue
     }
 }

@@ -47,6 +47,7 @@ namespace Evrofen
 
 		Dictionary<string, List<AudioSource>> _playingSounds = new Dictionary<string, List<AudioSource>>();
 		Dictionary<string, object> _playModeData = new Dictionary<string, object>();
+		Dictionary<string, Queue<System.Action>> _queuedSounds = new Dictionary<string, Queue<System.Action>>();
 
 		/// <summary>
 		/// The sound map is built once here. Sources created after Awake cannot be found, and
@@ -59,6 +60,7 @@ namespace Evrofen
 			foreach (var item in GetChannels())
 			{
 				_playingSounds.Add(item, new List<AudioSource>());
+				_queuedSounds.Add(item, new Queue<System.Action>());
 			}
 		}
 
@@ -96,6 +98,7 @@ namespace Evrofen
 						sound.Stop();
 						_playingSounds[channel].Remove(sound);
 						feedback?.Invoke();
+						PlayNextQueued(channel);
 					});
 			};
 
@@ -133,6 +136,17 @@ namespace Evrofen
 						temp();
 					}
 					break;
+				// Waits until the tracked sounds of the channel have ended, then plays in call order.
+				case SoundChannelMode.Queue:
+					if (_playingSounds[channel].Count == 0)
+					{
+						temp();
+					}
+					else
+					{
+						_queuedSounds[channel].Enqueue(temp);
+					}
+					break;
 				default:
 					break;
 			}
@@ -145,7 +159,20 @@ namespace Evrofen
 			// hand.
 			StopWaitComplete(name);
             sound.Stop();
+			// A stopped sound no longer holds its channel in the limited modes.
+			if (_playingSounds.ContainsKey(channel) && _playingSounds[channel].Remove(sound))
+			{
+				PlayNextQueued(channel);
+			}
         }
+
+		private void PlayNextQueued(string channel)
+		{
+			if (_playingSounds[channel].Count == 0 && _queuedSounds[channel].Count > 0)
+			{
+				_queuedSounds[channel].Dequeue()();
+			}
+		}
 
         public void PauseSound(string name, string channel = "Default")
         {
@@ -281,8 +308,13 @@ namespace Evrofen
                 AudioSource sound = _playingGroupSounds[group];
                 return sound.volume;
             }
-            // Returns -1 when nothing in the group is playing, since a real volume is never
+            // A group is a channel: with nothing playing, its first source tells the channel's
+            // volume. Returns -1 for an unknown or empty channel, since a real volume is never
             // negative.
+            if (_soundsByChannel.ContainsKey(group) && _soundsByChannel[group].Count > 0)
+            {
+                return GetSounds(group)[0].volume;
+            }
             return -1;
         }
 
@@ -298,6 +330,10 @@ namespace Evrofen
                 AudioSource sound = _playingGroupSounds[group];
                 return sound.pitch;
             }
+            if (_soundsByChannel.ContainsKey(group) && _soundsByChannel[group].Count > 0)
+            {
+                return GetSounds(group)[0].pitch;
+            }
             return -1;
         }
 
@@ -306,12 +342,17 @@ namespace Evrofen
             GetSound(name, channel).volume = volume;
         }
 
+        /// <summary>
+        /// Sets every source of the group's channel, so the whole channel takes the volume.
+        /// </summary>
         public void SetSoundVolume(float volume, string group = "Default")
         {
-            if (_playingGroupSounds.ContainsKey(group))
+            if (_soundsByChannel.ContainsKey(group))
             {
-                AudioSource sound = _playingGroupSounds[group];
-                sound.volume = volume;
+                foreach (var sound in _soundsByChannel[group].Values)
+                {
+                    sound.volume = volume;
+                }
             }
         }
 
@@ -323,10 +364,12 @@ namespace Evrofen
 
         public void SetSoundPitch(float pitch, string group = "Default")
         {
-            if (_playingGroupSounds.ContainsKey(group))
+            if (_soundsByChannel.ContainsKey(group))
             {
-                AudioSource sound = _playingGroupSounds[group];
-                sound.pitch = pitch;
+                foreach (var sound in _soundsByChannel[group].Values)
+                {
+                    sound.pitch = pitch;
+                }
             }
         }
 

@@ -11,7 +11,10 @@ namespace Evrofen.Localization
     {
         Text,
         Image,
+        Sprite = Image,
         Texture,
         Audio,
+        AudioClip = Audio,
+        Sound = Audio,
     }
 }

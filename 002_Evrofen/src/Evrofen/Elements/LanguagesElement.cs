@@ -1,6 +1,5 @@
 using Evrofen.Localization;
 using UnityEngine;
-using VSCore = DorvoRix;
 
 namespace Evrofen.Elements {
   [ElementDefinition(Name = "Languages",

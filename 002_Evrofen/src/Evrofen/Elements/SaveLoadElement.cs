@@ -73,9 +73,8 @@ namespace Evrofen.Elements
         }
 
         /// <summary>
-        /// Fires every "Return&lt;Id&gt;" output with the stored value, in DataDefinition order. It
-        /// looks up the map built by GetOutputPoints, so the indexer throws KeyNotFoundException if
-        /// that map has no entry for an Id.
+        /// Fires every "Return&lt;Id&gt;" output with the stored value, in DataDefinition order, from
+        /// the map that GetOutputPoints builds.
         /// </summary>
         private void LoadHandler()
         {
@@ -83,7 +82,7 @@ namespace Evrofen.Elements
             {
                 SaveLoadCustomDataDefinition definition = DataDefinition[i];
                 string outputPointName = $"Return{definition.Id}";
-                object outputPoint = _outputPoints[outputPointName];
+                object outputPoint = GetOutputPoints()[outputPointName];
                 switch (definition.DataType)
                 {
                     case CustomDataTypeEnum.Int:

@@ -1,10 +1,11 @@
 using DorvoRix;
+using UnityEngine.Advertisements;
 
 namespace Evrofen.Elements
 {
     /// <summary>
-    /// Ad element with a Show input and Finished, Skipped and Failed outputs. The Show handler has
-    /// an empty body and fires no output.
+    /// Ad element with a Show input and Finished, Skipped and Failed outputs. Show plays the ad of
+    /// PlacementId and fires the output that matches how it ended.
     /// </summary>
     [ElementDefinition(Name = "UnityAds", Path = "Mobile", Tooltip = "Unity advertisement show", Color = "#00FF86FF")]
     public class UnityAdsElement : Element
@@ -28,7 +29,23 @@ namespace Evrofen.Elements
 
         private void ShowAdsHandler()
         {
+            Advertisement.Show(PlacementId, new ShowOptions { resultCallback = ShowResultHandler });
+        }
 
+        private void ShowResultHandler(ShowResult result)
+        {
+            switch (result)
+            {
+                case ShowResult.Finished:
+                    Finished.Execute();
+                    break;
+                case ShowResult.Skipped:
+                    Skipped.Execute();
+                    break;
+                case ShowResult.Failed:
+                    Failed.Execute();
+                    break;
+            }
         }
     }
 }

@@ -33,8 +33,7 @@ namespace Evrofen.Elements
         public uint Crc;
 
         /// <summary>
-        /// Only one request is tracked, so overlapping loads overwrite each other's progress and
-        /// result.
+        /// The latest request, whose progress Update reports; each load handles its own result.
         /// </summary>
         private WWW _currentWWW;
 
@@ -79,16 +78,17 @@ namespace Evrofen.Elements
 
         private IEnumerator WWWLoad(string url)
         {
-            _currentWWW = new WWW(url);
-            yield return _currentWWW;
-            if (!string.IsNullOrEmpty(_currentWWW.error))
+            var www = new WWW(url);
+            _currentWWW = www;
+            yield return www;
+            if (!string.IsNullOrEmpty(www.error))
             {
                 // On error nothing is sent and _currentWWW stays set for later calls.
-                Debug.LogErrorFormat("Evrofen VS: element [{0}] error [{1}]", name, _currentWWW.error);
+                Debug.LogErrorFormat("Evrofen VS: element [{0}] error [{1}]", name, www.error);
                 yield break;
             }
 
-            HandleWWW();
+            HandleWWW(www);
         }
 
         private IEnumerator WWWLoadFromCashe(string url)
@@ -100,44 +100,48 @@ namespace Evrofen.Elements
             }
 
             // A matching Version returns the cached copy; a different version downloads again.
-            _currentWWW = WWW.LoadFromCacheOrDownload(url, Version, Crc);
-            yield return _currentWWW;
+            var www = WWW.LoadFromCacheOrDownload(url, Version, Crc);
+            _currentWWW = www;
+            yield return www;
 
-            if (!string.IsNullOrEmpty(_currentWWW.error))
+            if (!string.IsNullOrEmpty(www.error))
             {
-                Debug.LogErrorFormat("Evrofen VS: element [{0}] www error [{1}]", name, _currentWWW.error);
+                Debug.LogErrorFormat("Evrofen VS: element [{0}] www error [{1}]", name, www.error);
                 yield break;
             }
 
-            HandleWWW();
+            HandleWWW(www);
         }
 
         /// <summary>
         /// Only the output matching DataType fires; the request is cleared afterwards so Update
         /// stops polling.
         /// </summary>
-        private void HandleWWW()
+        private void HandleWWW(WWW www)
         {
             switch (DataType)
             {
                 case WWWDataType.Bundle:
-                    AssetBundleData.Execute(_currentWWW.assetBundle);
+                    AssetBundleData.Execute(www.assetBundle);
                     break;
                 case WWWDataType.Text:
-                    TextData.Execute(_currentWWW.text);
+                    TextData.Execute(www.text);
                     break;
                 case WWWDataType.Texture:
-                    TextureData.Execute(new VSObject(_currentWWW.texture));
+                    TextureData.Execute(new VSObject(www.texture));
                     break;
 				case WWWDataType.AudioClip:
 					// The clip is built from the downloaded bytes and wrapped as VSObject like
 					// textures.
-					var audioClip = _currentWWW.GetAudioClip();
+					var audioClip = www.GetAudioClip();
 					AudioClipData.Execute(new VSObject(audioClip));
                     break;
             }
 
-            _currentWWW = null;
+            if (_currentWWW == www)
+            {
+                _currentWWW = null;
+            }
         }
 
         /// <summary>

@@ -1,0 +1,76 @@
+// Stand-in for Unity Ads (UnityEngine.Advertisements; the ads service is not available here): no ad ever loads by itself.
+// A placement is ready only after the host's own call Advertisement.MakeReady(placementId, result); Show then reports
+// that result and uses the ad up. Show of a placement that is not ready reports Failed.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.Advertisements
+{
+    public enum ShowResult
+    {
+        Failed,
+        Skipped,
+        Finished
+    }
+
+    public class ShowOptions
+    {
+        public Action<ShowResult> resultCallback { get; set; }
+        public string gamerSid { get; set; }
+    }
+
+    public static class Advertisement
+    {
+        private const string DefaultPlacement = "";
+        private static readonly Dictionary<string, ShowResult> ready = new Dictionary<string, ShowResult>();
+
+        static Advertisement()
+        {
+            EngineLoop.ResetHooks += () =>
+            {
+                ready.Clear();
+                isInitialized = false;
+            };
+        }
+
+        public static bool isInitialized { get; private set; }
+
+        public static bool isShowing
+        {
+            get { return false; }
+        }
+
+        /// <summary>Not a Unity member: the host makes an ad of the placement ready and chooses how its showing ends.</summary>
+        public static void MakeReady(string placementId, ShowResult result)
+        {
+            ready[placementId ?? DefaultPlacement] = result;
+        }
+
+        public static void Initialize(string gameId, bool testMode = false)
+        {
+            isInitialized = true;
+        }
+
+        public static bool IsReady()
+        {
+            return IsReady(null);
+        }
+
+        public static bool IsReady(string placementId)
+        {
+            return ready.ContainsKey(placementId ?? DefaultPlacement);
+        }
+
+        public static void Show(string placementId, ShowOptions showOptions)
+        {
+            var key = placementId ?? DefaultPlacement;
+            ShowResult result;
+            if (!ready.TryGetValue(key, out result))
+            {
+                result = ShowResult.Failed;
+            }
+            ready.Remove(key);
+            showOptions?.resultCallback?.Invoke(result);
+        }
+    }
+}
