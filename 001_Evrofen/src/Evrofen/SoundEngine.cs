@@ -159,11 +159,6 @@ namespace Evrofen
 			// hand.
 			StopWaitComplete(name);
             sound.Stop();
-			// A stopped sound no longer holds its channel in the limited modes.
-			if (_playingSounds.ContainsKey(channel) && _playingSounds[channel].Remove(sound))
-			{
-				PlayNextQueued(channel);
-			}
         }
 
 		private void PlayNextQueued(string channel)
