@@ -79,6 +79,13 @@ namespace UnityEngine
         {
             get { return new Bounds(transform.position, transform.lossyScale); }
         }
+
+        // Only x and y count, as in a 2D world.
+        public bool OverlapPoint(Vector2 point)
+        {
+            var b = bounds;
+            return point.x >= b.min.x && point.x <= b.max.x && point.y >= b.min.y && point.y <= b.max.y;
+        }
     }
 
     public class BoxCollider2D : Collider2D

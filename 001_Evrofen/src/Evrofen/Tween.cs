@@ -12,7 +12,8 @@ namespace Evrofen
         /// </summary>
         Once,
         Loop,
-        PingPong
+        PingPong,
+        Simple = Once
     }
 
     /// <summary>
@@ -25,7 +26,8 @@ namespace Evrofen
         /// The curve used to shape tween progress.
         /// </summary>
         Linear,
-        Sin,
-        Cos
+        Sinusoidal,
+        Cosinusoidal,
+        None = Linear
     }
 }

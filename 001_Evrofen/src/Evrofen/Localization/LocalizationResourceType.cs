@@ -13,5 +13,6 @@ namespace Evrofen.Localization
         Image,
         Texture,
         Audio,
+        Sprite = Image,
     }
 }

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.Events;
-using VSCore = DorvoRix;
 
 namespace Evrofen.Elements {
   [ElementDefinition(Name = nameof(EventSystemInputState),

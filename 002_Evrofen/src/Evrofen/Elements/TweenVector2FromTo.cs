@@ -17,7 +17,7 @@ namespace Evrofen.Elements {
 		/// any point between from and to.
 		/// </summary>
 		protected override Vector2 Tween(Vector2 from, Vector2 to, float t) {
-			switch (MelriRa.Motion) {
+			switch (MotionParameter.Motion) {
 				case TweenMotionType.Linear: return Vector2.Lerp(from, to, t);
 				case TweenMotionType.Sinusoidal: return TweenHelper.Sinusoidal(from, to, amplitude, peaks, t);
 				case TweenMotionType.Cosinusoidal: return TweenHelper.Cosinusoidal(from, to, amplitude, peaks, t);

@@ -17,7 +17,7 @@ namespace Evrofen.Elements {
 		/// unlisted motion type returns Vector3.zero.
 		/// </summary>
 		protected override Vector3 Tween(Vector3 from, Vector3 to, float t) {
-			switch (MelriRa.Motion) {
+			switch (MotionParameter.Motion) {
 				case TweenMotionType.Linear: return Vector3.Lerp(from, to, t);
 				case TweenMotionType.Sinusoidal: return TweenHelper.Sinusoidal(from, to, axisFluctuation, amplitude, peaks, t);
 				case TweenMotionType.Cosinusoidal: return TweenHelper.Cosinusoidal(from, to, axisFluctuation, amplitude, peaks, t);

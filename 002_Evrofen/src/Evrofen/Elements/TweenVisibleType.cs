@@ -1,0 +1,8 @@
+namespace Evrofen.Elements
+{
+    public enum TweenVisibleType
+    {
+        Hide,
+        Show,
+    }
+}
