@@ -27,6 +27,7 @@ namespace Evrofen.Elements
 
         public override void Constructor()
         {
+            base.Constructor();
             SetState.Handler = SetStateHandler;
             SetStringOptions.Handler = SetStringOptionsHandler;
             SetSpriteOptions.Handler = SetSpriteOptionsHandler;

@@ -22,6 +22,7 @@ namespace Evrofen.Elements
 
         public override void Constructor()
         {
+            base.Constructor();
             SetValue.Handler = SetValueHandler;
         }
 

@@ -23,6 +23,7 @@ namespace Evrofen.Elements
 
         public override void Constructor()
         {
+            base.Constructor();
             SetMinValue.Handler = SetMinValueHandler;
             SetMaxValue.Handler = SetMaxValueHandler;
             SetValue.Handler = SetValueHandler;

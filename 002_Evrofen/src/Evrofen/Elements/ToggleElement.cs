@@ -19,6 +19,7 @@ namespace Evrofen.Elements
 
         public override void Constructor()
         {
+            base.Constructor();
             SetState.Handler = SetStateHandler;
         }
 
