@@ -205,5 +205,41 @@ namespace Evrofen.Tests
                 Assert.Equal(new object[] { 0f, 0.75f }, host.Values(5));
             }
         }
+
+        [Fact]
+        public void EventTrigger_FiresItsOutputsForPointerEventsAndInputStateTurnsRaycastersOff()
+        {
+            using (var host = new DiagramHost())
+            {
+                var card = new GameObject("Card");
+                var badge = new GameObject("Badge");
+                var raycaster = new GameObject("Canvas").AddComponent<GraphicRaycaster>();
+                var cardElement = On(host, "EventTriggerElement", card, new { Events = new[] { EventTriggerType.PointerDown, EventTriggerType.PointerClick } });
+                var badgeElement = On(host, "EventTriggerElement", badge, new { Events = new[] { EventTriggerType.PointerEnter } });
+                var missing = host.Add("EventTriggerElement", new { Events = new[] { EventTriggerType.PointerClick } });
+                host.Link(cardElement, "PointerDown", host.Probe(1), "EmptyMessage");
+                host.Link(cardElement, "PointerClick", host.Probe(2), "EmptyMessage");
+                host.Link(badgeElement, "PointerEnter", host.Probe(3), "EmptyMessage");
+                host.Link(missing, "PointerClick", host.Probe(4), "EmptyMessage");
+                var inputState = host.Add("EventSystemInputState");
+                AtStart(host, "SendBool", false, inputState, "SetExternal");
+                host.Link(inputState, "Complete", host.Probe(5), "EmptyMessage");
+
+                host.Run();
+                var data = new PointerEventData(EventSystem.current) { button = PointerEventData.InputButton.Left };
+                ExecuteEvents.Execute(card, data, ExecuteEvents.pointerDownHandler);
+                ExecuteEvents.Execute(card, data, ExecuteEvents.pointerClickHandler);
+                ExecuteEvents.Execute(card, data, ExecuteEvents.pointerEnterHandler);
+                ExecuteEvents.Execute(badge, data, ExecuteEvents.pointerEnterHandler);
+                ExecuteEvents.Execute(badge, data, ExecuteEvents.pointerClickHandler);
+
+                Assert.Equal(1, host.Count(1));
+                Assert.Equal(1, host.Count(2));
+                Assert.Equal(1, host.Count(3));
+                Assert.Equal(0, host.Count(4));
+                Assert.Equal(1, host.Count(5));
+                Assert.False(raycaster.enabled);
+            }
+        }
     }
 }
