@@ -1,0 +1,74 @@
+using Evrofen.DragDrop;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+
+namespace Evrofen.Tests
+{
+    public class DragDropTests
+    {
+        private static string On(DiagramHost host, string type, Object target, object settings)
+        {
+            var element = host.Add(type, settings);
+            host.LinkVariable(element, "UnityObject", host.Add("VariableVSObject", new { _value = host.Object(target) }));
+            return element;
+        }
+
+        /// <summary>Drags the object by the pointer from where it stands to the screen point, as the EventSystem would.</summary>
+        private static void Drag(GameObject dragged, Vector2 to)
+        {
+            var data = new PointerEventData(EventSystem.current) { position = dragged.transform.position };
+            ExecuteEvents.Execute(dragged, data, ExecuteEvents.beginDragHandler);
+            data.position = to;
+            ExecuteEvents.Execute(dragged, data, ExecuteEvents.dragHandler);
+            ExecuteEvents.Execute(dragged, data, ExecuteEvents.endDragHandler);
+        }
+
+        [Fact]
+        public void Drag_OntoItsTargetSucceedsWithTheIdAndOntoAWrongTargetFailsAndRestores()
+        {
+            using (var host = new DiagramHost())
+            {
+                new GameObject("DragDrop").AddComponent<DragDropHelper>();
+                var wheel = new GameObject("Wheel", typeof(RectTransform));
+                var door = new GameObject("Door", typeof(RectTransform));
+                door.transform.position = new Vector3(0f, -300f, 0f);
+                var slot = new GameObject("WheelSlot", typeof(RectTransform));
+                slot.transform.position = new Vector3(300f, 0f, 0f);
+                var box = new GameObject("Box").AddComponent<BoxCollider>();
+                box.transform.position = new Vector3(0f, 300f, 0f);
+                box.size = new Vector3(100f, 100f, 100f);
+
+                var wheelSource = On(host, "DragSourceElement", wheel, new { ObjectId = "wheel", IsUnityGUI = true, UseRestorePosition = true });
+                var doorSource = On(host, "DragSourceElement", door, new { ObjectId = "door", IsUnityGUI = true, UseRestorePosition = true });
+                var slotTarget = On(host, "DropGUITargetElement", slot, new { CollectObjectId = new[] { "wheel" } });
+                var boxTarget = On(host, "Drop3DTargetElement", box.gameObject, new { CollectObjectId = new[] { "door" } });
+                host.Add("Drop2DTargetElement", new { CollectObjectId = new[] { "door" } });
+                host.Link(slotTarget, "CollectedId", host.Probe(1), "DataMessage");
+                host.Link(slotTarget, "FailCollect", host.Probe(2), "EmptyMessage");
+                host.Link(boxTarget, "CollectedId", host.Probe(3), "DataMessage");
+                host.Link(boxTarget, "CollectedObj", host.Probe(4), "DataMessage");
+                host.Link(wheelSource, "SuccessDrop", host.Probe(5), "EmptyMessage");
+                host.Link(doorSource, "UnsuccessDrop", host.Probe(6), "EmptyMessage");
+                host.Link(doorSource, "SuccessDrop", host.Probe(7), "EmptyMessage");
+
+                host.Run();
+                Drag(wheel, new Vector2(310f, 20f));
+                Drag(door, new Vector2(290f, -10f));
+
+                Assert.Equal(new object[] { "wheel" }, host.Values(1));
+                Assert.Equal(1, host.Count(5));
+                Assert.Equal(1, host.Count(2));
+                Assert.Equal(1, host.Count(6));
+                Assert.Equal(new Vector3(0f, -300f, 0f), door.transform.position);
+
+                Drag(door, new Vector2(20f, 310f));
+
+                Assert.Equal(new object[] { "door" }, host.Values(3));
+                Assert.Same(door, ((VSObject)host.Values(4)[0]).Obj);
+                Assert.Equal(1, host.Count(7));
+                Assert.Equal(new Vector3(310f, 20f, 0f), wheel.transform.position);
+            }
+        }
+    }
+}
