@@ -1,3 +1,4 @@
+using Evrofen;
 using Evrofen.DragDrop;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -68,6 +69,36 @@ namespace Evrofen.Tests
                 Assert.Same(door, ((VSObject)host.Values(4)[0]).Obj);
                 Assert.Equal(1, host.Count(7));
                 Assert.Equal(new Vector3(310f, 20f, 0f), wheel.transform.position);
+            }
+        }
+
+        [Fact]
+        public void Pool_HandsBackAReturnedObjectUnderItsGroupOnly()
+        {
+            using (var host = new DiagramHost())
+            {
+                var pool = new GameObject("Pool").AddComponent<PoolObjectManager>();
+                var prefab = new GameObject("Cone");
+                var holder = new GameObject("Road");
+
+                var cone = PoolObjectManager.Instance.Create(prefab);
+                cone.name = prefab.name;
+                cone.transform.SetParent(holder.transform);
+                PoolObjectManager.Instance.Destroy(cone.name, cone);
+
+                Assert.False(cone.activeSelf);
+                Assert.Null(cone.transform.parent);
+                Assert.NotSame(cone, PoolObjectManager.Instance.Create(new GameObject("Barrel")));
+                Assert.Same(cone, pool.Create(prefab, new Vector3(1f, 2f, 3f), Quaternion.identity));
+                Assert.Equal(new Vector3(1f, 2f, 3f), cone.transform.position);
+                var fresh = pool.Create(prefab);
+                Assert.NotSame(cone, fresh);
+                Assert.NotSame(prefab, fresh);
+
+                pool.Destroy("Cone", fresh);
+                pool.Clear("Cone");
+                EngineLoop.Frame();
+                Assert.True(fresh == null);
             }
         }
     }

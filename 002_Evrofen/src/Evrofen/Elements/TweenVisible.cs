@@ -86,6 +86,9 @@ namespace Evrofen.Elements {
 		}
 		
 		private void GetRenderers() {
+			// Each run collects its renderers anew.
+			_spriteRenderers.Clear();
+			_materials.Clear();
 			GameObject target = SceneObject.Value.Get<GameObject>();
 			if (target != null) {
 				if (IsSprite) {
