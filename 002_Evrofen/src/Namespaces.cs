@@ -1,0 +1,25 @@
+// Namespaces that game files import but take nothing from; declared empty so the using directives resolve.
+
+namespace Evrofen.Logging
+{
+}
+
+namespace Evrofen.Logger
+{
+}
+
+namespace Evrofen.Common
+{
+}
+
+namespace Evrofen.VSAnim
+{
+}
+
+namespace Evrofen.VSMessageInterface.Common.Application
+{
+}
+
+namespace MelriRa.Tutorial.Variable.Type
+{
+}
