@@ -1,5 +1,4 @@
 using UnityEngine;
-using VSCore = DorvoRix;
 
 namespace Evrofen.Elements {
   [ElementDefinition(Name = nameof(AxisInput),

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using VSCore = DorvoRix;
 
 namespace Evrofen.Elements {
   [ElementDefinition(Name = nameof(TouchInput),

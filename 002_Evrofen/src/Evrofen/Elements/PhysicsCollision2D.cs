@@ -16,11 +16,11 @@ namespace Evrofen.Elements
             {
                 switch (physicsEvent)
                 {
-                    case VSPhysics.PhysicsEventType.Begin:
-                        VSPhysics.RegisterHandler(unityObject, VSPhysics.PhysicsEventType.Begin, EnterHandler);
+                    case VSPhysics.PhysicsEventType.Enter:
+                        VSPhysics.RegisterHandler(unityObject, VSPhysics.PhysicsEventType.Enter, EnterHandler);
                         break;
-                    case VSPhysics.PhysicsEventType.End:
-                        VSPhysics.RegisterHandler(unityObject, VSPhysics.PhysicsEventType.End, ExitHandler);
+                    case VSPhysics.PhysicsEventType.Exit:
+                        VSPhysics.RegisterHandler(unityObject, VSPhysics.PhysicsEventType.Exit, ExitHandler);
                         break;
                     case VSPhysics.PhysicsEventType.Stay:
                         VSPhysics.RegisterHandler(unityObject, VSPhysics.PhysicsEventType.Stay, StayHandler);
@@ -39,11 +39,11 @@ namespace Evrofen.Elements
             {
                 switch (physicsEvent)
                 {
-                    case VSPhysics.PhysicsEventType.Begin:
-                        VSPhysics.UnregisterHandler(unityObject, VSPhysics.PhysicsEventType.Begin, EnterHandler);
+                    case VSPhysics.PhysicsEventType.Enter:
+                        VSPhysics.UnregisterHandler(unityObject, VSPhysics.PhysicsEventType.Enter, EnterHandler);
                         break;
-                    case VSPhysics.PhysicsEventType.End:
-                        VSPhysics.UnregisterHandler(unityObject, VSPhysics.PhysicsEventType.End, ExitHandler);
+                    case VSPhysics.PhysicsEventType.Exit:
+                        VSPhysics.UnregisterHandler(unityObject, VSPhysics.PhysicsEventType.Exit, ExitHandler);
                         break;
                     case VSPhysics.PhysicsEventType.Stay:
                         VSPhysics.UnregisterHandler(unityObject, VSPhysics.PhysicsEventType.Stay, StayHandler);

@@ -3,6 +3,7 @@ using System.Reflection;
 using DorvoRix;
 using DorvoRix.Extensions;
 using DorvoRix.Variables;
+using static Evrofen.VSPhysics;
 using UnityEngine;
 
 namespace Evrofen.Elements

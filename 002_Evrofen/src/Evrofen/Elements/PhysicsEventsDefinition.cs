@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using System.Text;
-using VSPhysics;
+using static Evrofen.VSPhysics;
 
 namespace Evrofen.Elements
 {
