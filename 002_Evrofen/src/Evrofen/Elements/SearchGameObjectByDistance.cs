@@ -52,10 +52,10 @@ namespace Evrofen.Elements
 
                 if (this.SearchInLayer.value != LayerMask.NameToLayer("Default"))
                 {
-                    // Drops objects whose layer number equals the mask value.
+                    // Drops objects whose layer is not in the mask.
                     gameObjects.RemoveAll((value) =>
                     {
-                        return value.layer == this.SearchInLayer.value;
+                        return (this.SearchInLayer.value & (1 << value.layer)) == 0;
                     });
                 }
 
@@ -85,9 +85,9 @@ namespace Evrofen.Elements
 
                                 float distance = Vector3.Distance(element.transform.position, this.unityObject.transform.position);
 
-                                // Picks the nearest object at least this far away; if none
+                                // Picks the nearest object within this distance; if none
                                 // qualifies, nothing is sent, not even false.
-                                if (distance >= this._distance)
+                                if (distance <= this._distance)
                                 {
                                     this.Result.Execute(true);
 
@@ -108,7 +108,7 @@ namespace Evrofen.Elements
 
                             float distance = Vector3.Distance(element.transform.position, this.unityObject.transform.position);
 
-                            if (distance >= this._distance)
+                            if (distance <= this._distance)
                             {
                                 // Result true is sent once, before the first object, then each
                                 // match follows.
