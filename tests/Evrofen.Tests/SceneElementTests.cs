@@ -12,10 +12,10 @@ namespace Evrofen.Tests
             host.LinkVariable(element, "UnityObject", host.Add("VariableVSObject", new { _value = host.Object(obj) }));
         }
 
-        /// <summary>Fires the input at start; a value is sent through a Send element of the given type.</summary>
-        internal static void AtStart(DiagramHost host, string target, string input, int order = -1, string sendType = null, object value = null)
+        /// <summary>Fires the input at start (of the given StartElement, in call order); a value is sent through a Send element of the given type.</summary>
+        internal static void AtStart(DiagramHost host, string target, string input, int order = -1, string sendType = null, object value = null, string start = null)
         {
-            var start = host.Add("StartElement");
+            start = start ?? host.Add("StartElement");
             if (sendType == null)
             {
                 host.Link(start, "DoStart", target, input, order);
