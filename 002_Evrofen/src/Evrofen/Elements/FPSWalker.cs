@@ -204,9 +204,8 @@ namespace Evrofen.Elements
             if (_playerJump)
             {
                 _playerJump = false;
-                // The jump speed grows with the count: the second jump of a double jump starts at
-                // twice JumpSpeed.
-                _drection.y = _jumpCounter * JumpSpeed;
+                // Every jump of a double jump starts at JumpSpeed.
+                _drection.y = JumpSpeed;
             }
             else if (_playerIsGrounded && _jumpCounter > 0)
             {
