@@ -66,8 +66,17 @@ namespace Evrofen.Tests
                 var circleMiss = Cast(host, "PhysicsCircleCast", new { all.Layers, all.MaxDistance, DefaultRadius = 0.5f }, new { x = 1.2f, y = 0f }, new { x = 0f, y = 1f }, "SendVector2", "CircleCast");
                 host.Link(circleMiss, "Result", host.Probe(9), "DataMessage");
 
+                var camera = Go("Camera", Vector3.zero).AddComponent<Camera>();
+                var toRay = host.Add("CameraScreenToRay");
+                Target(host, toRay, camera);
+                AtStart(host, toRay, "ScreenPosition", -1, "SendVector3", V(new Vector3(Screen.width / 2f, Screen.height / 2f, 0)));
+                var byRay = host.Add("PhysicsRaycast", new { all.Layers, all.MaxDistance });
+                host.Link(toRay, "WorldRay", byRay, "RaycastRay");
+                Hit(host, byRay, "PhysicsRaycastHitParameter", 10);
+
                 host.Run();
 
+                Assert.Same(near.gameObject, ((VSObject)host.Values(10).Single()).Obj);
                 Assert.Same(near.gameObject, ((VSObject)host.Values(1).Single()).Obj);
                 Assert.Equal(4.5f, (float)host.Values(2).Single(), 3);
                 Assert.Same(body, ((VSObject)host.Values(3).Single()).Obj);

@@ -1,5 +1,6 @@
 using System.Linq;
 using UnityEngine;
+using UnityEngine.AI;
 using Xunit;
 
 namespace Evrofen.Tests
@@ -197,6 +198,38 @@ namespace Evrofen.Tests
                 Assert.True(renderer.flipX);
                 Assert.True(renderer.flipY);
                 Assert.Equal(1, host.Count(4));
+            }
+        }
+
+        [Fact]
+        public void NavMeshAgent_WalksToItsDestinationUntilStopped()
+        {
+            using (var host = new DiagramHost())
+            {
+                var walker = Go("Walker", Vector3.zero).AddComponent<NavMeshAgent>();
+                var stopped = Go("Stopped", Vector3.zero).AddComponent<NavMeshAgent>();
+                var move = host.Add("NavMeshAgentMoving", new { DefaultSpeed = 2f });
+                var halt = host.Add("NavMeshAgentMoving");
+                Target(host, move, walker);
+                Target(host, halt, stopped);
+                walker.speed = 0f;
+                var start = host.Add("StartElement");
+                AtStart(host, move, "SetDestination", -1, "SendVector3", new Vector3(0, 0, 3), start);
+                AtStart(host, halt, "SetDestination", 0, "SendVector3", new Vector3(0, 0, 3), start);
+                AtStart(host, halt, "SetState", 1, "SendBool", false, start);
+                host.Link(move, "Success", host.Probe(1), "DataMessage");
+                host.Link(move, "Velocity", host.Probe(2), "DataMessage");
+                host.Link(halt, "Velocity", host.Probe(3), "DataMessage");
+
+                host.Run(1f);
+                Assert.Equal(1f, walker.remainingDistance, 1);
+                EngineLoop.Run(1f);
+
+                Assert.Equal(new object[] { true }, host.Values(1));
+                Assert.Equal(new Vector3(0, 0, 2), host.Values(2).Skip(10).First());
+                Assert.Equal(new Vector3(0, 0, 3), walker.transform.position);
+                Assert.Equal(0, host.Count(3));
+                Assert.Equal(Vector3.zero, stopped.transform.position);
             }
         }
 

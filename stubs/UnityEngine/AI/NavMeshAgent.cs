@@ -59,14 +59,13 @@ namespace UnityEngine.AI
             }
             var offset = _destination - transform.position;
             var distance = offset.magnitude;
-            if (distance <= stoppingDistance || distance < 1e-4f)
+            if (distance <= stoppingDistance)
             {
                 velocity = Vector3.zero;
                 return;
             }
-            var step = System.Math.Min(speed * deltaTime, distance);
             velocity = offset / distance * speed;
-            transform.position += offset / distance * step;
+            transform.position = speed * deltaTime >= distance ? _destination : transform.position + velocity * deltaTime;
         }
     }
 }
