@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 
 namespace Evrofen.Elements
 {
@@ -17,9 +18,21 @@ namespace Evrofen.Elements
         /// </summary>
         public Type GetComponentType()
         {
-            var types = AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => a.GetTypes())
+            var types = AppDomain.CurrentDomain.GetAssemblies().SelectMany(LoadableTypes)
                 .Where(t => typeof(UnityEngine.Component).IsAssignableFrom(t) && !t.IsAbstract).ToList();
             return types.FirstOrDefault(t => t.FullName == Name) ?? types.FirstOrDefault(t => t.Name == Name);
+        }
+
+        private static IEnumerable<Type> LoadableTypes(Assembly assembly)
+        {
+            try
+            {
+                return assembly.GetTypes();
+            }
+            catch (ReflectionTypeLoadException e)
+            {
+                return e.Types.Where(t => t != null);
+            }
         }
 
         public KeyValuePair<string, string> GetInfo()

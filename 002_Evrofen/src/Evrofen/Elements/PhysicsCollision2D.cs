@@ -3,7 +3,7 @@ using UnityEngine;
 namespace Evrofen.Elements
 {
     /// <summary>
-    /// Registers the Begin, End and Stay collision handlers chosen in Events for unityObject.
+    /// Registers the Enter, Exit and Stay collision handlers chosen in Events for unityObject.
     /// </summary>
     [ElementDefinition(Name = "PhysicsCollision2D", Path = "Physics/2D/Events", Tooltip = "Subscribe a game object on 2D collision events", Color = "#AEBCFFFF")]
     public class PhysicsCollision2D : PhysicsEventsAbstract<Collision2D>
