@@ -3,7 +3,7 @@ using UnityEngine;
 namespace Evrofen.Elements
 {
     /// <summary>
-    /// Registers the Begin, End and Stay collision handlers chosen in Events for unityObject.
+    /// Registers the Enter, Exit and Stay collision handlers chosen in Events for unityObject.
     /// </summary>
     [ElementDefinition(Name = "PhysicsCollision2D", Path = "Physics/2D/Events", Tooltip = "Subscribe a game object on 2D collision events", Color = "#AEBCFFFF")]
     public class PhysicsCollision2D : PhysicsEventsAbstract<Collision2D>
@@ -16,11 +16,11 @@ namespace Evrofen.Elements
             {
                 switch (physicsEvent)
                 {
-                    case VSPhysics.PhysicsEventType.Begin:
-                        VSPhysics.RegisterHandler(unityObject, VSPhysics.PhysicsEventType.Begin, EnterHandler);
+                    case VSPhysics.PhysicsEventType.Enter:
+                        VSPhysics.RegisterHandler(unityObject, VSPhysics.PhysicsEventType.Enter, EnterHandler);
                         break;
-                    case VSPhysics.PhysicsEventType.End:
-                        VSPhysics.RegisterHandler(unityObject, VSPhysics.PhysicsEventType.End, ExitHandler);
+                    case VSPhysics.PhysicsEventType.Exit:
+                        VSPhysics.RegisterHandler(unityObject, VSPhysics.PhysicsEventType.Exit, ExitHandler);
                         break;
                     case VSPhysics.PhysicsEventType.Stay:
                         VSPhysics.RegisterHandler(unityObject, VSPhysics.PhysicsEventType.Stay, StayHandler);
@@ -39,11 +39,11 @@ namespace Evrofen.Elements
             {
                 switch (physicsEvent)
                 {
-                    case VSPhysics.PhysicsEventType.Begin:
-                        VSPhysics.UnregisterHandler(unityObject, VSPhysics.PhysicsEventType.Begin, EnterHandler);
+                    case VSPhysics.PhysicsEventType.Enter:
+                        VSPhysics.UnregisterHandler(unityObject, VSPhysics.PhysicsEventType.Enter, EnterHandler);
                         break;
-                    case VSPhysics.PhysicsEventType.End:
-                        VSPhysics.UnregisterHandler(unityObject, VSPhysics.PhysicsEventType.End, ExitHandler);
+                    case VSPhysics.PhysicsEventType.Exit:
+                        VSPhysics.UnregisterHandler(unityObject, VSPhysics.PhysicsEventType.Exit, ExitHandler);
                         break;
                     case VSPhysics.PhysicsEventType.Stay:
                         VSPhysics.UnregisterHandler(unityObject, VSPhysics.PhysicsEventType.Stay, StayHandler);
