@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using Evrofen;
 using DorvoRix;
 using MelriRa;
-using MelriRa.Utils;
+using static MelriRa.Utils;
 using Path = MelriRa.Utils.Path;
 using simpleDiskWrapper = SimpleDiskUtils.DiskUtils;
 

@@ -28,12 +28,13 @@ public class GameApp : Singleton<GameApp>
     /// Privacy rules of the user's country: GDPR for the EU, COPPA for the listed child-privacy
     /// countries, OTHER for the rest, UNDEFINED until detected.
     /// </summary>
-    public enum CountryTypeEnum
+    public enum ContryTypeEnum
     {
         UNDEFINED,
         GDPR,
         COPPA,
-        OTHER
+        OTHER,
+        EXCEPT_THE_COPPA = GDPR
     }
 
     ////////////////////////////////////////////////////////////////////////////////
@@ -115,7 +116,7 @@ public class GameApp : Singleton<GameApp>
     [GameDataStorage.StorageIdentifier("UserPermission", false)]
     public class UserPermissionStorage : GameDataStorage.Storage<UserPermissionStorage>
     {
-        public CountryTypeEnum Country = CountryTypeEnum.UNDEFINED;
+        public ContryTypeEnum Country = ContryTypeEnum.UNDEFINED;
 
         /// <summary>
         /// Cleared once the country was detected.

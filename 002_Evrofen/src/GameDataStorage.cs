@@ -1,6 +1,6 @@
 using Evrofen;
 using MelriRa;
-using MelriRa.Utils;
+using static MelriRa.Utils;
 using System;
 using System.Collections.Generic;
 using System.Reflection;

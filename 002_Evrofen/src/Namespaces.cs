@@ -23,3 +23,11 @@ namespace Evrofen.VSMessageInterface.Common.Application
 namespace MelriRa.Tutorial.Variable.Type
 {
 }
+
+namespace MelriRa.Extensions
+{
+}
+
+namespace MelriRa.Stores
+{
+}

@@ -1,6 +1,6 @@
 using UnityEngine;
 using SQLite4Unity3d;
-using DorvoRix.GlobalEvent;
+using static DorvoRix.GlobalEvent;
 
 /// <summary>
 /// A Setting whose values come from Unity Remote Settings, with each parameter's DefaultValue as

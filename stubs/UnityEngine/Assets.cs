@@ -70,6 +70,11 @@ namespace UnityEngine
         public void Apply()
         {
         }
+
+        /// <summary>Nothing is rendered, so the pixels read back from the active render texture are blank.</summary>
+        public void ReadPixels(Rect source, int destX, int destY)
+        {
+        }
     }
 
     public sealed class Sprite : Object
@@ -104,13 +109,60 @@ namespace UnityEngine
         public Material(Material source)
         {
             shader = source.shader;
-            color = source.color;
-            mainTexture = source.mainTexture;
+            _properties = new System.Collections.Generic.Dictionary<string, object>(source._properties);
         }
 
+        private readonly System.Collections.Generic.Dictionary<string, object> _properties = new System.Collections.Generic.Dictionary<string, object>();
+
         public Shader shader { get; set; }
-        public Color color { get; set; } = Color.white;
-        public Texture mainTexture { get; set; }
+
+        public Color color
+        {
+            get { return GetColor("_Color"); }
+            set { SetColor("_Color", value); }
+        }
+
+        public Texture mainTexture
+        {
+            get { return GetTexture("_MainTex"); }
+            set { SetTexture("_MainTex", value); }
+        }
+
+        private T Get<T>(string name, T fallback)
+        {
+            object value;
+            return _properties.TryGetValue(name, out value) ? (T)value : fallback;
+        }
+
+        public Color GetColor(string name)
+        {
+            return Get(name, name == "_Color" ? Color.white : new Color(0f, 0f, 0f, 0f));
+        }
+
+        public void SetColor(string name, Color value)
+        {
+            _properties[name] = value;
+        }
+
+        public Texture GetTexture(string name)
+        {
+            return Get<Texture>(name, null);
+        }
+
+        public void SetTexture(string name, Texture value)
+        {
+            _properties[name] = value;
+        }
+
+        public Vector2 GetTextureOffset(string name)
+        {
+            return Get(name + "_ST_Offset", Vector2.zero);
+        }
+
+        public void SetTextureOffset(string name, Vector2 value)
+        {
+            _properties[name + "_ST_Offset"] = value;
+        }
     }
 
     public sealed class Shader : Object

@@ -1,6 +1,6 @@
 using Evrofen;
 using DorvoRix;
-using GamesAds;
+using static MelriRa.GamesAds;
 
 namespace MelriRa
 {

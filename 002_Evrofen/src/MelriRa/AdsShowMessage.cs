@@ -1,7 +1,7 @@
 using Evrofen;
-using GamesAds;
+using static MelriRa.GamesAds;
 using DorvoRix;
-using DorvoRix.GlobalEvent;
+using static DorvoRix.GlobalEvent;
 
 namespace MelriRa
 {

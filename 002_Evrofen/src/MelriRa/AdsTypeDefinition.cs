@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Text;
-using GamesAds;
+using static MelriRa.GamesAds;
 using Evrofen;
 using DorvoRix;
 using UnityEngine;

@@ -3,7 +3,7 @@ using DorvoRix;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using Utils;
+using static MelriRa.Utils;
 
 using MessageInterface = GameApp.MessageInterface;
 

@@ -97,7 +97,7 @@ namespace MelriRa
         private void OnNotEnoughDiskSpace(ExternalResourceManager.NotEnoughDiskSpace ev)
         {
             GlobalEvent.BaseEvent<GameApp.MessageInterface.GUI.ShowAlert>.Call(
-                new GameApp.MessageInterface.GUI.ShowAlert(Singleton<GameLocalization>.Instance.GetResourceByTag(NotEnoughDiskSpaceTag.Tag).Key,
+                new GameApp.MessageInterface.GUI.ShowAlert(((KeyValuePair<string, Font>)Singleton<GameLocalization>.Instance.GetResourceByTag(NotEnoughDiskSpaceTag.Tag)).Key,
                 () => { ChildWindowOpened(); },
                 () => { ChildWindowClosed(); }));
         }
@@ -185,7 +185,7 @@ namespace MelriRa
                         else
                         {
                             GlobalEvent.BaseEvent<GameApp.MessageInterface.GUI.ShowAlert>.Call(
-                                new GameApp.MessageInterface.GUI.ShowAlert(Singleton<GameLocalization>.Instance.GetResourceByTag(NoInternetTag.Tag).Key,
+                                new GameApp.MessageInterface.GUI.ShowAlert(((KeyValuePair<string, Font>)Singleton<GameLocalization>.Instance.GetResourceByTag(NoInternetTag.Tag)).Key,
                                 () => { ChildWindowOpened(); },
                                 () => { ChildWindowClosed(); }));
                         }

@@ -11,7 +11,7 @@ namespace MelriRa
     /// </summary>
     public class AnotherGamesWrapper : IAnotherGames
     {
-        [GameDataStorage.StorageIdentifierAttribute("AnotherGame", false)]
+        [GameDataStorage.StorageIdentifier("AnotherGame", false)]
         private class AnotherGameStateStorage : GameDataStorage.Storage<AnotherGameStateStorage>
         {
             /// <summary>

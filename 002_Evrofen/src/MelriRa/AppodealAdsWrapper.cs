@@ -1,9 +1,9 @@
 using System.Collections.Generic;
 using AppodealAds.Unity.Api;
 using AppodealAds.Unity.Common;
-using GamesAds;
+using static MelriRa.GamesAds;
 using Evrofen;
-using DorvoRix.GlobalEvent;
+using DorvoRix;
 using UnityEngine;
 
 namespace MelriRa

@@ -107,21 +107,21 @@ namespace MelriRa
         }
 
 	    [VSCore.GlobalEvent.HandlerEvent]
-	    void OnAdsResult(GameApp.GameAds.AdsResult ev)
+	    void OnAdsResult(GamesAds.AdsResult ev)
 	    {
             // Banner ads leave audio unchanged; only full-screen ad results mute or restore it.
-            if (ev.AdsType == GameApp.GameAds.AdsTypeEnum.BANNER)
+            if (ev.AdsType == GamesAds.AdsTypeEnum.BANNER)
 				return;
 	        
 			switch (ev.Result)
             {
-                case GameApp.GameAds.AdsResultEnum.Shown:
+                case GamesAds.AdsResultEnum.Shown:
                     SetMusicVolume(MIN_VOLUME);
                     SetSoundVolume(MIN_VOLUME);
                     break;
-                case GameApp.GameAds.AdsResultEnum.Finished:
-                case GameApp.GameAds.AdsResultEnum.Failed:
-                case GameApp.GameAds.AdsResultEnum.Closed:
+                case GamesAds.AdsResultEnum.Finished:
+                case GamesAds.AdsResultEnum.Failed:
+                case GamesAds.AdsResultEnum.Closed:
                 // On finish, fail or close, only channels enabled in settings return to 0 dB; a
                 // remembered external volume is not restored.
                 if (Singleton<GameApp>.Instance.GameSetting.Music)

@@ -8,7 +8,7 @@ using Evrofen.Localization;
 
 using GamesLocalization = Evrofen.Localization.GameLocalization;
 
-using GamesAds = GameApp.GameAds;
+using GamesAds = MelriRa.GamesAds;
 
 using CommonController = MelriRa.CommonController;
 
@@ -145,7 +145,7 @@ namespace MelriRa
 		}
 
         [VSCore.GlobalEvent.HandlerEvent]
-		private void OnLanguageChanged(GamesLocalization.LanguageChanged ev)
+		private void OnLanguageChanged(GameLocalization.LanguageChanged ev)
 		{
             // Reads the language from settings rather than from the event, so it reports whatever
             // language is current when the handler runs.
@@ -217,7 +217,7 @@ namespace MelriRa
 		{
 			// A success counts as a shop transaction only if a ProductPurchase message came first;
 			// successes without one send nothing.
-			if (ev.PurchaseResult == PurchaseManager.ProductPurchaseResultEnum.Success)
+			if (ev.PurchaseResult == PurchaseManager.PurchaseResultEnum.Purchased)
 			{
 				if (_purchaseCustomInitiate)
 				{

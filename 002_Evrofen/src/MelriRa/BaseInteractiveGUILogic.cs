@@ -5,7 +5,7 @@ using Evrofen;
 using DorvoRix;
 using System.Collections.Generic;
 
-using GameApp.MessageInterface.GamePlay;
+using static GameApp.MessageInterface.GamePlay;
 
 namespace MelriRa
 {

@@ -11,7 +11,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using DG.Tweening;
-using GameApp.MessageInterface.GamePlay;
+using static GameApp.MessageInterface.GamePlay;
 
 namespace MelriRa
 {

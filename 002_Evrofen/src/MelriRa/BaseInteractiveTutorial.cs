@@ -5,7 +5,7 @@ using DorvoRix;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using GameApp.MessageInterface.GamePlay;
+using static GameApp.MessageInterface.GamePlay;
 
 namespace MelriRa
 {

@@ -2,19 +2,19 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using DG.Tweening;
-using GameApp;
-using GameApp.MessageInterface.Analytics;
-using GameApp.MessageInterface.GamePlay;
-using GameApp.MessageInterface.GamePlay.Build;
-using GameplayGUILogic.MessageInterface;
+using static GameApp;
+using static GameApp.MessageInterface.Analytics;
+using static GameApp.MessageInterface.GamePlay;
+using static GameApp.MessageInterface.GamePlay.Build;
+using static MelriRa.GameplayGUILogic.MessageInterface;
 using Evrofen;
 using Evrofen.Elements;
 using Evrofen.Localization;
 using DorvoRix;
-using TaskManager;
+using static MelriRa.TaskManager;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using Task = TaskManager.Task;
+using Task = MelriRa.TaskManager.Task;
 using Debug = UnityEngine.Debug;
 
 namespace MelriRa
@@ -358,7 +358,7 @@ namespace MelriRa
             }
           });
           _taskManager.AddTask(new WaitForSeconds(_awakeDuration), () => {
-            GlobalEvent.BaseEvent<FadeScreen>.Call(new FadeScreen(FadeScreen.FadeTypeEnum.InOut));
+            GlobalEvent.BaseEvent<FadeScreen>.Call(new FadeScreen(FadeScreen.FadeTypeEnum.InOut, 1f));
           });
           _taskManager.AddTask(new WaitForSeconds(1f), CompleteBuild);
         }

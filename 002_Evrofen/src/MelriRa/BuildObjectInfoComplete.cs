@@ -1,7 +1,7 @@
-using GameApp.MessageInterface.GamePlay.Intro;
+using static GameApp.MessageInterface.GamePlay.Intro;
 using Evrofen;
 using DorvoRix;
-using MelriRa.Utils;
+using static MelriRa.Utils;
 using System;
 using Task = MelriRa.TaskManager.Task;
 

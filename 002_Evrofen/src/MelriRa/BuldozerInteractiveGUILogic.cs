@@ -3,9 +3,9 @@ using UnityEngine.UI;
 using Evrofen;
 using Evrofen.Common;
 using DorvoRix;
-using GameApp.MessageInterface.GamePlay;
-using GameApp.MessageInterface.Localization;
-using GameApp.MessageInterface.Localization.UI;
+using static GameApp.MessageInterface.GamePlay;
+using static GameApp.MessageInterface.Localization;
+using static GameApp.MessageInterface.Localization.UI;
 
 namespace MelriRa
 {

@@ -1,14 +1,14 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using GameApp.MessageInterface;
-using GameApp.MessageInterface.GamePlay;
-using GameApp.MessageInterface.GamePlay.Interactive;
+using static GameApp.MessageInterface;
+using static GameApp.MessageInterface.GamePlay;
+using static GameApp.MessageInterface.GamePlay.Interactive;
 using Evrofen;
 using DorvoRix;
-using DorvoRix.GlobalEvent;
+using static DorvoRix.GlobalEvent;
 using UnityEngine;
-using Utils;
+using static MelriRa.Utils;
 
 namespace MelriRa
 {

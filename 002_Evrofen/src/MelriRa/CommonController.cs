@@ -7,7 +7,7 @@ using UnityEngine.SceneManagement;
 
 using Evrofen;
 
-using TaskManager;
+using static MelriRa.TaskManager;
 using VSCorePackage = DorvoRix;
 
 
@@ -46,11 +46,11 @@ namespace MelriRa
             {
                 #region Properties
 
-                public StartLevel(string levelName, Sprite preview, bool isFree = false)
+                public StartLevel(string levelName, Sprite preview, bool saveToLevelStates = false)
                 {
                     LevelName = levelName;
                     Preview = preview;
-                    IsFree = isFree;
+                    IsFree = saveToLevelStates;
                 }
 
                 public string LevelName { get; private set; }

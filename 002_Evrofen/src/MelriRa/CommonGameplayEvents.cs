@@ -3,13 +3,13 @@ using DorvoRix;
 using UnityEngine;
 using System;
 
-using GameApp.MessageInterface.GamePlay;
-using GameApp.MessageInterface.GamePlay.Build;
-using GameApp.MessageInterface.GamePlay.Interactive;
-using GameApp.MessageInterface.GamePlay.Intro;
-using GameApp.MessageInterface.GUI;
+using static GameApp.MessageInterface.GamePlay;
+using static GameApp.MessageInterface.GamePlay.Build;
+using static GameApp.MessageInterface.GamePlay.Interactive;
+using static GameApp.MessageInterface.GamePlay.Intro;
+using static GameApp.MessageInterface.GUI;
 
-using GameplayGUILogic.MessageInterface;
+using static MelriRa.GameplayGUILogic.MessageInterface;
 
 namespace MelriRa
 {
@@ -90,7 +90,7 @@ namespace MelriRa
         }
 
         [GlobalEvent.HandlerEvent]
-        void OnBuildComplete(Complete ev)
+        void OnBuildComplete(Build.Complete ev)
         {
             BuildComplete.Execute();
         }

@@ -2,11 +2,12 @@ using UnityEngine;
 
 namespace MelriRa
 {
-    using DorvoRix.GlobalEvent;
+    using DorvoRix;
+    using static DorvoRix.GlobalEvent;
     using Evrofen;
     using UnityEngine.UI;
-    using GameApp.MessageInterface.GamePlay;
-    using GameApp.MessageInterface.GamePlay.Interactive;
+    using static GameApp.MessageInterface.GamePlay;
+    using static GameApp.MessageInterface.GamePlay.Interactive;
     using Catch =
         MelriRa.CraneInteractiveLogic.MessageInterface.DoCatch;
 

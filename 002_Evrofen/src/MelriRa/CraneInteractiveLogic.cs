@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Evrofen;
-using DorvoRix.GlobalEvent;
+using static DorvoRix.GlobalEvent;
 
 namespace MelriRa
 {

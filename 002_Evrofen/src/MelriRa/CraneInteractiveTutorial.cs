@@ -1,4 +1,4 @@
-using DorvoRix.GlobalEvent;
+using static DorvoRix.GlobalEvent;
 using Evrofen;
 
 namespace MelriRa

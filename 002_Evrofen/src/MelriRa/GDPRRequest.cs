@@ -16,8 +16,8 @@ namespace MelriRa
             Request.Handler = () =>
             {
                 // && binds tighter than ||: a repeat request shows the window for any country,
-                // otherwise only an active request in the USA does.
-                if (Singleton<GameApp>.Instance.UserPermission.Country == CountryTypeEnum.USA &&
+                // otherwise only an active request in the GDPR region does.
+                if (Singleton<GameApp>.Instance.UserPermission.Country == GameApp.ContryTypeEnum.GDPR &&
                     Singleton<GameApp>.Instance.UserPermission.GDPRRequestActive ||
                     Singleton<GameApp>.Instance.GameInternal.RepeatGDPRRequest)
                 {

@@ -1,6 +1,7 @@
+using Evrofen;
 using Evrofen.Localization;
 using DorvoRix;
-using DorvoRix.GlobalEvent;
+using static DorvoRix.GlobalEvent;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

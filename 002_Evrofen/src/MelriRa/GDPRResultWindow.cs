@@ -3,9 +3,9 @@ namespace MelriRa
     using System;
     using Evrofen;
     using DorvoRix;
-    using DorvoRix.GlobalEvent;
+    using static DorvoRix.GlobalEvent;
     using Evrofen.Localization;
-    using Utils;
+    using static Utils;
     using UnityEngine;
     using UnityEngine.UI;
 

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Evrofen;
 using Evrofen.Localization;
 using DorvoRix;
-using DorvoRix.GlobalEvent;
+using static DorvoRix.GlobalEvent;
 using UnityEngine;
 using UnityEngine.UI;
 

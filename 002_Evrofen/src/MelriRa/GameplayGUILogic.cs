@@ -1,18 +1,18 @@
-using GameApp.MessageInterface.GamePlay.Interactive;
+using static GameApp.MessageInterface.GamePlay.Interactive;
 using Evrofen;
 using DorvoRix;
-using MelriRa.Utils;
+using static MelriRa.Utils;
 using System;
 using System.Collections.Generic;
 using Task = MelriRa.TaskManager.Task;
 using UnityEngine;
 using UnityEngine.UI;
-using GameApp.MessageInterface.GamePlay;
-using GameApp.MessageInterface.Analytics;
-using GameApp;
-using GameApp.GameSaveStorage;
-using GameApp.MessageInterface.GUI;
-using GameApp.MessageInterface;
+using static GameApp.MessageInterface.GamePlay;
+using static GameApp.MessageInterface.Analytics;
+using static GameApp;
+using static GameApp.GameSaveStorage;
+using static GameApp.MessageInterface.GUI;
+using static GameApp.MessageInterface;
 using UnityEngine.Profiling;
 
 namespace MelriRa
@@ -94,8 +94,8 @@ namespace MelriRa
         {
             GlobalEvent.Instance.Subscribe(this);
 
-            ReturnButton.ButtonSubscribe(ReturnButtonClick);
-            ReturnButton.ButtonScaling(1.125f, 0.15f);
+            Utils.GUI.ButtonSubscribe(ReturnButton, ReturnButtonClick);
+            Utils.Animation.ButtonScaling(ReturnButton, 1.125f, 0.15f);
 
             // Cached so ReturnButtonClick can check interactable and activeSelf on the actual
             // Button rather than on its container.

@@ -4,10 +4,10 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 
-using GameApp.MessageInterface.GamePlay;
-using GameApp.MessageInterface.GamePlay.Interactive;
+using static GameApp.MessageInterface.GamePlay;
+using static GameApp.MessageInterface.GamePlay.Interactive;
 using Evrofen.Logger;
-using GameApp.GameSaveStorage;
+using static GameApp.GameSaveStorage;
 
 namespace MelriRa
 {

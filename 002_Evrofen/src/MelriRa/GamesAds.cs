@@ -4,7 +4,7 @@ using Evrofen;
 using DorvoRix;
 using UnityEngine;
 using System.Text;
-using TaskManager;
+using static MelriRa.TaskManager;
 
 namespace MelriRa
 {

@@ -3,7 +3,7 @@ using Evrofen.Localization;
 using DorvoRix;
 using System;
 using System.Collections.Generic;
-using TaskManager;
+using static MelriRa.TaskManager;
 using UnityEngine;
 
 namespace MelriRa

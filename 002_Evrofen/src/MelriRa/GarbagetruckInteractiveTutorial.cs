@@ -5,7 +5,6 @@ namespace MelriRa
     using System.Collections.Generic;
     using UnityEngine;
     using UnityEngine.EventSystems;
-    using VSCore.API;
 
     [ElementDefinition(Name = "Garbagetruck Interactive Tutorial", Path = "_MelriRa/Build with Leo/GamePlay/Interactive/Garbagetruck", Tooltip = "Garbagetruck interactive tutorial logic")]
     public class GarbagetruckInteractiveTutorial : BaseInteractiveTutorial

@@ -4,7 +4,6 @@ namespace MelriRa
     using DorvoRix;
     using UnityEngine;
     using UnityEngine.UI;
-    using VSCore.API;
 
     [ElementDefinition(Name = "Helicopter Interactive GUI Logic", Path = "_MelriRa/Build with Leo/GamePlay/Interactive/Helicopter", Tooltip = "Helicopter interactive GUI logic")]
     public sealed class HelicopterInteractiveGUILogic : BaseInteractiveGUILogic

@@ -5,7 +5,6 @@ namespace MelriRa
     using System.Collections.Generic;
     using System;
     using UnityEngine;
-    using VSCore.API;
 
     [ElementDefinition(Name = "Helicopter Interactive Logic", Path = "_MelriRa/Build with Leo/GamePlay/Interactive/Helicopter", Tooltip = "Helicopter interactive specific logic")]
     public class HelicopterInteractiveLogic : BaseInteractiveLogic

@@ -4,7 +4,6 @@ namespace MelriRa
     using DorvoRix;
     using UnityEngine;
     using UnityEngine.EventSystems;
-    using VSCore.API;
 
     [ElementDefinition(Name = "Helicopter Interactive Tutorial", Path = "_MelriRa/Build with Leo/GamePlay/Interactive/Helicopter", Tooltip = "Helicopter interactive tutorial logic")]
     public class HelicopterInteractiveTutorial : MVABaseTutorial

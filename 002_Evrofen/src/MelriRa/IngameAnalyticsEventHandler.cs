@@ -5,7 +5,7 @@ using UnityEngine;
 using Evrofen;
 
 using GamesLocalization = Evrofen.Localization.GameLocalization;
-using GamesAds = GameApp.GameAds;
+using GamesAds = MelriRa.GamesAds;
 using VSCorePackage = DorvoRix;
 
 

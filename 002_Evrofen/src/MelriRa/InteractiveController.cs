@@ -1,18 +1,18 @@
-using GameApp.GameSaveStorage;
-using GameApp.Localize;
-using GameApp.MessageInterface.GamePlay;
-using GameApp.MessageInterface.GamePlay.Interactive;
+using static GameApp.GameSaveStorage;
+using static GameApp.Localize;
+using static GameApp.MessageInterface.GamePlay;
+using static GameApp.MessageInterface.GamePlay.Interactive;
 using Evrofen;
 using DorvoRix;
-using MelriRa.Utils;
+using static MelriRa.Utils;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Task = MelriRa.TaskManager.Task;
 using BlockData = BuildingObjectInteractiveData.LevelTranspositionBlockData;
-using GameApp.MessageInterface;
-using GameApp;
-using GameApp.MessageInterface.Analytics;
+using static GameApp.MessageInterface;
+using static GameApp;
+using static GameApp.MessageInterface.Analytics;
 using System.Diagnostics;
 
 namespace MelriRa

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 namespace MelriRa
 {
     using Evrofen;
@@ -70,7 +71,7 @@ namespace MelriRa
                     {
                         _internetInitialState = Singleton<GameApp>.Instance.Statuses.InternetAvailable;
                         GlobalEvent.BaseEvent<GameApp.MessageInterface.GUI.ShowAlert>.Call(
-                            new GameApp.MessageInterface.GUI.ShowAlert(Singleton<GameLocalization>.Instance.GetResourceByTag(this.InternetRespawnTag.Tag).Key, null,
+                            new GameApp.MessageInterface.GUI.ShowAlert(((KeyValuePair<string, Font>)Singleton<GameLocalization>.Instance.GetResourceByTag(this.InternetRespawnTag.Tag)).Key, null,
                             () =>
                             {
                                 this.Restart.Execute();                               

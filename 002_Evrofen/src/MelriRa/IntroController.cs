@@ -1,12 +1,12 @@
-using GameApp.MessageInterface.GamePlay;
-using GameApp.MessageInterface.GamePlay.Intro;
+using static GameApp.MessageInterface.GamePlay;
+using static GameApp.MessageInterface.GamePlay.Intro;
 using Evrofen;
 using DorvoRix;
-using MelriRa.Utils;
+using static MelriRa.Utils;
 using System;
 using UnityEngine.Playables;
 using Task = MelriRa.TaskManager.Task;
-using GameApp;
+using static GameApp;
 using UnityEngine;
 
 namespace MelriRa

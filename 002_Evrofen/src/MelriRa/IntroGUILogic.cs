@@ -1,10 +1,10 @@
 using System;
-using GameApp.GameSaveStorage;
-using GameApp.MessageInterface.GamePlay;
-using GameApp.MessageInterface.GamePlay.Intro;
+using static GameApp.GameSaveStorage;
+using static GameApp.MessageInterface.GamePlay;
+using static GameApp.MessageInterface.GamePlay.Intro;
 using Evrofen;
 using DorvoRix;
-using MelriRa.Utils;
+using static MelriRa.Utils;
 using UnityEngine;
 using UnityEngine.UI;
 using Task = MelriRa.TaskManager.Task;
@@ -55,7 +55,7 @@ namespace MelriRa
         {
             CanvasGroup canvasGroup = this.UI.Get<CanvasGroup>();
 
-            TaskManager skipButtonPulsationTaskManager = this.SkipButton.ButtonPulsation(1.15f, 0.5f);
+            TaskManager skipButtonPulsationTaskManager = Utils.Animation.ButtonPulsation(this.SkipButton, 1.15f, 0.5f);
             // The click handler is attached only after the fade-in ends, so the skip cannot be
             // pressed while still transparent.
             Task.Create(Utils.Tween.Float(0, 1, 0.5f, (value) =>
@@ -66,7 +66,7 @@ namespace MelriRa
                 canvasGroup.interactable = true;
                 canvasGroup.blocksRaycasts = true;
 
-                this.SkipButton.ButtonSubscribe(delegate ()
+                Utils.GUI.ButtonSubscribe(this.SkipButton, delegate ()
                 {
                     // Stops the pulsing before hiding, so the tween does not keep running on the
                     // inactive button.

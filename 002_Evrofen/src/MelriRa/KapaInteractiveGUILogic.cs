@@ -4,7 +4,6 @@ namespace MelriRa
     using DorvoRix;
     using UnityEngine;
     using UnityEngine.UI;
-    using VSCore.API;
 
     [ElementDefinition(Name = "Kapa Interactive GUI Logic", Path = "_MelriRa/Build with Leo/GamePlay/Interactive/Kapa", Tooltip = "Kapa interactive GUI logic")]
     public sealed class KapaInteractiveGUILogic : BaseInteractiveGUILogic

@@ -1,19 +1,19 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using GameApp;
-using GameApp.MessageInterface.Boosters;
-using GameApp.MessageInterface.Context;
-using GameApp.MessageInterface.GamePlay;
-using GameApp.MessageInterface.GamePlay.Context;
-using GameApp.MessageInterface.GamePlay.Interactive;
-using GameApp.MessageInterface.Tutorial;
-using GameApp.MessageInterface.Popup;
+using static GameApp;
+using static GameApp.MessageInterface.Boosters;
+using static GameApp.MessageInterface.Context;
+using static GameApp.MessageInterface.GamePlay;
+using static GameApp.MessageInterface.GamePlay.Context;
+using static GameApp.MessageInterface.GamePlay.Interactive;
+using static GameApp.MessageInterface.Tutorial;
+using static GameApp.MessageInterface.Popup;
 using Zenject;
 using DG.Tweening;
 using Evrofen;
 using DorvoRix;
-using DorvoRix.GlobalEvent;
+using static DorvoRix.GlobalEvent;
 using Evrofen.VSMessageInterface.Common.Application;
 
 namespace MelriRa
@@ -450,7 +450,7 @@ namespace MelriRa
 						DiggingSound.Execute();
 					});
 				
-				MovementMode.Call(new MovementMode(false));
+				GlobalEvent.BaseEvent<MovementMode>.Call(new MovementMode(false));
 			}
 			else
 			{
@@ -587,7 +587,7 @@ namespace MelriRa
 						_timeRotateAfterParking), () =>
 				{
 					// Free movement is given back only after the digger is on the road and turned.
-					MovementMode.Call(new MovementMode(true));
+					GlobalEvent.BaseEvent<MovementMode>.Call(new MovementMode(true));
 
 					CutSceneMovement.Call(new CutSceneMovement(false));
 				});

@@ -4,10 +4,10 @@ namespace MelriRa
     using System.Collections.Generic;
     using Evrofen;
     using DorvoRix;
-    using DorvoRix.GlobalEvent;
+    using static DorvoRix.GlobalEvent;
     using Evrofen.Localization;
-    using Utils;
-    using GameApp.MessageInterface.GUI;
+    using static Utils;
+    using static GameApp.MessageInterface.GUI;
     using UnityEngine;
     using UnityEngine.UI;
 
@@ -191,14 +191,14 @@ namespace MelriRa
         {
             this.HandleFailDownload();
 
-            BaseEvent< ShowAlert >.Call( new ShowAlert(GameLocalization.Instance.GetResourceByTag( ErrorDownloadTag.Tag ).Key, ChildWindowOpened, ChildWindowClosed) );
+            BaseEvent< ShowAlert >.Call( new ShowAlert(((KeyValuePair<string, Font>)GameLocalization.Instance.GetResourceByTag( ErrorDownloadTag.Tag )).Key, ChildWindowOpened, ChildWindowClosed) );
         }
 
         private void OnNotEnoughDiskSpace(ExternalResourceManager.NotEnoughDiskSpace ev)
         {
             this.HandleFailDownload();
 
-            BaseEvent< ShowAlert >.Call( new ShowAlert(GameLocalization.Instance.GetResourceByTag( NotEnoughDiskSpaceTag.Tag ).Key, ChildWindowOpened, ChildWindowClosed) );
+            BaseEvent< ShowAlert >.Call( new ShowAlert(((KeyValuePair<string, Font>)GameLocalization.Instance.GetResourceByTag( NotEnoughDiskSpaceTag.Tag )).Key, ChildWindowOpened, ChildWindowClosed) );
         }
 
         private void HandleFailDownload()
@@ -288,7 +288,7 @@ namespace MelriRa
 
                         BaseEvent< MessageDialogWindow.Show >.Call( 
                             new MessageDialogWindow.Show(
-                                GameLocalization.Instance.GetResourceByTag( DeleteLanguageQuestionTag.Tag ).Key, 
+                                ((KeyValuePair<string, Font>)GameLocalization.Instance.GetResourceByTag( DeleteLanguageQuestionTag.Tag )).Key, 
                                 false, 
                                 (bool result, bool dontAskFlag) => {
                                     // On confirm the UI switches back to downloadable before the
@@ -319,7 +319,7 @@ namespace MelriRa
                     // once.
                     if( ( data.DownloadStatus != null ) && ( data.DownloadStatus.activeSelf ) ) {
                         if( !GameApp.Instance.Statuses.InternetAvailable ) {
-                            BaseEvent< ShowAlert >.Call( new ShowAlert(GameLocalization.Instance.GetResourceByTag( NoInternetTag.Tag ).Key, ChildWindowOpened, ChildWindowClosed) );
+                            BaseEvent< ShowAlert >.Call( new ShowAlert(((KeyValuePair<string, Font>)GameLocalization.Instance.GetResourceByTag( NoInternetTag.Tag )).Key, ChildWindowOpened, ChildWindowClosed) );
                             return;
                         }
 

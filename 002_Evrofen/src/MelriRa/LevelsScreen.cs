@@ -3,10 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using Evrofen;
 using DorvoRix;
-using TaskManager;
+using static MelriRa.TaskManager;
 using UnityEngine;
 using UnityEngine.UI.Extensions;
-using static CommonController.MessageInterface;
+using static MelriRa.CommonController.MessageInterface;
 
 namespace MelriRa
 {
@@ -175,7 +175,7 @@ namespace MelriRa
         {
             // Any successful purchase turns every card into a plain Play card, whatever was
             // bought.
-            if (ev.PurchaseResult != PurchaseManager.ResultOfPurchaseEnum.Success)
+            if (ev.PurchaseResult != PurchaseManager.PurchaseResultEnum.Purchased)
                 return;
 
             // _levelCards holds only real cards, so index i matches ObjectBuilders[i].

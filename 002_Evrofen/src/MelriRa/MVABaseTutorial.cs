@@ -1,11 +1,11 @@
 using System;
 using Evrofen;
 using DorvoRix;
-using GameApp;
+using static GameApp;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using GameApp.MessageInterface.GamePlay;
+using static GameApp.MessageInterface.GamePlay;
 
 namespace MelriRa
 {

@@ -1,14 +1,15 @@
 using System;
+using System.Collections.Generic;
 using Evrofen;
 using Evrofen.Localization;
 using DorvoRix;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using Utils;
+using static MelriRa.Utils;
 
 using MessageInterface = GameApp.MessageInterface;
-using Animation = Utils.Animation;
+using Animation = MelriRa.Utils.Animation;
 
 namespace MelriRa
 {
@@ -63,7 +64,7 @@ namespace MelriRa
 			{
                 var qualityInformation = new Action(() =>
                 {
-                    var data = Singleton<GameLocalization>.Instance.GetResourceByTag(QualityTag.Tag);
+                    var data = (KeyValuePair<string, Font>)Singleton<GameLocalization>.Instance.GetResourceByTag(QualityTag.Tag);
 
                     // Marked shown before the dialog so it appears at most once per session even
                     // if the dialog is dismissed.
@@ -81,7 +82,7 @@ namespace MelriRa
                         {
                             var voiceInformation = new Action(() =>
                             {
-                                var vdata = Singleton<GameLocalization>.Instance.GetResourceByTag(VoiceTag.Tag);
+                                var vdata = (KeyValuePair<string, Font>)Singleton<GameLocalization>.Instance.GetResourceByTag(VoiceTag.Tag);
                                 Singleton<GameApp>.Instance.GameInternal.VoiceInfoShowed = true;
 
                                 GlobalEvent.BaseEvent<MessageDialogWindow.Show>.Call(new MessageDialogWindow.Show(MessageDialogWindow.DialogTypeEnum.Yes, vdata.Key, true, (result, dontShowFlag) =>
@@ -121,7 +122,7 @@ namespace MelriRa
                 {
                     var voiceInformation = new Action(() =>
                     {
-                        var data = Singleton<GameLocalization>.Instance.GetResourceByTag(VoiceTag.Tag);
+                        var data = (KeyValuePair<string, Font>)Singleton<GameLocalization>.Instance.GetResourceByTag(VoiceTag.Tag);
                         Singleton<GameApp>.Instance.GameInternal.VoiceInfoShowed = true;
 
                         GlobalEvent.BaseEvent<MessageDialogWindow.Show>.Call(new MessageDialogWindow.Show(MessageDialogWindow.DialogTypeEnum.Yes, data.Key, true, (result, dontShowFlag) =>
@@ -255,7 +256,7 @@ namespace MelriRa
             }
             else
             {
-                ShopButtonContainer.SetWidgetInteractible(false);
+                Utils.GUI.SetWidgetInteractible(ShopButtonContainer, false);
             }
 			Animation.ButtonPulsation(PlayButtonContainer, pulsationPower, pulsationTime);
 		}
@@ -287,7 +288,7 @@ namespace MelriRa
 				// Reload and never calls complete.
 				if (!Singleton<GameApp>.Instance.GameInternal.RequiredPermit)
 				{
-					var data = Singleton<GameLocalization>.Instance.GetResourceByTag(NoPermissionTag.Tag);
+					var data = (KeyValuePair<string, Font>)Singleton<GameLocalization>.Instance.GetResourceByTag(NoPermissionTag.Tag);
 					GlobalEvent.BaseEvent<MessageInterface.GUI.ShowAlert>.Call(new MessageInterface.GUI.ShowAlert(data.Key, ChildWindowOpened, () =>
 					{
 						Reload.Execute();
@@ -299,7 +300,7 @@ namespace MelriRa
 					// complete runs after it closes.
 					if (!Singleton<GameApp>.Instance.Statuses.InternetAvailable && !Singleton<GameApp>.Instance.GameSave.UnlockLevels)
 					{
-						var data = Singleton<GameLocalization>.Instance.GetResourceByTag(NoInternetTag.Tag);
+						var data = (KeyValuePair<string, Font>)Singleton<GameLocalization>.Instance.GetResourceByTag(NoInternetTag.Tag);
 
 						GlobalEvent.BaseEvent<MessageInterface.GUI.ShowAlert>.Call(new MessageInterface.GUI.ShowAlert(data.Key, ChildWindowOpened, () =>
 						{
@@ -351,13 +352,13 @@ namespace MelriRa
 		private void OnProductPurchaseResult(PurchaseManager.ProductPurchaseResult ev)
         {
             // Any non-success result turns the shop button back on.
-            if (PurchaseManager.PurchaseResult.Success == ev.PurchaseResult)
+            if (PurchaseManager.PurchaseResultEnum.Purchased == ev.PurchaseResult)
             {
-				ShopButtonContainer.SetWidgetInteractible(false);
+				Utils.GUI.SetWidgetInteractible(ShopButtonContainer, false);
             }
 			else
 			{
-				ShopButtonContainer.SetWidgetInteractible(true);
+				Utils.GUI.SetWidgetInteractible(ShopButtonContainer, true);
 			}
         }
 

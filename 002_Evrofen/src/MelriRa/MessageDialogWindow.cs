@@ -3,10 +3,10 @@ namespace MelriRa
     using System;
     using Evrofen;
     using DorvoRix;
-    using DorvoRix.GlobalEvent;
+    using static DorvoRix.GlobalEvent;
     using Evrofen.Localization;
-    using Utils;
-    using GameApp.MessageInterface.GUI;
+    using static Utils;
+    using static GameApp.MessageInterface.GUI;
     using UnityEngine;
     using UnityEngine.UI;
     using DG.Tweening;

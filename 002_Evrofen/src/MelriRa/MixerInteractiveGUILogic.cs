@@ -1,12 +1,12 @@
 using DG.Tweening;
-using GameApp;
-using GameApp.MessageInterface.Context;
-using GameApp.MessageInterface.GamePlay;
-using GameApp.MessageInterface.GamePlay.Interactive;
+using static GameApp;
+using static GameApp.MessageInterface.Context;
+using static GameApp.MessageInterface.GamePlay;
+using static GameApp.MessageInterface.GamePlay.Interactive;
 using Evrofen;
 using DorvoRix;
-using DorvoRix.GlobalEvent;
-using GameApp.MessageInterface.Popup;
+using static DorvoRix.GlobalEvent;
+using static GameApp.MessageInterface.Popup;
 using Evrofen.VSMessageInterface.Common.Application;
 using Zenject;
 

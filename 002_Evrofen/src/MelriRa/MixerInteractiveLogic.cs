@@ -1,8 +1,8 @@
-using GameApp.MessageInterface.GamePlay;
-using GameApp.MessageInterface.GamePlay.Interactive;
+using static GameApp.MessageInterface.GamePlay;
+using static GameApp.MessageInterface.GamePlay.Interactive;
 using Evrofen;
 using DorvoRix;
-using DorvoRix.GlobalEvent;
+using static DorvoRix.GlobalEvent;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -268,7 +268,7 @@ namespace MelriRa
             }
 
             // Player movement stays off until the final task in StopFillHandler turns it back on.
-            MovementMode.Call(new MovementMode(false));
+            GlobalEvent.BaseEvent<MovementMode>.Call(new MovementMode(false));
             CutSceneMovement.Call(new CutSceneMovement(true));
 
             // Tasks run in the order added, so each step begins after the one before it ends.
@@ -389,7 +389,7 @@ namespace MelriRa
             // Movement comes back half a second after the particles stop.
             _taskManager.AddTask(new WaitForSeconds(0.5f), () =>
             {
-               MovementMode.Call(new MovementMode(true));
+               GlobalEvent.BaseEvent<MovementMode>.Call(new MovementMode(true));
             });
         }
 

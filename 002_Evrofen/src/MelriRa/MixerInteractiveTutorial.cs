@@ -1,6 +1,6 @@
-using GameApp.MessageInterface.GamePlay.Interactive;
+using static GameApp.MessageInterface.GamePlay.Interactive;
 using Evrofen;
-using DorvoRix.GlobalEvent;
+using static DorvoRix.GlobalEvent;
 
 namespace MelriRa
 {

@@ -1,6 +1,7 @@
 namespace MelriRa
 {
     using System;
+using System.Collections.Generic;
     using Evrofen;
     using Evrofen.Elements;
     using Evrofen.Localization;
@@ -32,7 +33,7 @@ namespace MelriRa
                 return;
             }
             GlobalEvent.BaseEvent<MessageDialogWindow.Show>.Call(
-                new MessageDialogWindow.Show(Singleton<GameLocalization>.Instance.GetResourceByTag(QuestionTag.Tag).Key, true,
+                new MessageDialogWindow.Show(((KeyValuePair<string, Font>)Singleton<GameLocalization>.Instance.GetResourceByTag(QuestionTag.Tag)).Key, true,
                 (result,dontAskFlag) => 
                 {
                     // The choice is saved before the caller is answered, so a request made from

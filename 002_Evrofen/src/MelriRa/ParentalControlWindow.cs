@@ -5,9 +5,9 @@ namespace MelriRa
     using System.Text;    
     using Evrofen;
     using DorvoRix;
-    using DorvoRix.GlobalEvent;
+    using static DorvoRix.GlobalEvent;
     using Evrofen.Localization;
-    using Utils;
+    using static Utils;
     using UnityEngine;
     using UnityEngine.UI;
     using DG.Tweening;

@@ -2,9 +2,9 @@ using System;
 using System.Collections;
 using Evrofen;
 using DorvoRix;
-using TaskManager;
+using static MelriRa.TaskManager;
 using UnityEngine;
-using Task = TaskManager.Task;
+using Task = MelriRa.TaskManager.Task;
 
 namespace MelriRa
 {

@@ -1,5 +1,5 @@
 using Evrofen;
-using DorvoRix.GlobalEvent;
+using static DorvoRix.GlobalEvent;
 using UnityEngine;
 using System;
 

@@ -2,7 +2,7 @@ using Evrofen;
 using DorvoRix;
 using System;
 using System.Collections.Generic;
-using TaskManager;
+using static MelriRa.TaskManager;
 using UnityEngine;
 
 namespace MelriRa

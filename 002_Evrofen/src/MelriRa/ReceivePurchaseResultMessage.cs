@@ -1,6 +1,6 @@
 using Evrofen;
 using DorvoRix;
-using TaskManager;
+using static MelriRa.TaskManager;
 using UnityEngine;
 
 namespace MelriRa

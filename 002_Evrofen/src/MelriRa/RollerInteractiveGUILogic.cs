@@ -1,7 +1,7 @@
-using GameApp.MessageInterface.GamePlay;
-using GameApp.MessageInterface.GamePlay.Interactive;
+using static GameApp.MessageInterface.GamePlay;
+using static GameApp.MessageInterface.GamePlay.Interactive;
 using Evrofen;
-using DorvoRix.GlobalEvent;
+using static DorvoRix.GlobalEvent;
 
 namespace MelriRa
 {

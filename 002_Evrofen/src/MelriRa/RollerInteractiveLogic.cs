@@ -2,11 +2,11 @@ using System;
 using System.Collections.Generic;
 using Evrofen;
 using UnityEngine;
-using GameApp.MessageInterface;
-using GameApp.MessageInterface.GamePlay;
-using GameApp.MessageInterface.GamePlay.Interactive;
+using static GameApp.MessageInterface;
+using static GameApp.MessageInterface.GamePlay;
+using static GameApp.MessageInterface.GamePlay.Interactive;
 using DorvoRix;
-using DorvoRix.GlobalEvent;
+using static DorvoRix.GlobalEvent;
 
 namespace MelriRa
 {

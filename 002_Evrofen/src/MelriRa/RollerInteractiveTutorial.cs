@@ -1,7 +1,7 @@
 using UnityEngine;
 using Evrofen;
-using GameApp.MessageInterface.GamePlay;
-using DorvoRix.GlobalEvent;
+using static GameApp.MessageInterface.GamePlay;
+using static DorvoRix.GlobalEvent;
 
 namespace MelriRa
 {

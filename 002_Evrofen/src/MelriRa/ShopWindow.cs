@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using Evrofen;
 using Evrofen.Localization;
 using DorvoRix;
-using TaskManager;
+using static MelriRa.TaskManager;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.Purchasing;
@@ -54,8 +54,8 @@ namespace MelriRa
         Action<bool> _currentResultFeedback;
         float _buttonPulsationPower;
         float _buttonPulsationTime;
-        TaskManager.TaskManager _currentBuyPulsationButton;
-        TaskManager.TaskManager _currentAdsPulsationButton;
+        TaskManager _currentBuyPulsationButton;
+        TaskManager _currentAdsPulsationButton;
         ITask _currentWaitAdsLoadingTask;
 
         [GlobalEvent.HandlerEvent]
@@ -264,7 +264,7 @@ namespace MelriRa
                            ChildWindowClosed();
                        }
 
-                   }, ChildWindowOpened));
+                   }, ChildWindowOpened, null));
             }
             else
             {

@@ -1,7 +1,7 @@
 using Evrofen;
-using GameApp.MessageInterface.GamePlay;
-using GameApp.MessageInterface.GamePlay.Interactive;
-using DorvoRix.GlobalEvent;
+using static GameApp.MessageInterface.GamePlay;
+using static GameApp.MessageInterface.GamePlay.Interactive;
+using static DorvoRix.GlobalEvent;
 
 
 namespace MelriRa

@@ -2,9 +2,9 @@ using System.Collections.Generic;
 using Evrofen;
 using DorvoRix;
 using UnityEngine;
-using GameApp.MessageInterface.GamePlay;
-using GameApp.MessageInterface.GamePlay.Interactive;
-using DorvoRix.GlobalEvent;
+using static GameApp.MessageInterface.GamePlay;
+using static GameApp.MessageInterface.GamePlay.Interactive;
+using static DorvoRix.GlobalEvent;
 
 
 namespace MelriRa
