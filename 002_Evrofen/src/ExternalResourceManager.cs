@@ -73,11 +73,15 @@ public class ExternalResourceManager : Singleton<ExternalResourceManager>
 		if (IsInitialized)
 			return;
 
-		// The dictionary is created only for a non-empty list and stays empty, so with an empty
-		// list _resources stays null and any lookup by id throws a NullReferenceException.
+		// The dictionary is created only for a non-empty list, so with an empty list _resources
+		// stays null and any lookup by id throws a NullReferenceException.
 		if (resources.Resources.Length > 0)
 		{
 			_resources = new Dictionary<string, ExternalResourcesInfo.ExternalResourceInfo>();
+			foreach (var resource in resources.Resources)
+			{
+				_resources.Add(resource.Id, resource);
+			}
 		}
 
 		Initialization();
