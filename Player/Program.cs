@@ -20,6 +20,7 @@ namespace Player
             var runOn = args.Length > 0 ? float.Parse(args[0], CultureInfo.InvariantCulture) : 3f;
 
             FirstScene.Load();
+            ScreenLog.Start();
             EngineLoop.Run(1f);
 
             string line;

@@ -92,7 +92,7 @@ namespace UnityEngine
         {
             if (writeLogToConsole)
             {
-                (type == LogType.Log ? Console.Out : Console.Error).WriteLine(type == LogType.Log ? condition : type + ": " + condition);
+                (type == LogType.Log ? Console.Out : Console.Error).WriteLine(type == LogType.Log ? condition : type + ": " + condition + (type == LogType.Exception ? "\n" + stackTrace : ""));
             }
             logMessageReceived?.Invoke(condition, stackTrace, type);
         }

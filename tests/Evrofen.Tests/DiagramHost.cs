@@ -1,8 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Reflection;
 using DorvoRix;
 using Evrofen.Elements;
+using Evrofen.Localization;
 using Newtonsoft.Json;
 using UnityEngine;
 using Xunit;
@@ -28,8 +31,21 @@ namespace Evrofen.Tests
         public DiagramHost()
         {
             EngineLoop.Reset();
+            NewProgramStart();
             Application.writeLogToConsole = false;
             Application.logMessageReceived += OnLog;
+        }
+
+        /// <summary>
+        /// What a new start of the program has: the game's singletons not yet made and a data folder of its own.
+        /// </summary>
+        private static void NewProgramStart()
+        {
+            foreach (var type in new[] { typeof(GameApp), typeof(GameDataStorage), typeof(GameLocalization), typeof(Network), typeof(ExternalResourceManager), typeof(MelriRa.Utils.SQLiteDB) })
+            {
+                typeof(Singleton<>).MakeGenericType(type).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            }
+            Application.dataFolder = Path.Combine(Path.GetTempPath(), "EvrofenTests", Guid.NewGuid().ToString("N"));
         }
 
         private void OnLog(string condition, string stackTrace, LogType type)
@@ -44,7 +60,8 @@ namespace Evrofen.Tests
         public string Add(string type, object settings = null)
         {
             var fullName = type.Contains('.') ? type : "Evrofen.Elements." + type;
-            return Diagram.Elements.AddElement(fullName, Vector2.zero, JsonConvert.SerializeObject(settings ?? new { })).Id;
+            var json = Player.SceneBuilder.ElementJson(AssemblyHelper.EvrofenAssembly.GetType(fullName, true), settings);
+            return Diagram.Elements.AddElement(fullName, Vector2.zero, json).Id;
         }
 
         public string Link(string source, string output, string target, string input, int callOrder = -1)
@@ -108,6 +125,13 @@ namespace Evrofen.Tests
         {
             Application.logMessageReceived -= OnLog;
             EngineLoop.Reset();
+            try
+            {
+                Directory.Delete(Application.dataFolder, true);
+            }
+            catch (IOException)
+            {
+            }
             Assert.Empty(Errors);
         }
     }

@@ -1,0 +1,34 @@
+using Evrofen;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Evrofen.Tests
+{
+    public class LaunchTests
+    {
+        [Fact]
+        public void Launch_ReachesTheMainScreenBehindTheLoadingScreen()
+        {
+            using (var host = new DiagramHost())
+            {
+                Player.FirstScene.Load();
+                var loading = GameObject.Find("Canvas/LoadingScreen");
+                var loadingText = GameObject.Find("LoadingScreen/LoadingText").GetComponent<Text>();
+                EngineLoop.Frame();
+                EngineLoop.Frame();
+                Assert.True(loading.GetComponent<CanvasGroup>().alpha > 0f);
+                Assert.Equal("Loading...", loadingText.text);
+                EngineLoop.Run(5f);
+
+                var main = GameObject.Find("Canvas/MainScreen").GetComponent<CanvasGroup>();
+                Assert.True(main.interactable && main.alpha == 1f);
+                Assert.False(loading.activeSelf);
+                Assert.Equal("Play", GameObject.Find("PlayButton/Text").GetComponent<Text>().text);
+                Assert.Equal(1, Singleton<GameApp>.Instance.PromoParameters.LaunchCount);
+                // No country service runs here: its request fails or times out, and the launch goes on.
+                host.Errors.RemoveAll(e => e.Contains("[Netowrk]"));
+            }
+        }
+    }
+}
