@@ -9,7 +9,8 @@ namespace Player
     /// <summary>
     /// The host's part of Unity: loads the first scene, runs the frame loop, prints the log and delivers typed input as
     /// a finger would. Commands: click &lt;object name&gt;, back, wait &lt;seconds&gt;, quit. When the input ends it runs
-    /// on for the game time given on the command line (3 seconds by default), then exits.
+    /// on for the game time given on the command line (3 seconds by default), then exits; it exits too when the game
+    /// quits.
     /// </summary>
     public static class Program
     {
@@ -21,7 +22,7 @@ namespace Player
 
             FirstScene.Load();
             ScreenLog.Start();
-            EngineLoop.Run(1f);
+            Run(1f);
 
             string line;
             while ((line = Console.ReadLine()) != null)
@@ -37,10 +38,30 @@ namespace Player
                     return 0;
                 }
                 Execute(command);
+                if (Application.isQuitting)
+                {
+                    return 0;
+                }
             }
 
-            EngineLoop.Run(runOn);
+            Run(runOn);
             return 0;
+        }
+
+        /// <summary>Runs frames for that game time at the pace of real time, as a player on a device does.</summary>
+        private static void Run(float seconds)
+        {
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            var frames = Math.Max(1, (int)Math.Round(seconds / EngineLoop.FrameStep));
+            for (var i = 1; i <= frames && !Application.isQuitting; i++)
+            {
+                EngineLoop.Frame();
+                var ahead = TimeSpan.FromSeconds(i * EngineLoop.FrameStep) - clock.Elapsed;
+                if (ahead > TimeSpan.Zero)
+                {
+                    System.Threading.Thread.Sleep(ahead);
+                }
+            }
         }
 
         private static void Execute(string command)
@@ -52,14 +73,14 @@ namespace Player
             {
                 case "click":
                     Click(argument);
-                    EngineLoop.Run(CommandSettleTime);
+                    Run(CommandSettleTime);
                     break;
                 case "back":
                     Input.PressKey(KeyCode.Escape);
-                    EngineLoop.Run(CommandSettleTime);
+                    Run(CommandSettleTime);
                     break;
                 case "wait":
-                    EngineLoop.Run(float.Parse(argument, CultureInfo.InvariantCulture));
+                    Run(float.Parse(argument, CultureInfo.InvariantCulture));
                     break;
                 default:
                     Console.WriteLine("unknown command: " + verb + " (click <object name>, back, wait <seconds>, quit)");

@@ -1,3 +1,5 @@
+using System;
+using System.Threading;
 using Evrofen;
 using UnityEngine;
 using UnityEngine.UI;
@@ -19,9 +21,16 @@ namespace Evrofen.Tests
                 EngineLoop.Frame();
                 Assert.True(loading.GetComponent<CanvasGroup>().alpha > 0f);
                 Assert.Equal("Loading...", loadingText.text);
-                EngineLoop.Run(5f);
-
+                // The launch asks the country service over real HTTP, so frames go on in real time until it
+                // has answered and the main screen is open.
                 var main = GameObject.Find("Canvas/MainScreen").GetComponent<CanvasGroup>();
+                var deadline = DateTime.UtcNow.AddSeconds(20);
+                while (!(main.interactable && main.alpha == 1f) && DateTime.UtcNow < deadline)
+                {
+                    EngineLoop.Run(0.1f);
+                    Thread.Sleep(10);
+                }
+
                 Assert.True(main.interactable && main.alpha == 1f);
                 Assert.False(loading.activeSelf);
                 Assert.Equal("Play", GameObject.Find("PlayButton/Text").GetComponent<Text>().text);

@@ -100,5 +100,29 @@ namespace Evrofen.Tests
                 Assert.Equal(new object[] { -10f }, host.Values(1));
             }
         }
+
+        [Fact]
+        public void VolumeAndPitch_SetAndGetForOneSoundAndForAWholeChannel()
+        {
+            using (var host = new DiagramHost())
+            {
+                var a = Source("a", "Voice", 1f);
+                var b = Source("b", "Voice", 1f);
+                b.outputAudioMixerGroup = a.outputAudioMixerGroup;
+                var start = host.Add("StartElement");
+                var channelVolume = host.Add("SoundSetGetVolume", new { Sound = new { Channel = "Voice" }, Value = 0.25f });
+                var soundPitch = host.Add("SoundSetGetPitch", new { Sound = new { Name = "b", Channel = "Voice" }, Value = 2f });
+                host.Link(start, "DoStart", channelVolume, "SetInternal", 0);
+                host.Link(start, "DoStart", soundPitch, "SetInternal", 1);
+                host.Link(start, "DoStart", soundPitch, "Get", 2);
+                host.Link(soundPitch, "ReturnValue", host.Probe(1), "DataMessage");
+
+                host.Run();
+
+                Assert.Equal(new[] { 0.25f, 0.25f }, new[] { a.volume, b.volume });
+                Assert.Equal(new[] { 1f, 2f }, new[] { a.pitch, b.pitch });
+                Assert.Equal(new object[] { 2f }, host.Values(1));
+            }
+        }
     }
 }
