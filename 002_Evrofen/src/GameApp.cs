@@ -884,12 +884,16 @@ public class GameApp : Singleton<GameApp>
             }
 
             /// <summary>
-            /// Star is the star index (negative: only the bar changes), Progress the fraction 0..1.
+            /// Star is the star index (negative: only the bar is shown), Progress the fraction 0..1.
             /// </summary>
             public sealed class UpdateProgressView : GlobalEvent.BaseEvent<UpdateProgressView>
             {
+                /// <summary>
+                /// Shows the bar (the build's end raises it so).
+                /// </summary>
                 public UpdateProgressView()
                 {
+                    Star = -1;
                 }
 
                 public UpdateProgressView(int star, float progress)

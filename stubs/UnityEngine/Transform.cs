@@ -229,9 +229,14 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>The child at this path of names joined by '/'; an empty path names this transform itself.</summary>
         public Transform Find(string name)
         {
             var current = this;
+            if (name.Length == 0)
+            {
+                return current;
+            }
             foreach (var part in name.Split('/'))
             {
                 current = current.children.FirstOrDefault(c => c.name == part);
