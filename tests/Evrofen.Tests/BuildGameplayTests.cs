@@ -5,6 +5,7 @@ using GameAnalyticsSDK;
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.EventSystems;
+using UnityEngine.Playables;
 using UnityEngine.UI;
 using Xunit;
 
@@ -18,7 +19,7 @@ namespace Evrofen.Tests
         private sealed class Level
         {
             public Camera Camera;
-            public GameObject Phase, Root, Wheel, Cabin, WheelPlace, CabinPlace, Model, Animated, Effect, Finger, Progress, ReturnButton;
+            public GameObject Phase, Root, Wheel, Cabin, WheelPlace, CabinPlace, Model, Animated, Effect, Finger, Progress, ReturnButton, Voice;
             public PhysicsRaycaster Raycaster;
         }
 
@@ -84,13 +85,15 @@ namespace Evrofen.Tests
             }
             level.Finger = Child(canvas, "Finger", Vector3.zero, typeof(RectTransform), typeof(CanvasGroup));
             level.Finger.SetActive(false);
+            level.Voice = Child(canvas, "Voice", Vector3.zero);
+            level.Voice.SetActive(false);
             var gui = host.Add("MelriRa.GameplayGUILogic", new
             {
                 GUICanvas = host.Object(canvas),
                 FadeCanvas = host.Object(Child(null, "Fade", Vector3.zero, typeof(CanvasGroup))),
                 ReturnButton = host.Object(level.ReturnButton),
                 Progress = host.Object(level.Progress),
-                VoiceActive = host.Object(Child(canvas, "Voice", Vector3.zero)),
+                VoiceActive = host.Object(level.Voice),
                 FingerTutorial = host.Object(level.Finger),
             });
             host.Link(gui, "Return", host.Probe(4), "EmptyMessage");
@@ -180,6 +183,44 @@ namespace Evrofen.Tests
             Singleton<GameApp>.Instance.AnalyticsWrapper.Initialize("key", false, false, 10, false, false, true);
             host.Add("MelriRa.IngameAnalyticsEventHandler");
             return level;
+        }
+
+        private static void Click(GameObject container)
+        {
+            ExecuteEvents.Execute(container.GetComponentInChildren<Button>().gameObject, new PointerEventData(EventSystem.current),
+                ExecuteEvents.pointerClickHandler);
+        }
+
+        /// <summary>
+        /// The level's intro: a 5 s timeline that pauses at 2 s (the level setting) for the model's info, whose voice
+        /// takes 1 s, and the skip button on the intro's GUI. Probes: 10 Complete, 11 IntroStarted, 12 BuildObjectInfo,
+        /// 13 IntroSkipped.
+        /// </summary>
+        private static PlayableDirector IntroLevel(DiagramHost host, Level level, out CanvasGroup ui)
+        {
+            var events = Common(host, level);
+            var director = Child(null, "Intro", Vector3.zero, typeof(PlayableDirector)).GetComponent<PlayableDirector>();
+            director.duration = 5.0;
+            ui = Child(null, "IntroGUI", Vector3.zero, typeof(CanvasGroup)).GetComponent<CanvasGroup>();
+            ui.alpha = 0f;
+            ui.interactable = false;
+            level.ReturnButton = Child(ui.gameObject, "Skip", Vector3.zero);
+            Child(level.ReturnButton, "Button", Vector3.zero, typeof(Button));
+
+            var intro = host.Add("MelriRa.IntroController");
+            host.LinkVariable(intro, "SettingName", host.Add("VariableString", new { _value = "TruckSetting" }));
+            host.LinkVariable(intro, "IntroObject", host.Add("VariableVSObject", new { _value = host.Object(director.gameObject) }));
+            var gui = host.Add("MelriRa.IntroGUILogic", new { UI = host.Object(ui), SkipButton = host.Object(level.ReturnButton) });
+            var voice = host.Add("DelayElement", new { Delay = 1f });
+            host.Link(host.Add("MelriRa.StartEnumerator"), "DoStart", intro, "StartIntro");
+            host.Link(gui, "SkipClick", intro, "SkipIntro");
+            host.Link(events, "BuildObjectInfo", voice, "Start");
+            host.Link(voice, "Complete", host.Add("MelriRa.BuildObjectInfoComplete"), "Send");
+            host.Link(intro, "Complete", host.Probe(10), "EmptyMessage");
+            host.Link(events, "IntroStarted", host.Probe(11), "EmptyMessage");
+            host.Link(events, "BuildObjectInfo", host.Probe(12), "EmptyMessage");
+            host.Link(events, "IntroSkipped", host.Probe(13), "EmptyMessage");
+            return director;
         }
 
         private static Vector2 OnScreen(Level level, GameObject target)
@@ -364,14 +405,132 @@ namespace Evrofen.Tests
                 var finger = Press(level, level.Wheel);
                 Drag(level.Wheel, finger, new Vector2(900f, 300f));
                 Release(level.Wheel, finger);
-                ExecuteEvents.Execute(level.ReturnButton.GetComponentInChildren<Button>().gameObject,
-                    new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+                Click(level.ReturnButton);
                 Assert.Equal(1f, GameAnalytics.Events.Last(e => e.EventId == "BuildingClosedProblem:" + LevelName + ":Wheel").Value);
                 EngineLoop.Run(0.9f);
                 Assert.Equal(0, host.Count(4));
                 EngineLoop.Run(0.2f);
                 Assert.Equal(1, host.Count(4));
                 Assert.True(Singleton<GameApp>.Instance.GameInternal.NeedOpenLevelScreen);
+            }
+        }
+
+        [Fact]
+        public void Intro_PausesForTheModelsInfoAndOffersItsSkipOnceSeen()
+        {
+            CleanSave(true, false);
+            using (var host = new DiagramHost())
+            {
+                var level = new Level();
+                var director = IntroLevel(host, level, out var ui);
+                host.Run(0.1f);
+                Assert.Equal(1, host.Count(11));
+                Assert.Equal(PlayState.Playing, director.state);
+
+                EngineLoop.Run(2f);
+                Assert.Equal(PlayState.Paused, director.state);
+                Assert.Equal(1, host.Count(12));
+                Assert.True(level.Voice.activeSelf);
+                Assert.False(ui.interactable);
+                EngineLoop.Run(0.6f);
+                Assert.True(ui.interactable);
+
+                EngineLoop.Run(0.5f);
+                Assert.Equal(PlayState.Playing, director.state);
+                Assert.False(level.Voice.activeSelf);
+                EngineLoop.Run(3.8f);
+                Assert.Equal(0, host.Count(10));
+                EngineLoop.Run(0.2f);
+                Assert.Equal(1, host.Count(10));
+                Assert.False(director.gameObject.activeSelf);
+                Assert.Equal(0, host.Count(13));
+                Assert.True(Singleton<GameDataStorage>.Instance.Load<GameApp.GameSaveStorage>().GetLevelData(LevelName).IntroWasShowed);
+            }
+
+            using (var host = new DiagramHost())
+            {
+                var level = new Level();
+                var director = IntroLevel(host, level, out var ui);
+                host.Run(0.6f);
+                Assert.True(ui.interactable);
+                Click(level.ReturnButton);
+                Assert.Equal(1, host.Count(13));
+                Assert.False(level.ReturnButton.activeSelf);
+                // The skip's fade waits for the intro's opening fade (1 s) to end, then takes 1 s to cover the screen.
+                EngineLoop.Run(1.5f);
+                Assert.Equal(1, host.Count(10));
+                Assert.False(director.gameObject.activeSelf);
+                EngineLoop.Run(2f);
+                Assert.Equal(0, host.Count(12));
+            }
+        }
+
+        private static Transform Placed(Transform parent)
+        {
+            var logo = new GameObject("Logo");
+            logo.SetActive(false);
+            logo.transform.SetParent(parent);
+            logo.transform.localPosition = new Vector3(9f, 9f, 9f);
+            // The scene's serialized fields: entries for 16:10 (local position) and 2:1 (world position), default 4:3.
+            JsonUtility.FromJsonOverwrite("{\"DefaultAspect\":{\"x\":4,\"y\":3},\"Aspects\":[" +
+                "{\"IsDefault\":false,\"_aspect\":{\"x\":16,\"y\":10},\"Position\":{\"x\":1,\"y\":2,\"z\":0},\"IsLocal\":true}," +
+                "{\"IsDefault\":false,\"_aspect\":{\"x\":2,\"y\":1},\"Position\":{\"x\":5,\"y\":0,\"z\":0},\"IsLocal\":false}]}",
+                logo.AddComponent<PositionSetupByResolution>());
+            logo.SetActive(true);
+            return logo.transform;
+        }
+
+        private static SpriteRenderer Backdrop(Sprite hd, Sprite standard, Sprite wide)
+        {
+            var backdrop = new GameObject("Backdrop").AddComponent<SpriteRenderer>();
+            var setup = backdrop.gameObject.AddComponent<SpriteSetupByResolution>();
+            setup.Default = 2;
+            setup.SpriteByResolution.Add(new SpriteSetupByResolution.ResolutionData { Width = 1920, Height = 1080, SpriteLink = hd });
+            setup.SpriteByResolution.Add(new SpriteSetupByResolution.ResolutionData { Width = 2048, Height = 1536, IncludeAspectRatio = true, SpriteLink = standard });
+            setup.SpriteByResolution.Add(new SpriteSetupByResolution.ResolutionData { Width = 2340, Height = 1080, SpriteLink = wide });
+            return backdrop;
+        }
+
+        [Fact]
+        public void ResolutionSetups_PickTheNearestAspectTheMatchingSpriteAndTheCameraSize()
+        {
+            try
+            {
+                using (var host = new DiagramHost())
+                {
+                    Screen.SetResolution(1366, 768, true);
+                    var camera = new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
+                    camera.orthographic = true;
+                    host.Add("MelriRa.CameraSizeSetupByResolution");
+                    host.Run();
+                    Assert.Equal(384f, camera.orthographicSize);
+
+                    var hd = Player.GameAssets.BlankSprite("HD");
+                    var standard = Player.GameAssets.BlankSprite("4:3");
+                    var wide = Player.GameAssets.BlankSprite("Wide");
+                    var board = new GameObject("Board").transform;
+                    board.position = new Vector3(10f, 0f, 0f);
+                    var cases = new[]
+                    {
+                        (1920, 1080, new Vector3(11f, 2f, 0f), hd),
+                        (2340, 1080, new Vector3(5f, 0f, 0f), wide),
+                        (1024, 768, new Vector3(19f, 9f, 9f), standard),
+                        (1280, 1024, new Vector3(19f, 9f, 9f), wide),
+                    };
+                    foreach (var (width, height, position, sprite) in cases)
+                    {
+                        Screen.SetResolution(width, height, true);
+                        var logo = Placed(board);
+                        var backdrop = Backdrop(hd, standard, wide);
+                        EngineLoop.Frame();
+                        AssertNear(position, logo.position);
+                        Assert.Same(sprite, backdrop.sprite);
+                    }
+                }
+            }
+            finally
+            {
+                Screen.SetResolution(1920, 1080, true);
             }
         }
     }
