@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using DorvoRix;
 using Evrofen.Localization;
 using GameAnalyticsSDK;
 using UnityEngine;
@@ -19,7 +20,7 @@ namespace Evrofen.Tests
         private sealed class Level
         {
             public Camera Camera;
-            public GameObject Phase, Root, Wheel, Cabin, WheelPlace, CabinPlace, Model, Animated, Effect, Finger, Progress, ReturnButton, Voice;
+            public GameObject Phase, Root, Wheel, Cabin, WheelPlace, CabinPlace, Model, Animated, Effect, Finger, Progress, ReturnButton, Voice, Gui;
             public PhysicsRaycaster Raycaster;
         }
 
@@ -62,7 +63,7 @@ namespace Evrofen.Tests
         /// The level's settings, camera, GUI (GameplayGUILogic, probe 4: Return) and gameplay events (CommonGameplayEvents,
         /// progress); returns the events element.
         /// </summary>
-        private static string Common(DiagramHost host, Level level)
+        private static string Common(DiagramHost host, Level level, out string progress)
         {
             host.Add("MelriRa.SettingDB", new
             {
@@ -73,11 +74,10 @@ namespace Evrofen.Tests
             level.Camera.tag = "MainCamera";
             level.Camera.orthographic = true;
 
-            var canvas = Child(null, "GUI", Vector3.zero);
+            var canvas = level.Gui = Child(null, "GUI", Vector3.zero);
             level.ReturnButton = Child(canvas, "Return", Vector3.zero);
             Child(level.ReturnButton, "Button", Vector3.zero, typeof(Button));
             level.Progress = Child(canvas, "Progress", Vector3.zero);
-            level.Progress.SetActive(false);
             for (var i = 0; i < 3; i++)
             {
                 var star = Child(level.Progress, "Star" + i, Vector3.zero, typeof(Animator));
@@ -97,7 +97,11 @@ namespace Evrofen.Tests
                 FingerTutorial = host.Object(level.Finger),
             });
             host.Link(gui, "Return", host.Probe(4), "EmptyMessage");
-            host.Add("MelriRa.GameplayProgressController");
+            // The level hides the star bar at its start (the GUI finds the stars while they are active).
+            var hide = host.Add("GameObjectActive", new { Value = false });
+            host.LinkVariable(hide, "UnityObject", host.Add("VariableVSObject", new { _value = host.Object(level.Progress) }));
+            host.Link(host.Add("StartElement"), "DoStart", hide, "SetInternal");
+            progress = host.Add("MelriRa.GameplayProgressController");
             return host.Add("MelriRa.CommonGameplayEvents");
         }
 
@@ -109,7 +113,7 @@ namespace Evrofen.Tests
         private static Level BuildLevel(DiagramHost host)
         {
             var level = new Level();
-            var events = Common(host, level);
+            var events = Common(host, level, out _);
             var voice = new GameObject("PartName").AddComponent<AudioSource>();
             voice.outputAudioMixerGroup = new AudioMixerGroup { name = "Voice" };
             GameLocalization.Instance.SetLocalizationTags(new[]
@@ -198,7 +202,7 @@ namespace Evrofen.Tests
         /// </summary>
         private static PlayableDirector IntroLevel(DiagramHost host, Level level, out CanvasGroup ui)
         {
-            var events = Common(host, level);
+            var events = Common(host, level, out _);
             var director = Child(null, "Intro", Vector3.zero, typeof(PlayableDirector)).GetComponent<PlayableDirector>();
             director.duration = 5.0;
             ui = Child(null, "IntroGUI", Vector3.zero, typeof(CanvasGroup)).GetComponent<CanvasGroup>();
@@ -277,6 +281,7 @@ namespace Evrofen.Tests
                 var level = BuildLevel(host);
                 host.Run(0.6f);
                 Assert.True(level.Raycaster.enabled);
+                Assert.False(level.Progress.activeSelf);
 
                 // Dropped far from its place, the wheel goes back home.
                 var finger = Press(level, level.Wheel);
@@ -531,6 +536,65 @@ namespace Evrofen.Tests
             finally
             {
                 Screen.SetResolution(1920, 1080, true);
+            }
+        }
+
+        [Fact]
+        public void LevelEnd_FullProgressOpensTheCompleteWindowWhoseContinueWaitsForItsCelebration()
+        {
+            CleanSave(true, true);
+            using (var host = new DiagramHost())
+            {
+                var level = new Level();
+                var events = Common(host, level, out var progress);
+                var window = Child(null, "CompleteWindow", Vector3.zero, typeof(CanvasGroup));
+                var shown = window.GetComponent<CanvasGroup>();
+                shown.alpha = 0f;
+                var next = Child(window, "Continue", Vector3.zero);
+                Child(next, "Button", Vector3.zero, typeof(Button));
+                var back = Child(window, "Return", Vector3.zero);
+                Child(back, "Button", Vector3.zero, typeof(Button));
+                var effect = Child(null, "Confetti", Vector3.zero, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+                host.Add("MelriRa.CompleteWindow", new
+                {
+                    Window = host.Object(window),
+                    Area = new { Id = "" },
+                    LevelImage = host.Object(Child(window, "Level", Vector3.zero, typeof(Image))),
+                    ContinueButton = host.Object(next),
+                    ReturnButton = host.Object(back),
+                    CompleteEffect = host.Object(effect),
+                });
+                var maxScore = host.Add("SendInt", new { Value = 3 });
+                host.Link(host.Add("StartElement"), "DoStart", maxScore, "Input");
+                host.Link(maxScore, "Output", progress, "Initialization");
+                host.Link(events, "BuildComplete", host.Probe(3), "EmptyMessage");
+                host.Run();
+
+                // Two of three points: the interactive's end leaves the level open.
+                GlobalEvent.BaseEvent<GameApp.MessageInterface.GamePlay.AddScore>.Call();
+                GlobalEvent.BaseEvent<GameApp.MessageInterface.GamePlay.AddScore>.Call();
+                GlobalEvent.BaseEvent<GameApp.MessageInterface.GamePlay.Interactive.Complete>.Call();
+                EngineLoop.Run(0.5f);
+                Assert.Equal(0f, shown.alpha);
+                var stars = level.Progress.GetComponentsInChildren<Animator>(true).Select(a => a.GetBool("Shown")).ToArray();
+                Assert.Equal(new[] { true, true, false }, stars);
+
+                GlobalEvent.BaseEvent<GameApp.MessageInterface.GamePlay.AddScore>.Call();
+                GlobalEvent.BaseEvent<GameApp.MessageInterface.GamePlay.Interactive.Complete>.Call();
+                Assert.False(level.Gui.activeSelf);
+                EngineLoop.Run(0.3f);
+                Assert.Equal(1f, shown.alpha);
+                Assert.True(effect.isPlaying);
+                Assert.Equal(1, host.Count(3));
+
+                Click(next);
+                EngineLoop.Run(1f);
+                Assert.True(window.activeSelf);
+                EngineLoop.Run(3.3f);
+                Click(next);
+                EngineLoop.Run(0.3f);
+                Assert.False(window.activeSelf);
+                Assert.True(level.Gui.activeSelf);
             }
         }
     }
