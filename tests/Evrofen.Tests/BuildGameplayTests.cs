@@ -16,11 +16,11 @@ namespace Evrofen.Tests
     {
         private const string LevelName = "Truck";
 
-        /// <summary>What the build level's scene holds: the build phase with the model's root and its parts, the camera, the GUI.</summary>
+        /// <summary>What the level's scene holds: the camera, the GUI, the build phase with the model's root and its parts, the intro's skip.</summary>
         private sealed class Level
         {
             public Camera Camera;
-            public GameObject Phase, Root, Wheel, Cabin, WheelPlace, CabinPlace, Model, Animated, Effect, Finger, Progress, ReturnButton, Voice, Gui;
+            public GameObject Phase, Root, Wheel, Cabin, WheelPlace, CabinPlace, Model, Animated, Effect, Finger, Progress, ReturnButton, Voice, Gui, Skip;
             public PhysicsRaycaster Raycaster;
         }
 
@@ -208,13 +208,13 @@ namespace Evrofen.Tests
             ui = Child(null, "IntroGUI", Vector3.zero, typeof(CanvasGroup)).GetComponent<CanvasGroup>();
             ui.alpha = 0f;
             ui.interactable = false;
-            level.ReturnButton = Child(ui.gameObject, "Skip", Vector3.zero);
-            Child(level.ReturnButton, "Button", Vector3.zero, typeof(Button));
+            level.Skip = Child(ui.gameObject, "Skip", Vector3.zero);
+            Child(level.Skip, "Button", Vector3.zero, typeof(Button));
 
             var intro = host.Add("MelriRa.IntroController");
             host.LinkVariable(intro, "SettingName", host.Add("VariableString", new { _value = "TruckSetting" }));
             host.LinkVariable(intro, "IntroObject", host.Add("VariableVSObject", new { _value = host.Object(director.gameObject) }));
-            var gui = host.Add("MelriRa.IntroGUILogic", new { UI = host.Object(ui), SkipButton = host.Object(level.ReturnButton) });
+            var gui = host.Add("MelriRa.IntroGUILogic", new { UI = host.Object(ui), SkipButton = host.Object(level.Skip) });
             var voice = host.Add("DelayElement", new { Delay = 1f });
             host.Link(host.Add("MelriRa.StartEnumerator"), "DoStart", intro, "StartIntro");
             host.Link(gui, "SkipClick", intro, "SkipIntro");
@@ -320,6 +320,7 @@ namespace Evrofen.Tests
                 Assert.Equal(2, host.Count(2));
                 Assert.Equal(2, level.Root.GetComponents<BoxCollider>().Count(c => c.isTrigger));
                 EngineLoop.Run(1.2f);
+                AssertNear(new Vector3(0f, -1f, 0f), level.Root.transform.position);
                 Assert.False(level.Model.activeSelf);
                 Assert.True(level.Animated.activeSelf);
                 Assert.Equal(0, host.Count(3));
@@ -458,9 +459,9 @@ namespace Evrofen.Tests
                 var director = IntroLevel(host, level, out var ui);
                 host.Run(0.6f);
                 Assert.True(ui.interactable);
-                Click(level.ReturnButton);
+                Click(level.Skip);
                 Assert.Equal(1, host.Count(13));
-                Assert.False(level.ReturnButton.activeSelf);
+                Assert.False(level.Skip.activeSelf);
                 // The skip's fade waits for the intro's opening fade (1 s) to end, then takes 1 s to cover the screen.
                 EngineLoop.Run(1.5f);
                 Assert.Equal(1, host.Count(10));
