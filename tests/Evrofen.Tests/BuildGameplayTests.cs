@@ -24,14 +24,9 @@ namespace Evrofen.Tests
             public PhysicsRaycaster Raycaster;
         }
 
-        /// <summary>The saved state starts clean (no storage file) with the given flags; the level is the current one.</summary>
+        /// <summary>The saved state of a new program start has the given flags; the level is the current one.</summary>
         private static void CleanSave(bool tutorialWasShowed, bool introWasShowed)
         {
-            var folder = Path.Combine(Application.persistentDataPath, "GameDataStorage");
-            if (Directory.Exists(folder))
-            {
-                Directory.Delete(folder, true);
-            }
             var app = Singleton<GameApp>.Instance;
             app.GameInternal.CurrentLevelName = LevelName;
             app.GameInternal.NeedOpenLevelScreen = false;
@@ -275,9 +270,9 @@ namespace Evrofen.Tests
         [Fact]
         public void Build_APartSnapsNearItsPlaceGoesBackFromFarAndTheLastPartCompletesTheBuild()
         {
-            CleanSave(true, true);
             using (var host = new DiagramHost())
             {
+                CleanSave(true, true);
                 var level = BuildLevel(host);
                 host.Run(0.6f);
                 Assert.True(level.Raycaster.enabled);
@@ -343,9 +338,9 @@ namespace Evrofen.Tests
         [Fact]
         public void Build_TheModelTurnsWhileHeldWithinItsPitchLimits()
         {
-            CleanSave(true, true);
             using (var host = new DiagramHost())
             {
+                CleanSave(true, true);
                 var level = BuildLevel(host);
                 host.Run(0.6f);
                 var home = level.Root.transform.rotation;
@@ -378,9 +373,9 @@ namespace Evrofen.Tests
         [Fact]
         public void Build_TheTutorialPlacesTheFirstPartOnTheFirstBuildOnly()
         {
-            CleanSave(false, true);
             using (var host = new DiagramHost())
             {
+                CleanSave(false, true);
                 var level = BuildLevel(host);
                 host.Run(0.1f);
                 Assert.True(level.Finger.activeSelf);
@@ -399,8 +394,9 @@ namespace Evrofen.Tests
                 Assert.True(Singleton<GameDataStorage>.Instance.Load<GameApp.GameSaveStorage>().TutorialWasShowed);
             }
 
-            using (var host = new DiagramHost())
+            using (var host = new DiagramHost(restart: true))
             {
+                Singleton<GameApp>.Instance.GameInternal.CurrentLevelName = LevelName;
                 var level = BuildLevel(host);
                 host.Run(0.55f);
                 Assert.False(level.Finger.activeSelf);
@@ -424,9 +420,9 @@ namespace Evrofen.Tests
         [Fact]
         public void Intro_PausesForTheModelsInfoAndOffersItsSkipOnceSeen()
         {
-            CleanSave(true, false);
             using (var host = new DiagramHost())
             {
+                CleanSave(true, false);
                 var level = new Level();
                 var director = IntroLevel(host, level, out var ui);
                 host.Run(0.1f);
@@ -453,8 +449,9 @@ namespace Evrofen.Tests
                 Assert.True(Singleton<GameDataStorage>.Instance.Load<GameApp.GameSaveStorage>().GetLevelData(LevelName).IntroWasShowed);
             }
 
-            using (var host = new DiagramHost())
+            using (var host = new DiagramHost(restart: true))
             {
+                Singleton<GameApp>.Instance.GameInternal.CurrentLevelName = LevelName;
                 var level = new Level();
                 var director = IntroLevel(host, level, out var ui);
                 host.Run(0.6f);
@@ -543,9 +540,9 @@ namespace Evrofen.Tests
         [Fact]
         public void LevelEnd_FullProgressOpensTheCompleteWindowWhoseContinueWaitsForItsCelebration()
         {
-            CleanSave(true, true);
             using (var host = new DiagramHost())
             {
+                CleanSave(true, true);
                 var level = new Level();
                 var events = Common(host, level, out var progress);
                 var window = Child(null, "CompleteWindow", Vector3.zero, typeof(CanvasGroup));

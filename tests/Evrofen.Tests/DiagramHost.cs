@@ -28,22 +28,35 @@ namespace Evrofen.Tests
         public readonly List<DiagramController.ObjectLinkData> Objects = new List<DiagramController.ObjectLinkData>();
         public DiagramController Controller;
 
-        public DiagramHost()
+        /// <param name="restart">The program starts again on the same device: the saved data of the last host stays.</param>
+        public DiagramHost(bool restart = false)
         {
             EngineLoop.Reset();
-            NewProgramStart();
+            NewProgramStart(restart);
             Application.writeLogToConsole = false;
             Application.logMessageReceived += OnLog;
         }
 
         /// <summary>
-        /// What a new start of the program has: the game's singletons not yet made and a data folder of its own.
+        /// What a new start of the program has: the game's singletons not yet made and, unless it restarts on the same
+        /// device, a data folder of its own (the last one is deleted).
         /// </summary>
-        private static void NewProgramStart()
+        private static void NewProgramStart(bool restart)
         {
             foreach (var type in new[] { typeof(GameApp), typeof(GameDataStorage), typeof(GameLocalization), typeof(Network), typeof(ExternalResourceManager), typeof(MelriRa.Utils.SQLiteDB) })
             {
                 typeof(Singleton<>).MakeGenericType(type).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            }
+            if (restart)
+            {
+                return;
+            }
+            try
+            {
+                Directory.Delete(Application.dataFolder, true);
+            }
+            catch (IOException)
+            {
             }
             Application.dataFolder = Path.Combine(Path.GetTempPath(), "EvrofenTests", Guid.NewGuid().ToString("N"));
         }
@@ -125,14 +138,7 @@ namespace Evrofen.Tests
         {
             Application.logMessageReceived -= OnLog;
             EngineLoop.Reset();
-            try
-            {
-                Directory.Delete(Application.dataFolder, true);
-            }
-            catch (IOException)
-            {
-            }
-            Assert.Empty(Errors);
+            Assert.True(Errors.Count == 0, string.Join("\n", Errors));
         }
     }
 }
