@@ -1,0 +1,313 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using DorvoRix;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+using GamePlay = GameApp.MessageInterface.GamePlay;
+
+namespace Evrofen.Tests
+{
+    /// <summary>
+    /// A level of the interactive phase made by hand: a road of three blocks (the first is the current one), a vehicle,
+    /// its logic, GUI logic and tutorial, the interactive controller, the progress controller and the gameplay GUI,
+    /// joined in a diagram as a level scene joins them. Sites come from the vehicle's prefab, one on each prepared block.
+    /// </summary>
+    internal sealed class InteractiveLevel : IDisposable
+    {
+        public readonly DiagramHost Host = new DiagramHost();
+        public readonly GameObject Vehicle, Forward, Action, Prefab;
+        public readonly List<object> Events = new List<object>();
+        public string Logic;
+
+        private static readonly string[] Floats = { "Speed=4", "TriggerMotionSpeedK=0.5", "LeftViewPortBoard=0.1", "WheelSpeedRotation=180",
+            "SmoothRotation=5", "TimeRotateAfterParking=0.1", "ParkingMotionSpeedKoef=1", "CameraPlaceTime=0.1", "CameraReturnTime=0.1",
+            "BuryTime=0.2", "BuryAnimationSpeed=0.5", "CaterpillarSpeed=1", "RobotMotionTime=0.2", "RobotMoveTime=0.2", "RobotRotationTime=0.1",
+            "LevaRotationTime=0.1", "LevaMoveTime=0.2", "LevaDelayMoveTime=0.1", "ChangeHomeStateTime=0.2", "ConcreteFillTime=0.2",
+            "GruzikMotionTime=0.2", "RolloutTime=0.2", "RolloutAnimationSpeed=0.5", "WaterDurationTime=0.2", "MotionBlendTime=0.1",
+            "WaitBeforeMoveBox=0.1", "WaitBeforeReturn=0.1", "MinDistance=4", "MaxDistance=4", "ChangePlaceTime=0.2", "ObstaclePropability=0",
+            "SpeedDownKoef=0.5", "ObjectMotionTime=0.2", "ObjectMotionHeight=1", "ObjectMotionDistance=1" };
+
+        private static readonly string[] Ints = { "MinCubeDistance=1", "MaxCubeDistance=1", "MaxScoreForFullStar=2" };
+
+        public static GameObject Go(string name, Transform parent = null, float x = 0f, params Type[] components)
+        {
+            var go = new GameObject(name, components);
+            go.transform.SetParent(parent, false);
+            go.transform.localPosition = new Vector3(x, 0f, 0f);
+            return go;
+        }
+
+        /// <summary>The vehicle's logic settings, as its Setting asset would hold them.</summary>
+        public static Setting VehicleSetting(string name)
+        {
+            var parameters = Floats.Select(p => new { Name = p.Split('=')[0], ParameterType = 0, DefaultValue = p.Split('=')[1] })
+                .Concat(Ints.Select(p => new { Name = p.Split('=')[0], ParameterType = 1, DefaultValue = p.Split('=')[1] }));
+            var setting = ScriptableObject.CreateInstance<Setting>();
+            JsonUtility.FromJsonOverwrite(Newtonsoft.Json.JsonConvert.SerializeObject(new { Parameters = parameters }), setting);
+            setting.name = name;
+            return setting;
+        }
+
+        public InteractiveLevel(string vehicle, string prefabField, string enter, string exit, Action<InteractiveLevel, Dictionary<string, object>> site, string tutorial = null)
+        {
+            var camera = Go("Camera", null, 0f, typeof(Camera));
+            camera.tag = "MainCamera";
+            camera.transform.position = new Vector3(0f, 1f, -10f);
+
+            Vehicle = Go("Vehicle", null, 0f, typeof(Animator), typeof(BoxCollider));
+            Vehicle.transform.rotation = Quaternion.LookRotation(Vector3.right);
+            Go("Body", Vehicle.transform, 0f, typeof(SkinnedMeshRenderer)).GetComponent<SkinnedMeshRenderer>().materials = new[] { new Material(Shader.Find("Standard")), new Material(Shader.Find("Standard")) };
+            var wheel = Go("Wheel", Vehicle.transform);
+
+            var road = Go("Road");
+            road.SetActive(false);
+            var data = ScriptableObject.CreateInstance<BuildingObjectInteractiveData>();
+            var blocks = new List<object>();
+            data.LevelTranspositionBlocks = new BuildingObjectInteractiveData.LevelTranspositionBlockData[3];
+            for (int i = 0; i < 3; i++)
+            {
+                var block = Go("Block" + i, road.transform, 10f * i);
+                Go("Next", block.transform, 10f);
+                var cubes = Go("Cubes", block.transform);
+                Go("Cube0", cubes.transform, 0f);
+                Go("Cube1", cubes.transform, 5f);
+                data.LevelTranspositionBlocks[i] = new BuildingObjectInteractiveData.LevelTranspositionBlockData { Block = "Block" + i, NextBlockPlacePoint = "Block" + i + "/Next", IsCurrent = i == 0 };
+                blocks.Add(new { Block = Host.Object(block), GameplayContainer = Host.Object(cubes) });
+            }
+
+            // The prefab stands in the scene out of sight: the logics read components of its copies before they show them.
+            Prefab = Go(vehicle + "Site");
+            Prefab.transform.position = new Vector3(0f, -100f, 0f);
+
+            Forward = Go("Forward", null, 0f, typeof(Image), typeof(Button), typeof(EventTrigger));
+            Action = Go("Action", null, 0f, typeof(Image), typeof(Button));
+            Action.GetComponent<Button>().interactable = false;
+            var signal = Go("Signal", null, 0f, typeof(AudioSource)).GetComponent<AudioSource>();
+            signal.clip = AudioClip.Create("Signal", 500, 1, 1000, false);
+
+            var settings = Host.Add("MelriRa.SettingDB", new { Settings = new[] { Host.Object(Player.GameAssets.LoadSetting("GameplaySetting")), Host.Object(Player.GameAssets.LoadSetting("GameLocalSetting")), Host.Object(VehicleSetting(vehicle + "InteractiveSetting")) } });
+            var controller = Host.Add("MelriRa.InteractiveController");
+            Host.LinkVariable(controller, "InteractiveContent", Host.Add("VariableVSObject", new { _value = Host.Object(road) }));
+            Host.LinkVariable(controller, "InteractiveData", Host.Add("VariableVSObject", new { _value = Host.Object(data) }));
+            Host.Link(Host.Add("StartElement"), "DoStart", controller, "StartInteractive", 1);
+
+            var effects = new[] { "VisualSound", "Dust", "WaterSprayLeft", "WaterSprayRight" }
+                .Select(e => new { Name = e, Effect = Host.Object(Go(e, Vehicle.transform, 0f, typeof(ParticleSystem))) }).ToArray();
+            var logicSettings = new Dictionary<string, object>
+            {
+                ["BlockGameplayObjects"] = blocks, [prefabField] = Host.Object(Prefab), ["Effects"] = effects,
+                ["SignalSound"] = new { Name = "Signal", Channel = "Default" },
+            };
+            site(this, logicSettings);
+            Logic = Host.Add("MelriRa." + vehicle + "InteractiveLogic", logicSettings);
+            Host.LinkVariable(Logic, "SettingName", Host.Add("VariableString", new { _value = vehicle + "InteractiveSetting" }));
+            Host.LinkVariable(Logic, "Personage", Host.Add("VariableVSObject", new { _value = Host.Object(Vehicle) }));
+            Host.LinkVariable(Logic, "Wheels", Host.Add("VariableArrayVSObject", new { _value = new[] { Host.Object(wheel) } }));
+            Host.Link(controller, "Movement", Logic, "Movement");
+            Host.Link(controller, "PrepareBlockGameplay", Logic, "PrepareBlock");
+
+            var gui = Host.Add("MelriRa." + vehicle + "InteractiveGUILogic", new { ForwardButton = Host.Object(Forward), InteractiveButton = Host.Object(Action) });
+            Host.Link(Logic, "MovementMode", gui, "Movement");
+            Host.Add("MelriRa." + (tutorial ?? vehicle + "InteractiveTutorial"), new { ForwardButtonContainer = Host.Object(Forward), InteractiveButtonContainer = Host.Object(Action) });
+
+            var progress = Host.Add("MelriRa.GameplayProgressController");
+            Host.Link(Logic, "PrepareProgressController", progress, "Initialization");
+            var stars = Go("Stars");
+            for (int i = 0; i < 3; i++)
+            {
+                Go("Fill", Go("Star" + i, stars.transform, 0f, typeof(Animator)).transform, 0f, typeof(Image));
+            }
+            Host.Add("MelriRa.GameplayGUILogic", new
+            {
+                GUICanvas = Host.Object(Go("GUI")), FadeCanvas = Host.Object(Go("Fade", null, 0f, typeof(CanvasGroup))),
+                ReturnButton = Host.Object(Go("Return", null, 0f, typeof(Image), typeof(Button))), Progress = Host.Object(stars),
+                VoiceActive = Host.Object(Go("Voice")), InteractiveButtonPositions = new[] { Host.Object(Forward), Host.Object(Action) },
+                FingerTutorial = Host.Object(Go("Finger", null, 0f, typeof(CanvasGroup))),
+            });
+
+            var trigger = Host.Add("PhysicsTrigger", new { Events = new { } });
+            Host.LinkVariable(trigger, "UnityObject", Host.Add("VariableVSObject", new { _value = Host.Object(Vehicle) }));
+            Host.Link(trigger, "Enter", Logic, enter);
+            Host.Link(trigger, "Exit", Logic, exit);
+        }
+
+        public void Run()
+        {
+            Host.Run();
+            Observe<GamePlay.AddScore>();
+            Observe<GamePlay.Interactive.Complete>();
+            Observe<GamePlay.Interactive.CutSceneMovement>();
+            Observe<GamePlay.InteractiveTutorialPhase>();
+            Observe<GameApp.MessageInterface.GUI.ShowCompleteWindow>();
+        }
+
+        private void Observe<T>() where T : GlobalEvent.BaseEvent<T>
+        {
+            GlobalEvent.Instance.Subscribe<T>(e => Events.Add(e));
+        }
+
+        public int Count<T>() => Events.OfType<T>().Count();
+
+        public void Press(bool down)
+        {
+            var data = new PointerEventData(EventSystem.current);
+            if (down)
+            {
+                ExecuteEvents.Execute(Forward, data, ExecuteEvents.pointerDownHandler);
+            }
+            else
+            {
+                ExecuteEvents.Execute(Forward, data, ExecuteEvents.pointerUpHandler);
+            }
+        }
+
+        public void Click()
+        {
+            ExecuteEvents.Execute(Action, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+        }
+
+        /// <summary>The live sites made from the prefab, nearest first.</summary>
+        public GameObject[] Sites()
+        {
+            return UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.name == Prefab.name && t.gameObject != Prefab && t.gameObject.activeInHierarchy)
+                .Select(t => t.gameObject).OrderBy(s => s.transform.position.x).ToArray();
+        }
+
+        /// <summary>Runs frames until the condition holds or the time is up.</summary>
+        public bool Until(Func<bool> condition, float seconds)
+        {
+            for (int frame = 0; frame < seconds * 60f; frame++)
+            {
+                if (condition())
+                {
+                    return true;
+                }
+                EngineLoop.Frame();
+            }
+            return condition();
+        }
+
+        /// <summary>The tutorials save that they were shown; the next level starts with them unseen.</summary>
+        public void Dispose()
+        {
+            Singleton<GameApp>.Instance.GameSave.InteractiveTutorialWasShowed = false;
+            Singleton<GameApp>.Instance.GameSave.SpecialTutorialWasShowed = false;
+            Singleton<GameApp>.Instance.GameSave.Save();
+            Host.Dispose();
+        }
+    }
+
+    public class VehicleTaskTests
+    {
+        private static GameObject Go(string name, Transform parent, params Type[] components)
+        {
+            return InteractiveLevel.Go(name, parent, 1f, components);
+        }
+
+        /// <summary>A child with an animator and a renderer that has a material of its own.</summary>
+        private static GameObject Skinned(string name, Transform parent)
+        {
+            var go = Go(name, parent, typeof(Animator), typeof(SkinnedMeshRenderer));
+            go.GetComponent<SkinnedMeshRenderer>().materials = new[] { new Material(Shader.Find("Standard")) };
+            return go;
+        }
+
+        private static void Points(Transform site, params string[] names)
+        {
+            // Apart from each other, one step further along the road each, off the road but for the way back to it.
+            var all = names.Concat(new[] { "point_CameraOrientation" }).ToArray();
+            for (int i = 0; i < all.Length; i++)
+            {
+                Go(all[i], site).transform.localPosition = new Vector3(i + 1f, 0f, all[i] == "point_ReturnToRoad" ? 0f : -1f - i % 2);
+            }
+        }
+
+        private static object Textures(InteractiveLevel level)
+        {
+            return new[] { level.Host.Object(Player.GameAssets.BlankTexture("Robot")) };
+        }
+
+        private static AudioSource Sound(string name, Transform parent)
+        {
+            var source = Go(name, parent, typeof(AudioSource)).GetComponent<AudioSource>();
+            source.clip = AudioClip.Create(name, 300, 1, 1000, false);
+            return source;
+        }
+
+        private static InteractiveLevel Level(string vehicle)
+        {
+            switch (vehicle)
+            {
+                case "Buldozer":
+                    return new InteractiveLevel(vehicle, "SandObject", "SandEnter", "SandExit", (level, logic) =>
+                    {
+                        var site = level.Prefab.transform;
+                        Go("TriggerOn", site, typeof(BoxCollider));
+                        var robot = Skinned("Robot", site);
+                        Sound("Angry", Go("RobotAngry", robot.transform).transform);
+                        Sound("RobotEngine", robot.transform);
+                        Go("States", site, typeof(Animator));
+                        Points(site, "point_StartParking", "point_BuldozerPlace", "point_ReturnToRoad", "point_BuryComplete");
+                        logic["RobotTextures"] = Textures(level);
+                    });
+            }
+            throw new ArgumentException(vehicle);
+        }
+
+        /// <summary>
+        /// The vehicle drives on the forward button, stops on its release and backs on a back movement; at each site
+        /// the action button becomes usable and its click plays the task to its end (a cut-scene movement, a score and
+        /// the interactive Complete); the tutorial shows its two phases once, and the level completes after the last
+        /// site.
+        /// </summary>
+        [Theory]
+        [InlineData("Buldozer")]
+        public void Vehicle_DoesItsTaskAtEachStopAndCompletesTheLevel(string vehicle)
+        {
+            using (var level = Level(vehicle))
+            {
+                var action = level.Action.GetComponent<Button>();
+                level.Run();
+                EngineLoop.Run(2f);
+                Assert.Equal(new[] { (0, true) }, level.Events.OfType<GamePlay.InteractiveTutorialPhase>().Select(p => (p.Phase, p.State)));
+
+                var x = level.Vehicle.transform.position.x;
+                level.Press(true);
+                EngineLoop.Run(0.25f);
+                level.Press(false);
+                var moved = level.Vehicle.transform.position.x;
+                EngineLoop.Run(0.25f);
+                Assert.True(moved > x && level.Vehicle.transform.position.x == moved, "forward and stop");
+                GlobalEvent.BaseEvent<GamePlay.Movemenent>.Call(new GamePlay.Movemenent(-1));
+                EngineLoop.Run(0.1f);
+                GlobalEvent.BaseEvent<GamePlay.Movemenent>.Call(new GamePlay.Movemenent(0));
+                Assert.True(level.Vehicle.transform.position.x < moved, "back");
+
+                var sites = level.Sites();
+                Assert.Equal(2, sites.Length);
+                for (int i = 0; i < sites.Length; i++)
+                {
+                    var site = sites[i];
+                    level.Press(true);
+                    Assert.True(level.Until(() => level.Vehicle.transform.position.x >= site.transform.position.x - 0.5f, 10f), "reaches the site " + i + " " + level.Vehicle.transform.position + " " + site.transform.position);
+                    level.Press(false);
+                    Assert.False(action.interactable);
+                    var collider = site.GetComponentInChildren<Collider>();
+                    level.Vehicle.SendMessage("OnTriggerEnter", collider);
+                    Assert.True(action.interactable);
+                    level.Click();
+                    Assert.True(level.Until(() => level.Count<GamePlay.Interactive.Complete>() == i + 1, 30f), "the task ends");
+                    level.Vehicle.SendMessage("OnTriggerExit", collider);
+                    Assert.Equal(i + 1, level.Count<GamePlay.AddScore>());
+                    Assert.Contains(level.Events.OfType<GamePlay.Interactive.CutSceneMovement>(), m => m.State);
+                }
+                EngineLoop.Run(0.5f);
+                Assert.Equal(1, level.Count<GameApp.MessageInterface.GUI.ShowCompleteWindow>());
+                Assert.Equal(new[] { (0, true), (0, false), (1, true), (1, false) }, level.Events.OfType<GamePlay.InteractiveTutorialPhase>().Select(p => (p.Phase, p.State)));
+            }
+        }
+    }
+}
