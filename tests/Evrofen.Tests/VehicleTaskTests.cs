@@ -94,7 +94,7 @@ namespace Evrofen.Tests
             Host.LinkVariable(controller, "InteractiveData", Host.Add("VariableVSObject", new { _value = Host.Object(data) }));
             Host.Link(Host.Add("StartElement"), "DoStart", controller, "StartInteractive", 1);
 
-            var effects = new[] { "VisualSound", "Dust", "WaterSprayLeft", "WaterSprayRight" }
+            var effects = new[] { "VisualSound", "Dust", "WaterSprayLeft", "WaterSprayRight", "DestructHouse" }
                 .Select(e => new { Name = e, Effect = Host.Object(Go(e, Vehicle.transform, 0f, typeof(ParticleSystem))) }).ToArray();
             var logicSettings = new Dictionary<string, object>
             {
@@ -106,6 +106,7 @@ namespace Evrofen.Tests
             Host.LinkVariable(Logic, "SettingName", Host.Add("VariableString", new { _value = vehicle + "InteractiveSetting" }));
             Host.LinkVariable(Logic, "Personage", Host.Add("VariableVSObject", new { _value = Host.Object(Vehicle) }));
             Host.LinkVariable(Logic, "Wheels", Host.Add("VariableArrayVSObject", new { _value = new[] { Host.Object(wheel) } }));
+            Host.Link(Logic, "CameraFollowMode", Host.Probe(90), "DataMessage");
             Host.Link(controller, "Movement", Logic, "Movement");
             Host.Link(controller, "PrepareBlockGameplay", Logic, "PrepareBlock");
 
@@ -217,12 +218,13 @@ namespace Evrofen.Tests
 
         private static void Points(Transform site, params string[] names)
         {
-            // Apart from each other, one step further along the road each, off the road but for the way back to it.
-            var all = names.Concat(new[] { "point_CameraOrientation" }).ToArray();
-            for (int i = 0; i < all.Length; i++)
+            // Apart from each other, one step further along the road each, off the road but for the way back to it; the
+            // camera looks at the site from as far as it looks at the road.
+            for (int i = 0; i < names.Length; i++)
             {
-                Go(all[i], site).transform.localPosition = new Vector3(i + 1f, 0f, all[i] == "point_ReturnToRoad" ? 0f : -1f - i % 2);
+                Go(names[i], site).transform.localPosition = new Vector3(i + 1f, 0f, names[i] == "point_ReturnToRoad" ? 0f : -1f - i % 2);
             }
+            Go("point_CameraOrientation", site).transform.localPosition = new Vector3(0f, 1f, -10f);
         }
 
         private static object Textures(InteractiveLevel level)
@@ -237,21 +239,134 @@ namespace Evrofen.Tests
             return source;
         }
 
+        /// <summary>At the logic's output the animation ends after a short while and calls the logic's inputs in turn.</summary>
+        private static void Then(InteractiveLevel level, string output, params string[] inputs)
+        {
+            var delay = level.Host.Add("DelayElement", new { Delay = 0.3f });
+            level.Host.Link(level.Logic, output, delay, "Start");
+            for (int i = 0; i < inputs.Length; i++)
+            {
+                level.Host.Link(delay, "Complete", level.Logic, inputs[i], i);
+            }
+        }
+
+        private static void Variable(InteractiveLevel level, string field, GameObject[] objects)
+        {
+            level.Host.LinkVariable(level.Logic, field, level.Host.Add("VariableArrayVSObject", new { _value = objects.Select(o => level.Host.Object(o)).ToArray() }));
+        }
+
+        /// <summary>The level of one vehicle, with its site prefab as the vehicle's logic looks into it.</summary>
         private static InteractiveLevel Level(string vehicle)
         {
+            InteractiveLevel level;
+            GameObject extra = null;
             switch (vehicle)
             {
                 case "Buldozer":
-                    return new InteractiveLevel(vehicle, "SandObject", "SandEnter", "SandExit", (level, logic) =>
+                    return new InteractiveLevel(vehicle, "SandObject", "SandEnter", "SandExit", (l, logic) =>
                     {
-                        var site = level.Prefab.transform;
+                        var site = l.Prefab.transform;
                         Go("TriggerOn", site, typeof(BoxCollider));
                         var robot = Skinned("Robot", site);
                         Sound("Angry", Go("RobotAngry", robot.transform).transform);
                         Sound("RobotEngine", robot.transform);
                         Go("States", site, typeof(Animator));
-                        Points(site, "point_StartParking", "point_BuldozerPlace", "point_ReturnToRoad", "point_BuryComplete");
-                        logic["RobotTextures"] = Textures(level);
+                        Points(site, "point_StartParking", "point_BuldozerPlace", "point_BuryComplete", "point_ReturnToRoad");
+                        logic["RobotTextures"] = Textures(l);
+                    });
+                case "Crane":
+                    level = new InteractiveLevel(vehicle, "CatchObject", "CatchEnter", "CatchExit", (l, logic) =>
+                    {
+                        var site = l.Prefab.transform;
+                        Go("TriggerOn", site, typeof(BoxCollider));
+                        var robot = Skinned("Robot", site);
+                        Sound("Help", robot.transform);
+                        Sound("Engine", robot.transform);
+                        var leva = Go("Leva", site);
+                        Sound("LevaEngine", leva.transform);
+                        var pelvis = Go("LevaPelvis", leva.transform);
+                        for (int i = 1; i <= 4; i++)
+                        {
+                            Go("LevaPelvisBone00" + i, pelvis.transform);
+                        }
+                        Points(site, "point_StartParking", "point_PlaceCrane", "point_ReturnToRoad");
+                        logic["RobotTextures"] = Textures(l);
+                        logic["Magnet"] = l.Host.Object(Go("Magnet", l.Vehicle.transform));
+                    });
+                    Then(level, "CatchRobot", "HoldRobot", "ReleaseRobot");
+                    return level;
+                case "Destructor":
+                    level = new InteractiveLevel(vehicle, "HouseObject", "HouseEnter", "HouseExit", (l, logic) =>
+                    {
+                        var site = l.Prefab.transform;
+                        Go("TriggerOn", site, typeof(BoxCollider));
+                        Go("House", site, typeof(Animator));
+                        Points(site, "point_StartParking", "point_EndParking", "DestructPoint", "EffectPoint", "point_ReturnToRoad");
+                    });
+                    Then(level, "Destruction", "Destruct", "DestructComplete");
+                    return level;
+                case "Helicopter":
+                    level = new InteractiveLevel(vehicle, "InteractiveObject", "InteractiveEnter", "InteractiveExit", (l, logic) =>
+                    {
+                        var site = l.Prefab.transform;
+                        Go("TriggerOn", site, typeof(BoxCollider));
+                        Go("Robot_Start", site, typeof(Animator));
+                        Go("Robot_End", site, typeof(Animator));
+                        Sound("RobotHelp", site);
+                        Go("Marker", Go("Box", site, typeof(Animator)).transform, typeof(ParticleSystem));
+                        Points(site, "point_PlaceCopterStart", "point_PlaceCopterEnd", "point_ReturnToRoad");
+                        logic["HelicopterHook"] = l.Host.Object(Go("Hook", l.Vehicle.transform));
+                    });
+                    Then(level, "TakeBox", "HookPrepared", "HookComplete");
+                    Then(level, "PutBox", "HookPrepared", "HookComplete");
+                    return level;
+                case "Mixer":
+                    level = new InteractiveLevel(vehicle, "FoundationObject", "FoundationEnter", "FoundationExit", (l, logic) =>
+                    {
+                        var site = l.Prefab.transform;
+                        Go("TriggerOn", site, typeof(BoxCollider));
+                        Go("Concrete", site);
+                        var states = Go("States", site);
+                        Go("Dust", states.transform, typeof(ParticleSystem));
+                        for (int i = 0; i < 4; i++)
+                        {
+                            Go("State" + i, states.transform).SetActive(i == 0);
+                        }
+                        Points(site, "point_StartParking", "point_PlaceMixer", "point_Concrete_Complete", "point_ReturnToRoad");
+                        logic["MixerEffect"] = l.Host.Object(Go("MixerEffect", l.Vehicle.transform, typeof(Animator)));
+                    });
+                    Then(level, "FillFoundation", "StartFill", "StopFill");
+                    return level;
+                case "Roller":
+                    level = new InteractiveLevel(vehicle, "AsphalticObject", "AsphalticEnter", "AsphalticExit", (l, logic) =>
+                    {
+                        var site = l.Prefab.transform;
+                        Go("TriggerOn", site, typeof(BoxCollider));
+                        Go("States", site, typeof(Animator));
+                        Skinned("Cone", Go("Cones", site).transform);
+                        Points(site, "point_StartParking", "point_PlaceRoller", "point_RolloutComplete", "point_PlaceGruzik", "point_ReturnToRoad");
+                        extra = Go("Gruzik", null, typeof(Animator));
+                        Sound("GruzikEngine", extra.transform);
+                        logic["Gruzik"] = l.Host.Object(extra);
+                    });
+                    Variable(level, "GruzikWheels", new[] { Go("GruzikWheel", extra.transform) });
+                    return level;
+                case "WaterMachine":
+                    return new InteractiveLevel(vehicle, "FlowerbedObject", "FlowerbedEnter", "FlowerbedExit", (l, logic) =>
+                    {
+                        var site = l.Prefab.transform;
+                        Go("TriggerOn", site, typeof(BoxCollider));
+                        Skinned("Flowerbed", site);
+                        Points(site, "point_Water");
+                        logic["FlowerbedTextures"] = Textures(l);
+                    });
+                case "Wrecker":
+                    return new InteractiveLevel(vehicle, "EvacuationObject", "EvacuationEnter", "EvacuationExit", (l, logic) =>
+                    {
+                        var site = l.Prefab.transform;
+                        Go("TriggerOn", site, typeof(BoxCollider));
+                        Go("Car", Go("States", site).transform, typeof(Animator)).SetActive(false);
+                        Points(site, "point_StartParking", "point_EndParking", "point_PlaceWrecker");
                     });
             }
             throw new ArgumentException(vehicle);
@@ -265,6 +380,13 @@ namespace Evrofen.Tests
         /// </summary>
         [Theory]
         [InlineData("Buldozer")]
+        [InlineData("Crane")]
+        [InlineData("Destructor")]
+        [InlineData("Helicopter")]
+        [InlineData("Mixer")]
+        [InlineData("Roller")]
+        [InlineData("WaterMachine")]
+        [InlineData("Wrecker")]
         public void Vehicle_DoesItsTaskAtEachStopAndCompletesTheLevel(string vehicle)
         {
             using (var level = Level(vehicle))
