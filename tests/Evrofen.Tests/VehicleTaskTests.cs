@@ -20,7 +20,7 @@ namespace Evrofen.Tests
         public readonly DiagramHost Host = new DiagramHost();
         public readonly GameObject Vehicle, Forward, Action, Prefab;
         public readonly List<object> Events = new List<object>();
-        public string Logic;
+        public string Logic, Controller;
 
         private static readonly string[] Floats = { "Speed=4", "TriggerMotionSpeedK=0.5", "LeftViewPortBoard=0.1", "WheelSpeedRotation=180",
             "SmoothRotation=5", "TimeRotateAfterParking=0.1", "ParkingMotionSpeedKoef=1", "CameraPlaceTime=0.1", "CameraReturnTime=0.1",
@@ -51,7 +51,7 @@ namespace Evrofen.Tests
             return setting;
         }
 
-        public InteractiveLevel(string vehicle, string prefabField, string enter, string exit, Action<InteractiveLevel, Dictionary<string, object>> site, string tutorial = null)
+        public InteractiveLevel(string vehicle, string prefabField, string enter, string exit, Action<InteractiveLevel, Dictionary<string, object>> site, string tutorial = null, int current = 0)
         {
             var camera = Go("Camera", null, 0f, typeof(Camera));
             camera.tag = "MainCamera";
@@ -74,7 +74,7 @@ namespace Evrofen.Tests
                 var cubes = Go("Cubes", block.transform);
                 Go("Cube0", cubes.transform, 0f);
                 Go("Cube1", cubes.transform, 5f);
-                data.LevelTranspositionBlocks[i] = new BuildingObjectInteractiveData.LevelTranspositionBlockData { Block = "Block" + i, NextBlockPlacePoint = "Block" + i + "/Next", IsCurrent = i == 0 };
+                data.LevelTranspositionBlocks[i] = new BuildingObjectInteractiveData.LevelTranspositionBlockData { Block = "Block" + i, NextBlockPlacePoint = "Block" + i + "/Next", IsCurrent = i == current };
                 blocks.Add(new { Block = Host.Object(block), GameplayContainer = Host.Object(cubes) });
             }
 
@@ -89,7 +89,7 @@ namespace Evrofen.Tests
             signal.clip = AudioClip.Create("Signal", 500, 1, 1000, false);
 
             var settings = Host.Add("MelriRa.SettingDB", new { Settings = new[] { Host.Object(Player.GameAssets.LoadSetting("GameplaySetting")), Host.Object(Player.GameAssets.LoadSetting("GameLocalSetting")), Host.Object(VehicleSetting(vehicle + "InteractiveSetting")) } });
-            var controller = Host.Add("MelriRa.InteractiveController");
+            var controller = Controller = Host.Add("MelriRa.InteractiveController");
             Host.LinkVariable(controller, "InteractiveContent", Host.Add("VariableVSObject", new { _value = Host.Object(road) }));
             Host.LinkVariable(controller, "InteractiveData", Host.Add("VariableVSObject", new { _value = Host.Object(data) }));
             Host.Link(Host.Add("StartElement"), "DoStart", controller, "StartInteractive", 1);
@@ -256,7 +256,7 @@ namespace Evrofen.Tests
         }
 
         /// <summary>The level of one vehicle, with its site prefab as the vehicle's logic looks into it.</summary>
-        private static InteractiveLevel Level(string vehicle)
+        internal static InteractiveLevel Level(string vehicle, int current = 0)
         {
             InteractiveLevel level;
             GameObject extra = null;
@@ -273,7 +273,7 @@ namespace Evrofen.Tests
                         Go("States", site, typeof(Animator));
                         Points(site, "point_StartParking", "point_BuldozerPlace", "point_BuryComplete", "point_ReturnToRoad");
                         logic["RobotTextures"] = Textures(l);
-                    });
+                    }, null, current);
                 case "Crane":
                     level = new InteractiveLevel(vehicle, "CatchObject", "CatchEnter", "CatchExit", (l, logic) =>
                     {

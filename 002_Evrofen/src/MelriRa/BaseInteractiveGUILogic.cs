@@ -13,7 +13,7 @@ namespace MelriRa
     /// Wires the forward button to movement messages: pressing sends 1 and releasing sends 0. The
     /// interactive button disables itself on click before the subclass action runs.
     /// </summary>
-    public abstract class BaseInteractiveGUILogic : Element
+    public abstract class BaseInteractiveGUILogic : Element, System.IDisposable
     {
         [ViewInDiagram]
         public VSObject ForwardButton;

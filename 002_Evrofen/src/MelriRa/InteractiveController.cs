@@ -121,7 +121,7 @@ namespace MelriRa
 
         /// <summary>
         /// Finds each block and its next place point by name. Blocks after the one marked IsCurrent
-        /// get gameplay prepared. If no block is marked, currentBlock stays -1 and every block is
+        /// get gameplay prepared. If no block is marked, currentBlock is 0 and every block is
         /// prepared. Any exception leaves the lists only partly filled.
         /// </summary>
         private void PrepareInteractiveContent()
@@ -130,7 +130,7 @@ namespace MelriRa
             {
                 // Example: with IsCurrent on index 2, currentBlock becomes 3, so only indexes 3
                 // and above are prepared.
-                int currentBlock = -1;
+                int currentBlock = Array.FindIndex(this._levelTranspositionBlocks, data => data.IsCurrent) + 1;
                 this._nextBlockPlacePoint.Clear();
                 this._blocks.Clear();
 
