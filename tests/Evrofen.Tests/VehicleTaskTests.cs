@@ -21,6 +21,7 @@ namespace Evrofen.Tests
         public readonly GameObject Vehicle, Forward, Action, Prefab;
         public readonly List<object> Events = new List<object>();
         public string Logic, Controller;
+        public readonly List<Transform> Containers = new List<Transform>();
 
         private static readonly string[] Floats = { "Speed=4", "TriggerMotionSpeedK=0.5", "LeftViewPortBoard=0.1", "WheelSpeedRotation=180",
             "SmoothRotation=5", "TimeRotateAfterParking=0.1", "ParkingMotionSpeedKoef=1", "CameraPlaceTime=0.1", "CameraReturnTime=0.1",
@@ -28,7 +29,7 @@ namespace Evrofen.Tests
             "LevaRotationTime=0.1", "LevaMoveTime=0.2", "LevaDelayMoveTime=0.1", "ChangeHomeStateTime=0.2", "ConcreteFillTime=0.2",
             "GruzikMotionTime=0.2", "RolloutTime=0.2", "RolloutAnimationSpeed=0.5", "WaterDurationTime=0.2", "MotionBlendTime=0.1",
             "WaitBeforeMoveBox=0.1", "WaitBeforeReturn=0.1", "MinDistance=4", "MaxDistance=4", "ChangePlaceTime=0.2", "ObstaclePropability=0",
-            "SpeedDownKoef=0.5", "ObjectMotionTime=0.2", "ObjectMotionHeight=1", "ObjectMotionDistance=1" };
+            "SpeedDownKoef=0.5", "ObjectMotionTime=0.2", "ObjectMotionHeight=1", "ObjectMotionDistance=1", "LevaMotionTime=0.2", "DelayBeforeJoy=0.1" };
 
         private static readonly string[] Ints = { "MinCubeDistance=1", "MaxCubeDistance=1", "MaxScoreForFullStar=2" };
 
@@ -72,6 +73,7 @@ namespace Evrofen.Tests
                 var block = Go("Block" + i, road.transform, 10f * i);
                 Go("Next", block.transform, 10f);
                 var cubes = Go("Cubes", block.transform);
+                Containers.Add(cubes.transform);
                 Go("Cube0", cubes.transform, 0f);
                 Go("Cube1", cubes.transform, 5f);
                 data.LevelTranspositionBlocks[i] = new BuildingObjectInteractiveData.LevelTranspositionBlockData { Block = "Block" + i, NextBlockPlacePoint = "Block" + i + "/Next", IsCurrent = i == current };
@@ -83,18 +85,20 @@ namespace Evrofen.Tests
             Prefab.transform.position = new Vector3(0f, -100f, 0f);
 
             Forward = Go("Forward", null, 0f, typeof(Image), typeof(Button), typeof(EventTrigger));
-            Action = Go("Action", null, 0f, typeof(Image), typeof(Button));
+            Action = Go("Action", null, 0f, typeof(Image), typeof(Button), typeof(EventTrigger));
             Action.GetComponent<Button>().interactable = false;
             var signal = Go("Signal", null, 0f, typeof(AudioSource)).GetComponent<AudioSource>();
             signal.clip = AudioClip.Create("Signal", 500, 1, 1000, false);
 
             var settings = Host.Add("MelriRa.SettingDB", new { Settings = new[] { Host.Object(Player.GameAssets.LoadSetting("GameplaySetting")), Host.Object(Player.GameAssets.LoadSetting("GameLocalSetting")), Host.Object(VehicleSetting(vehicle + "InteractiveSetting")) } });
-            var controller = Controller = Host.Add("MelriRa.InteractiveController");
+            // The garbage truck drives on by itself and changes lane on the two buttons (forward is up, action is down).
+            var lanes = vehicle == "Garbagetruck";
+            var controller = Controller = Host.Add("MelriRa.InteractiveController", new { AlwaysMoveForward = lanes });
             Host.LinkVariable(controller, "InteractiveContent", Host.Add("VariableVSObject", new { _value = Host.Object(road) }));
             Host.LinkVariable(controller, "InteractiveData", Host.Add("VariableVSObject", new { _value = Host.Object(data) }));
             Host.Link(Host.Add("StartElement"), "DoStart", controller, "StartInteractive", 1);
 
-            var effects = new[] { "VisualSound", "Dust", "WaterSprayLeft", "WaterSprayRight", "DestructHouse" }
+            var effects = new[] { "VisualSound", "Dust", "GarbageGet", "OilSplat", "WaterSprayLeft", "WaterSprayRight", "DestructHouse", "PitDust", "LevaDust" }
                 .Select(e => new { Name = e, Effect = Host.Object(Go(e, Vehicle.transform, 0f, typeof(ParticleSystem))) }).ToArray();
             var logicSettings = new Dictionary<string, object>
             {
@@ -110,9 +114,17 @@ namespace Evrofen.Tests
             Host.Link(controller, "Movement", Logic, "Movement");
             Host.Link(controller, "PrepareBlockGameplay", Logic, "PrepareBlock");
 
-            var gui = Host.Add("MelriRa." + vehicle + "InteractiveGUILogic", new { ForwardButton = Host.Object(Forward), InteractiveButton = Host.Object(Action) });
-            Host.Link(Logic, "MovementMode", gui, "Movement");
-            Host.Add("MelriRa." + (tutorial ?? vehicle + "InteractiveTutorial"), new { ForwardButtonContainer = Host.Object(Forward), InteractiveButtonContainer = Host.Object(Action) });
+            if (lanes)
+            {
+                Host.Add("MelriRa.GarbagetruckInteractiveGUILogic", new { UpButton = Host.Object(Forward), DownButton = Host.Object(Action) });
+                Host.Add("MelriRa.GarbagetruckInteractiveTutorial", new { UpButtonContainer = Host.Object(Forward), DownButtonContainer = Host.Object(Action) });
+            }
+            else
+            {
+                var gui = Host.Add("MelriRa." + vehicle + "InteractiveGUILogic", new { ForwardButton = Host.Object(Forward), InteractiveButton = Host.Object(Action) });
+                Host.Link(Logic, "MovementMode", gui, "Movement");
+                Host.Add("MelriRa." + (tutorial ?? vehicle + "InteractiveTutorial"), new { ForwardButtonContainer = Host.Object(Forward), InteractiveButtonContainer = Host.Object(Action) });
+            }
 
             var progress = Host.Add("MelriRa.GameplayProgressController");
             Host.Link(Logic, "PrepareProgressController", progress, "Initialization");
@@ -152,16 +164,16 @@ namespace Evrofen.Tests
 
         public int Count<T>() => Events.OfType<T>().Count();
 
-        public void Press(bool down)
+        public void Press(bool down, GameObject button = null)
         {
             var data = new PointerEventData(EventSystem.current);
             if (down)
             {
-                ExecuteEvents.Execute(Forward, data, ExecuteEvents.pointerDownHandler);
+                ExecuteEvents.Execute(button ?? Forward, data, ExecuteEvents.pointerDownHandler);
             }
             else
             {
-                ExecuteEvents.Execute(Forward, data, ExecuteEvents.pointerUpHandler);
+                ExecuteEvents.Execute(button ?? Forward, data, ExecuteEvents.pointerUpHandler);
             }
         }
 
@@ -230,6 +242,13 @@ namespace Evrofen.Tests
         private static object Textures(InteractiveLevel level)
         {
             return new[] { level.Host.Object(Player.GameAssets.BlankTexture("Robot")) };
+        }
+
+        private static GameObject Lane(string name, Transform parent, float x, float z)
+        {
+            var go = InteractiveLevel.Go(name, parent, x);
+            go.transform.localPosition = new Vector3(x, 0f, z);
+            return go;
         }
 
         private static AudioSource Sound(string name, Transform parent)
@@ -320,6 +339,24 @@ namespace Evrofen.Tests
                     Then(level, "TakeBox", "HookPrepared", "HookComplete");
                     Then(level, "PutBox", "HookPrepared", "HookComplete");
                     return level;
+                case "Kapa":
+                    level = new InteractiveLevel(vehicle, "PitObject", "PitEnter", "PitExit", (l, logic) =>
+                    {
+                        var site = l.Prefab.transform;
+                        Go("TriggerOn", site, typeof(BoxCollider));
+                        var states = Go("States", site);
+                        Go("Pit", states.transform);
+                        Go("Dug", states.transform).SetActive(false);
+                        Points(site, "point_StartParking", "point_PlaceKapa", "point_PlaceLeva", "point_ReturnToRoad");
+                        extra = Go("Leva", null, typeof(Animator));
+                        Sound("LevaEngine", extra.transform);
+                        logic["Leva"] = l.Host.Object(extra);
+                        logic["KapuHill"] = l.Host.Object(Go("KapuHill", l.Vehicle.transform));
+                        logic["LevaHills"] = l.Host.Object(Go("Hill", Go("LevaHills", extra.transform).transform).transform.parent.gameObject);
+                    }, "KapuInteractiveTutorial");
+                    Variable(level, "LevaWheels", new[] { Go("LevaWheel", extra.transform) });
+                    Then(level, "DiggingSound", "ChangePitState", "ShowHill", "HideHill", "CompleteCurrentDigging");
+                    return level;
                 case "Mixer":
                     level = new InteractiveLevel(vehicle, "FoundationObject", "FoundationEnter", "FoundationExit", (l, logic) =>
                     {
@@ -350,6 +387,28 @@ namespace Evrofen.Tests
                         logic["Gruzik"] = l.Host.Object(extra);
                     });
                     Variable(level, "GruzikWheels", new[] { Go("GruzikWheel", extra.transform) });
+                    return level;
+                case "Garbagetruck":
+                    level = new InteractiveLevel(vehicle, "Objects", "ObjectEnter", "ObjectExit", (l, logic) =>
+                    {
+                        // The garbage is the site prefab; lanes 1 to 3 lie at z -1, 0 and 1, as do the truck's places.
+                        l.Prefab.AddComponent<BoxCollider>();
+                        l.Prefab.tag = "Object";
+                        var oil = Go("Oil", null, typeof(BoxCollider));
+                        oil.tag = "Obstacle";
+                        logic["Objects"] = new[] { l.Host.Object(l.Prefab) };
+                        logic["Obstacles"] = new[] { l.Host.Object(oil) };
+                        logic["Places"] = new[] { -1f, 0f, 1f }.Select(z => l.Host.Object(Lane("Place", null, 0f, z))).ToArray();
+                        foreach (var container in l.Containers)
+                        {
+                            for (int line = 1; line <= 3; line++)
+                            {
+                                Lane("point_Start_" + line, container, 0f, line - 2f);
+                            }
+                            Lane("point_End_1", container, 10f, -1f);
+                        }
+                    });
+                    level.Host.LinkVariable(level.Logic, "ObjectMotionCurve", level.Host.Add("VariableAnimationCurve", new { _value = new { keys = new[] { new { time = 0f, value = 0f }, new { time = 1f, value = 1f } } } }));
                     return level;
                 case "WaterMachine":
                     return new InteractiveLevel(vehicle, "FlowerbedObject", "FlowerbedEnter", "FlowerbedExit", (l, logic) =>
@@ -383,6 +442,7 @@ namespace Evrofen.Tests
         [InlineData("Crane")]
         [InlineData("Destructor")]
         [InlineData("Helicopter")]
+        [InlineData("Kapa")]
         [InlineData("Mixer")]
         [InlineData("Roller")]
         [InlineData("WaterMachine")]
@@ -425,6 +485,50 @@ namespace Evrofen.Tests
                     level.Vehicle.SendMessage("OnTriggerExit", collider);
                     Assert.Equal(i + 1, level.Count<GamePlay.AddScore>());
                     Assert.Contains(level.Events.OfType<GamePlay.Interactive.CutSceneMovement>(), m => m.State);
+                }
+                EngineLoop.Run(0.5f);
+                Assert.Equal(1, level.Count<GameApp.MessageInterface.GUI.ShowCompleteWindow>());
+                Assert.Equal(new[] { (0, true), (0, false), (1, true), (1, false) }, level.Events.OfType<GamePlay.InteractiveTutorialPhase>().Select(p => (p.Phase, p.State)));
+            }
+        }
+    
+        /// <summary>
+        /// The garbage truck drives on by itself and changes lane on the up and down buttons; catching the garbage in its
+        /// lane scores and completes the task, the tutorial shows up and then down once, and the level completes after
+        /// the last garbage (the first block after the current one is left empty).
+        /// </summary>
+        [Fact]
+        public void Garbagetruck_ChangesLaneAndCatchesTheGarbage()
+        {
+            using (var level = Level("Garbagetruck"))
+            {
+                var truck = level.Vehicle.transform;
+                level.Run();
+                EngineLoop.Run(2f);
+                Assert.True(truck.position.x > 0f);
+                Assert.Equal(new[] { (0, true) }, level.Events.OfType<GamePlay.InteractiveTutorialPhase>().Select(p => (p.Phase, p.State)));
+
+                level.Press(true, level.Forward);
+                EngineLoop.Run(0.3f);
+                Assert.Equal(1f, truck.position.z);
+                level.Press(true, level.Action);
+                EngineLoop.Run(0.3f);
+                Assert.Equal(0f, truck.position.z);
+
+                var garbage = level.Sites();
+                Assert.Equal(new[] { 24f, 28f }, garbage.Select(g => g.transform.position.x));
+                for (int i = 0; i < garbage.Length; i++)
+                {
+                    var item = garbage[i].transform;
+                    while (truck.position.z != item.position.z)
+                    {
+                        level.Press(true, truck.position.z < item.position.z ? level.Forward : level.Action);
+                        EngineLoop.Run(0.3f);
+                    }
+                    Assert.True(level.Until(() => truck.position.x >= item.position.x, 10f), "reaches the garbage");
+                    level.Vehicle.SendMessage("OnTriggerEnter", item.GetComponent<Collider>());
+                    Assert.True(level.Until(() => level.Count<GamePlay.Interactive.Complete>() == i + 1, 5f), "the garbage is caught");
+                    Assert.Equal(i + 1, level.Count<GamePlay.AddScore>());
                 }
                 EngineLoop.Run(0.5f);
                 Assert.Equal(1, level.Count<GameApp.MessageInterface.GUI.ShowCompleteWindow>());

@@ -97,7 +97,7 @@ namespace MelriRa
       wheelSpeedRotation = setting.GetParamterValue<float>("WheelSpeedRotation");
       _minDistance = setting.GetParamterValue<float>("MinDistance");
       _maxDistance = setting.GetParamterValue<float>("MaxDistance");
-      _changePlaceTime = setting.GetParamterValue<float>("СhangePlaceTime");
+      _changePlaceTime = setting.GetParamterValue<float>("ChangePlaceTime");
       _obstaclePropability = setting.GetParamterValue<float>("ObstaclePropability");
       _speedDownKoef = setting.GetParamterValue<float>("SpeedDownKoef");
       _objectMotionTime = setting.GetParamterValue<float>("ObjectMotionTime");
