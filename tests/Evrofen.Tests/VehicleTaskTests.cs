@@ -236,7 +236,7 @@ namespace Evrofen.Tests
             {
                 Go(names[i], site).transform.localPosition = new Vector3(i + 1f, 0f, names[i] == "point_ReturnToRoad" ? 0f : -1f - i % 2);
             }
-            Go("point_CameraOrientation", site).transform.localPosition = new Vector3(0f, 1f, -10f);
+            Go("point_CameraOrientation", site).transform.localPosition = new Vector3(0f, 3f, -8f);
         }
 
         private static object Textures(InteractiveLevel level)
@@ -484,6 +484,7 @@ namespace Evrofen.Tests
                     Assert.True(level.Until(() => level.Count<GamePlay.Interactive.Complete>() == i + 1, 30f), "the task ends");
                     level.Vehicle.SendMessage("OnTriggerExit", collider);
                     Assert.Equal(i + 1, level.Count<GamePlay.AddScore>());
+                    Assert.Equal((1f, -10f), (Camera.main.transform.position.y, Camera.main.transform.position.z));
                     Assert.Contains(level.Events.OfType<GamePlay.Interactive.CutSceneMovement>(), m => m.State);
                 }
                 EngineLoop.Run(0.5f);

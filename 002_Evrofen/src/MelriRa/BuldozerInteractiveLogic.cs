@@ -361,8 +361,6 @@ namespace MelriRa
                 startPointDirection = -1;
                 personageAnimator.SetBool(_currentAnimationState = BACK_STATE, true);
             }
-            // Player movement stays off until the robot finishes leaving at the end of the queue.
-            GlobalEvent.BaseEvent<MovementMode>.Call(new MovementMode(false));
             // ^ MOVING
 
             personageAnimator.SetBool(BURY_STATE, true);

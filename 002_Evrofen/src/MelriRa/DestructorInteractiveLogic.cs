@@ -200,9 +200,6 @@ namespace MelriRa
       // This relies on HouseEnterHandler having set currentInteractiveObject. Find returns null if
       // the house has no point_EndParking child.
       var point = currentInteractiveObject.Find(POINT_PARKING_PLACE).position;
-      // Close map of messages for blocking controlling hero
-      GlobalEvent.BaseEvent<GameApp.MessageInterface.GamePlay.MovementMode>.Call(
-        new GameApp.MessageInterface.GamePlay.MovementMode(false));
 
       // The sign of the dot product tells whether the parking place is ahead of or behind the
       // vehicle. A result of exactly 0, meaning directly sideways, counts as reversing.

@@ -267,8 +267,6 @@ namespace MelriRa
                 personageAnimator.SetBool(_currentAnimationState = BACK_STATE, true);
             }
 
-            // Player movement stays off until the final task in StopFillHandler turns it back on.
-            GlobalEvent.BaseEvent<MovementMode>.Call(new MovementMode(false));
             CutSceneMovement.Call(new CutSceneMovement(true));
 
             // Tasks run in the order added, so each step begins after the one before it ends.

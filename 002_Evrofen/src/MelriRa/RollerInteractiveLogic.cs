@@ -271,7 +271,6 @@ namespace MelriRa
             });
 
             //выправление персонажа 
-            BaseEvent<MovementMode>.Call(new MovementMode(false));
             // The sign of the dot product decides whether the roller drives forward or backward to
             // the start point, so it gets there without turning around.
             float dotPers = Vector3.Dot(personage.forward, (placeStartParking - personage.position).normalized);

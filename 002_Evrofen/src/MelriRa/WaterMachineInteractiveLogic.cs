@@ -229,7 +229,6 @@ namespace MelriRa
 
 			var flowerbedAnimator = currentInteractiveObject.GetComponentInChildren<Animator>();
 
-			BaseEvent<MovementMode>.Call(new MovementMode(false));
 
             // A positive dot product means the watering point lies ahead of the vehicle, so it
             // drives forward; otherwise it reverses to reach it.
