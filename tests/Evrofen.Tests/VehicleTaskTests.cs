@@ -11,7 +11,7 @@ using GamePlay = GameApp.MessageInterface.GamePlay;
 namespace Evrofen.Tests
 {
     /// <summary>
-    /// A level of the interactive phase made by hand: a road of three blocks (the first is the current one), a vehicle,
+    /// A level of the interactive phase made by hand: a road of three blocks (one is the current one), a vehicle,
     /// its logic, GUI logic and tutorial, the interactive controller, the progress controller and the gameplay GUI,
     /// joined in a diagram as a level scene joins them. Sites come from the vehicle's prefab, one on each prepared block.
     /// </summary>
@@ -90,7 +90,7 @@ namespace Evrofen.Tests
             var signal = Go("Signal", null, 0f, typeof(AudioSource)).GetComponent<AudioSource>();
             signal.clip = AudioClip.Create("Signal", 500, 1, 1000, false);
 
-            var settings = Host.Add("MelriRa.SettingDB", new { Settings = new[] { Host.Object(Player.GameAssets.LoadSetting("GameplaySetting")), Host.Object(Player.GameAssets.LoadSetting("GameLocalSetting")), Host.Object(VehicleSetting(vehicle + "InteractiveSetting")) } });
+            Host.Add("MelriRa.SettingDB", new { Settings = new[] { Host.Object(Player.GameAssets.LoadSetting("GameplaySetting")), Host.Object(Player.GameAssets.LoadSetting("GameLocalSetting")), Host.Object(VehicleSetting(vehicle + "InteractiveSetting")) } });
             // The garbage truck drives on by itself and changes lane on the two buttons (forward is up, action is down).
             var lanes = vehicle == "Garbagetruck";
             var controller = Controller = Host.Add("MelriRa.InteractiveController", new { AlwaysMoveForward = lanes });
@@ -110,7 +110,6 @@ namespace Evrofen.Tests
             Host.LinkVariable(Logic, "SettingName", Host.Add("VariableString", new { _value = vehicle + "InteractiveSetting" }));
             Host.LinkVariable(Logic, "Personage", Host.Add("VariableVSObject", new { _value = Host.Object(Vehicle) }));
             Host.LinkVariable(Logic, "Wheels", Host.Add("VariableArrayVSObject", new { _value = new[] { Host.Object(wheel) } }));
-            Host.Link(Logic, "CameraFollowMode", Host.Probe(90), "DataMessage");
             Host.Link(controller, "Movement", Logic, "Movement");
             Host.Link(controller, "PrepareBlockGameplay", Logic, "PrepareBlock");
 
@@ -434,8 +433,8 @@ namespace Evrofen.Tests
         /// <summary>
         /// The vehicle drives on the forward button, stops on its release and backs on a back movement; at each site
         /// the action button becomes usable and its click plays the task to its end (a cut-scene movement, a score and
-        /// the interactive Complete); the tutorial shows its two phases once, and the level completes after the last
-        /// site.
+        /// the interactive Complete) and the camera back to its pose; the tutorial shows its two phases once, and the level
+        /// completes after the last site.
         /// </summary>
         [Theory]
         [InlineData("Buldozer")]
@@ -474,7 +473,7 @@ namespace Evrofen.Tests
                 {
                     var site = sites[i];
                     level.Press(true);
-                    Assert.True(level.Until(() => level.Vehicle.transform.position.x >= site.transform.position.x - 0.5f, 10f), "reaches the site " + i + " " + level.Vehicle.transform.position + " " + site.transform.position);
+                    Assert.True(level.Until(() => level.Vehicle.transform.position.x >= site.transform.position.x - 0.5f, 10f), "reaches the site");
                     level.Press(false);
                     Assert.False(action.interactable);
                     var collider = site.GetComponentInChildren<Collider>();
@@ -492,7 +491,7 @@ namespace Evrofen.Tests
                 Assert.Equal(new[] { (0, true), (0, false), (1, true), (1, false) }, level.Events.OfType<GamePlay.InteractiveTutorialPhase>().Select(p => (p.Phase, p.State)));
             }
         }
-    
+
         /// <summary>
         /// The garbage truck drives on by itself and changes lane on the up and down buttons; catching the garbage in its
         /// lane scores and completes the task, the tutorial shows up and then down once, and the level completes after
