@@ -535,5 +535,45 @@ namespace Evrofen.Tests
                 Assert.Equal(new[] { (0, true), (0, false), (1, true), (1, false) }, level.Events.OfType<GamePlay.InteractiveTutorialPhase>().Select(p => (p.Phase, p.State)));
             }
         }
+    
+        /// <summary>
+        /// On an endless road (the camera follows the truck, passed blocks come round again) a caught garbage goes back to
+        /// the pool once: a garbage on the road never jumps to another place before the truck gets to it.
+        /// </summary>
+        [Fact]
+        public void Garbagetruck_CaughtGarbageIsNotHandedOutTwice()
+        {
+            using (var level = Level("Garbagetruck"))
+            {
+                var truck = level.Vehicle.transform;
+                var camera = Camera.main.transform;
+                // A narrow view, so that the passed blocks come round within a few seconds.
+                Camera.main.fieldOfView = 10f;
+                level.Run();
+                var placed = new Dictionary<GameObject, float>();
+                for (int frame = 0; frame < 60 * 20; frame++)
+                {
+                    camera.position = new Vector3(truck.position.x, camera.position.y, camera.position.z);
+                    foreach (var gone in placed.Keys.Where(g => !g.activeInHierarchy || !g.GetComponent<Collider>().enabled).ToList())
+                    {
+                        placed.Remove(gone);
+                    }
+                    foreach (var garbage in level.Sites().Where(g => g.GetComponent<Collider>().enabled))
+                    {
+                        if (placed.TryGetValue(garbage, out var x))
+                        {
+                            Assert.Equal(x, garbage.transform.position.x);
+                        }
+                        placed[garbage] = garbage.transform.position.x;
+                        if (garbage.transform.position.x <= truck.position.x)
+                        {
+                            level.Vehicle.SendMessage("OnTriggerEnter", garbage.GetComponent<Collider>());
+                        }
+                    }
+                    EngineLoop.Frame();
+                }
+                Assert.True(level.Count<GamePlay.AddScore>() >= 6);
+            }
+        }
     }
 }

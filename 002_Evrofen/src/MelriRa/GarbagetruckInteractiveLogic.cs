@@ -162,7 +162,7 @@ namespace MelriRa
           GameObject newObject = PoolObjectManager.Instance.Create(interactiveObject);
           newObject.name = interactiveObject.name;
           newObject.transform.position = newObjectPosition;
-          var collider = newObject.GetComponentInChildren<Collider>();
+          var collider = newObject.GetComponentInChildren<Collider>(true);
           // The collider is re-enabled because catching an object disables it before the object
           // goes back to the pool.
           collider.enabled = true;
@@ -275,6 +275,7 @@ namespace MelriRa
 
           GlobalEvent.BaseEvent<GameApp.MessageInterface.GamePlay.AddScore>.Call();
           PoolObjectManager.Instance.Destroy(obj.name, obj);
+          currentInteractiveObjects.RemoveAll(item => item.Key == obj);
           GlobalEvent.BaseEvent<GameApp.MessageInterface.GamePlay.Interactive.Complete>.Call();
         }, TaskManager.TaskPriorityEnum.Default);
       }
