@@ -433,8 +433,8 @@ namespace Evrofen.Tests
         /// <summary>
         /// The vehicle drives on the forward button, stops on its release and backs on a back movement; at each site
         /// the action button becomes usable and its click plays the task to its end (a cut-scene movement, a score and
-        /// the interactive Complete) and the camera back to its pose; the tutorial shows its two phases once, and the level
-        /// completes after the last site.
+        /// the interactive Complete) and the camera back to its pose; the tutorial shows its two phases once, the level
+        /// completes after the last site, and driving on, the sites come round again from the pool.
         /// </summary>
         [Theory]
         [InlineData("Buldozer")]
@@ -489,6 +489,18 @@ namespace Evrofen.Tests
                 EngineLoop.Run(0.5f);
                 Assert.Equal(1, level.Count<GameApp.MessageInterface.GUI.ShowCompleteWindow>());
                 Assert.Equal(new[] { (0, true), (0, false), (1, true), (1, false) }, level.Events.OfType<GamePlay.InteractiveTutorialPhase>().Select(p => (p.Phase, p.State)));
+
+                // On the endless road (a narrow view following the vehicle) the passed sites go back to the pool and the
+                // blocks that come round again get sites from it.
+                var camera = Camera.main;
+                camera.fieldOfView = 10f;
+                level.Press(true);
+                var reused = level.Until(() =>
+                {
+                    camera.transform.position = new Vector3(level.Vehicle.transform.position.x, camera.transform.position.y, camera.transform.position.z);
+                    return level.Sites().Any(s => sites.Contains(s) && s.transform.position.x > level.Vehicle.transform.position.x);
+                }, 20f);
+                Assert.True(reused, "a site comes round again");
             }
         }
 

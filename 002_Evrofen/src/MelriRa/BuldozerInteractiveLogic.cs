@@ -576,7 +576,7 @@ namespace MelriRa
 
         private void SetRobotTexture(GameObject robot)
         {
-            var renderer = robot.GetComponentInChildren<Renderer>();
+            var renderer = robot.GetComponentInChildren<Renderer>(true);
 
             if (_robotTextureIndicies.Count == 0)
             {
