@@ -361,8 +361,6 @@ namespace MelriRa
                 startPointDirection = -1;
                 personageAnimator.SetBool(_currentAnimationState = BACK_STATE, true);
             }
-            // Player movement stays off until the robot finishes leaving at the end of the queue.
-            GlobalEvent.BaseEvent<MovementMode>.Call(new MovementMode(false));
             // ^ MOVING
 
             personageAnimator.SetBool(BURY_STATE, true);
@@ -578,7 +576,7 @@ namespace MelriRa
 
         private void SetRobotTexture(GameObject robot)
         {
-            var renderer = robot.GetComponentInChildren<Renderer>();
+            var renderer = robot.GetComponentInChildren<Renderer>(true);
 
             if (_robotTextureIndicies.Count == 0)
             {
