@@ -81,12 +81,9 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>Activates or deactivates this object's components and those of its children that are active themselves.</summary>
         internal void PropagateActive(bool active)
         {
-            if (!_activeSelf)
-            {
-                return;
-            }
             foreach (var component in components.ToList())
             {
                 if (active)
@@ -100,7 +97,10 @@ namespace UnityEngine
             }
             foreach (var child in transform.children.ToList())
             {
-                child.gameObject.PropagateActive(active);
+                if (child.gameObject._activeSelf)
+                {
+                    child.gameObject.PropagateActive(active);
+                }
             }
         }
 
