@@ -47,9 +47,9 @@ public class Network : Singleton<Network>
         // Reset first, since Request short-circuits all calls while the type is None.
         _currentNetworkType = NetworkTypeEnum.Undefined;
 
+        int failed = 0;
         for (int i = 0; i < url.Length; i++)
         {
-            int index = i;
             Request(url[i], null, (result) =>
             {
                 // After one probe has succeeded, later replies are ignored so the callback fires
@@ -61,9 +61,9 @@ public class Network : Singleton<Network>
 
                 if (string.IsNullOrEmpty(result))
                 {
-                    // Only a failure of the last URL marks the network as None, even if earlier
-                    // probes are still pending; failures of other URLs leave it Undefined.
-                    if ((index == url.Length - 1))
+                    // Only when every URL has failed is the network None; until then a later
+                    // answer may still find it.
+                    if (++failed == url.Length)
                     {
                         _currentNetworkType = NetworkTypeEnum.None;
                         stopCheck();
