@@ -109,8 +109,8 @@ public class ExternalResourceManager : Singleton<ExternalResourceManager>
 		GlobalEvent.BaseEvent<LoadingExternalResource>.Call();
 		
 		// Overall progress is the sum of per-item progress divided by the item count, e.g. three
-		// items reporting 0.5, 1 and 0 give 0.5. This assumes the callback delivers increments,
-		// not running totals.
+		// items reporting 0.5, 1 and 0 give 0.5. Each item reports its running progress, so only
+		// its increase since its last report is added.
 		float commonProgress = ids.Count;
 		float currentProgress = 0.0f;
 		int completeCounter = 0;
@@ -132,19 +132,25 @@ public class ExternalResourceManager : Singleton<ExternalResourceManager>
 
 		foreach (var id in ids)
 		{
+			float itemProgress = 0f;
+			Action<float> localItemProgress = progress =>
+			{
+				localProgress(progress - itemProgress);
+				itemProgress = progress;
+			};
 			if (_resources.ContainsKey(id))
 			{
 				var resource = _resources[id];
 				switch (resource.ResourceType)
 				{
 					case ResourceEnumType.Text:
-						GetTextInternal(id, null, localProgress, localStop, (value, isCached) =>
+						GetTextInternal(id, null, localItemProgress, localStop, (value, isCached) =>
 						{
 							result.Invoke(id, value, isCached);
 						});
 						break;
 					case ResourceEnumType.Texture:
-						GetTextureInternal(id, null, localProgress, localStop, (value, isCached) =>
+						GetTextureInternal(id, null, localItemProgress, localStop, (value, isCached) =>
 						{
 							result.Invoke(id, value, isCached);
 						});
@@ -152,7 +158,7 @@ public class ExternalResourceManager : Singleton<ExternalResourceManager>
 					case ResourceEnumType.AssetBundle:
 						// Asset bundle results always report false for the cached flag, even when
 						// served from the cached hash.
-						GetAssetBundleInternal(id, null, localProgress, localStop, value =>
+						GetAssetBundleInternal(id, null, localItemProgress, localStop, value =>
 						{
 							result.Invoke(id, value, false);
 						});
@@ -528,11 +534,9 @@ public class ExternalResourceManager : Singleton<ExternalResourceManager>
 						if (!string.IsNullOrEmpty(rawText))
 						{
 							var hash = MelriRa.Utils.Security.StringToMD5Hash(rawText);
-							// The first character of the response is dropped before hashing, while
-							// the stored text is hashed whole. The response is still stored and
-							// returned in full, so hashes only match when the stored copy has a
-							// matching leading character.
-							var responseHash = MelriRa.Utils.Security.StringToMD5Hash(value.Substring(1));
+							// A leading byte order mark is dropped before hashing: the stored text is
+							// read back without it.
+							var responseHash = MelriRa.Utils.Security.StringToMD5Hash(value.TrimStart('\uFEFF'));
 							if (!MelriRa.Utils.Security.CompareHash(hash, responseHash))
 							{
 								// The stored copy is rewritten only when the content differs. The
@@ -592,7 +596,7 @@ public class ExternalResourceManager : Singleton<ExternalResourceManager>
 						if (!string.IsNullOrEmpty(rawText))
 						{
 							var hash = MelriRa.Utils.Security.StringToMD5Hash(rawText);
-							var responseHash = MelriRa.Utils.Security.StringToMD5Hash(value.Substring(1));
+							var responseHash = MelriRa.Utils.Security.StringToMD5Hash(value.TrimStart('\uFEFF'));
 							if (!MelriRa.Utils.Security.CompareHash(hash, responseHash))
 							{
 								CacheRawText(rawFileName, value);
@@ -724,7 +728,11 @@ public class ExternalResourceManager : Singleton<ExternalResourceManager>
 		// effect and the normal download path runs.
 		if (onlyFromCache && cachedHash != new Hash128())
 		{
-			loadAssetBundle.Invoke(cachedHash, result);
+			loadAssetBundle.Invoke(cachedHash, value =>
+			{
+				stop?.Invoke();
+				result.Invoke(value);
+			});
 			return;
 		}
 
@@ -751,7 +759,11 @@ public class ExternalResourceManager : Singleton<ExternalResourceManager>
 			// back and nothing was cached; the bundle is then requested with that hash.
 			if (isFromCache)
 			{
-				loadAssetBundle.Invoke(cachedHash, result);
+				loadAssetBundle.Invoke(cachedHash, value =>
+				{
+					stop?.Invoke();
+					result.Invoke(value);
+				});
 			}
 			else
 			{

@@ -105,6 +105,7 @@ namespace Evrofen.Tests
         private readonly HttpListener _listener = new HttpListener();
         public readonly string Url;
         public readonly ConcurrentQueue<string> Requests = new ConcurrentQueue<string>();
+        public readonly HashSet<string> InHalves = new HashSet<string>();
         public readonly Dictionary<string, Func<HttpListenerRequest, string, byte[]>> Routes = new Dictionary<string, Func<HttpListenerRequest, string, byte[]>>();
 
         public TestServer()
@@ -149,7 +150,15 @@ namespace Evrofen.Tests
                 context.Response.ContentLength64 = answer.Length;
                 if (context.Request.HttpMethod != "HEAD")
                 {
-                    context.Response.OutputStream.Write(answer, 0, answer.Length);
+                    // A path in InHalves sends half of its answer, then the rest a moment later.
+                    var half = InHalves.Contains(path) ? answer.Length / 2 : 0;
+                    context.Response.OutputStream.Write(answer, 0, half);
+                    context.Response.OutputStream.Flush();
+                    if (half > 0)
+                    {
+                        Thread.Sleep(200);
+                    }
+                    context.Response.OutputStream.Write(answer, half, answer.Length - half);
                 }
                 context.Response.Close();
             }

@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.Networking (the Unity engine is not available here): UnityWebRequest does real HTTP through
 // System.Net.Http on a worker task; the frame loop polls isDone, and the result (status, headers, body, error) is taken
-// over on the first poll after the response came. Downloaded images keep only their size (PNG/JPEG headers are read),
+// over on the first poll after the response came; downloadProgress follows the bytes received. Downloaded images keep only their size (PNG/JPEG headers are read),
 // audio only its length (WAV headers are read), and bundles are read in the stand-in format of AssetBundle.cs.
 using System;
 using System.Collections.Generic;
@@ -51,9 +51,11 @@ namespace UnityEngine.Networking
             }
         }
 
+        private volatile float _progress;
+
         public float downloadProgress
         {
-            get { return isDone ? 1f : 0f; }
+            get { return isDone ? 1f : _progress; }
         }
 
         public static UnityWebRequest Get(string uri)
@@ -101,7 +103,7 @@ namespace UnityEngine.Networking
             }
             else
             {
-                _task = Http.Send(method, url, uploadHandler?.data, uploadHandler?.contentType, timeout);
+                _task = Http.Send(method, url, uploadHandler?.data, uploadHandler?.contentType, timeout, received => _progress = received);
             }
             return new UnityWebRequestAsyncOperation(this);
         }
@@ -290,7 +292,8 @@ namespace UnityEngine.Networking
             public Dictionary<string, string> Headers;
         }
 
-        internal static Task<Response> Send(string method, string url, byte[] body, string contentType, int timeoutSeconds)
+        /// <summary>The body is read in parts; progress hears the share received so far when the length is known.</summary>
+        internal static Task<Response> Send(string method, string url, byte[] body, string contentType, int timeoutSeconds, Action<float> progress = null)
         {
             return Task.Run(async () =>
             {
@@ -303,7 +306,7 @@ namespace UnityEngine.Networking
                         message.Content = new ByteArrayContent(body);
                         message.Content.Headers.TryAddWithoutValidation("Content-Type", contentType ?? "application/octet-stream");
                     }
-                    using (var answer = await client.SendAsync(message, cancel.Token))
+                    using (var answer = await client.SendAsync(message, HttpCompletionOption.ResponseHeadersRead, cancel.Token))
                     {
                         var headers = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
                         foreach (var header in answer.Headers.Concat(answer.Content.Headers))
@@ -314,7 +317,7 @@ namespace UnityEngine.Networking
                         {
                             Status = (long)answer.StatusCode,
                             Reason = answer.ReasonPhrase,
-                            Body = await answer.Content.ReadAsByteArrayAsync(),
+                            Body = await Read(answer.Content, progress, cancel.Token),
                             Headers = headers
                         };
                     }
@@ -328,6 +331,26 @@ namespace UnityEngine.Networking
                     return new Response { Error = e is HttpRequestException ? "Cannot connect to destination host" : e.Message };
                 }
             });
+        }
+
+        private static async Task<byte[]> Read(HttpContent content, Action<float> progress, CancellationToken cancel)
+        {
+            var length = content.Headers.ContentLength ?? 0;
+            var body = new System.IO.MemoryStream();
+            var buffer = new byte[8192];
+            using (var stream = await content.ReadAsStreamAsync(cancel))
+            {
+                int read;
+                while ((read = await stream.ReadAsync(buffer, 0, buffer.Length, cancel)) > 0)
+                {
+                    body.Write(buffer, 0, read);
+                    if (progress != null && length > 0)
+                    {
+                        progress((float)body.Length / length);
+                    }
+                }
+            }
+            return body.ToArray();
         }
 
         /// <summary>A blank texture of the image's size; 8x8 when the bytes are no PNG or JPEG image.</summary>
