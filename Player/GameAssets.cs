@@ -44,10 +44,13 @@ namespace Player
             }
         }
 
-        /// <summary>The Setting asset of that name, from Settings/&lt;assetName&gt;.json.</summary>
+        /// <summary>Settings that the game refreshes from Unity's remote settings (SettingDB's Load, GamesLocalization's Update).</summary>
+        private static readonly string[] RemoteSettingNames = { "GameGlobalSetting", "ExternalResourcesSetting", "ABTestSetting" };
+
+        /// <summary>The Setting asset of that name, from Settings/&lt;assetName&gt;.json; a RemoteSetting for the remote ones.</summary>
         public static Setting LoadSetting(string assetName)
         {
-            var setting = ScriptableObject.CreateInstance<Setting>();
+            var setting = Array.IndexOf(RemoteSettingNames, assetName) >= 0 ? ScriptableObject.CreateInstance<RemoteSetting>() : ScriptableObject.CreateInstance<Setting>();
             JsonUtility.FromJsonOverwrite(File.ReadAllText(Path.Combine(DataFolder, "Settings", assetName + ".json")), setting);
             setting.name = assetName;
             return setting;

@@ -59,7 +59,17 @@ namespace CUDLR
                 {
                     foreach (var method in type.GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static))
                     {
-                        foreach (CommandAttribute attribute in method.GetCustomAttributes(typeof(CommandAttribute), false))
+                        object[] attributes;
+                        try
+                        {
+                            attributes = method.GetCustomAttributes(typeof(CommandAttribute), false);
+                        }
+                        catch (TypeLoadException)
+                        {
+                            // A method of another library whose attribute types this runtime cannot load.
+                            continue;
+                        }
+                        foreach (CommandAttribute attribute in attributes)
                         {
                             if (string.Equals(attribute.m_command, name, StringComparison.OrdinalIgnoreCase))
                             {
