@@ -1,7 +1,9 @@
 // Stand-in for UnityEngine.AssetBundle (the Unity engine is not available here). A stand-in bundle is a UTF-8 JSON file
 // that lists text assets by name: { "assets": { "levels.txt": "text of the asset", ... } }. Its assets load as
 // TextAssets named by the listed name; LoadAsset finds them by that name or by the file name without its folder and
-// extension, ignoring case. Other bytes do not load (null, as Unity gives for data that is no bundle).
+// extension, ignoring case. ScriptableObject assets are listed under "objects" by name, each with its full type name and
+// its fields in JsonUtility's form: { "objects": { "Chinese": { "type": "Evrofen.Localization.LocalizationData",
+// "data": { ... } } } }. Other bytes do not load (null, as Unity gives for data that is no bundle).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,6 +15,7 @@ namespace UnityEngine
     {
         private readonly Dictionary<string, string> _texts = new Dictionary<string, string>();
         private readonly List<Object> _loaded = new List<Object>();
+        private readonly List<Object> _objects = new List<Object>();
 
         public static AssetBundle LoadFromFile(string path)
         {
@@ -49,6 +52,21 @@ namespace UnityEngine
                     bundle._texts[asset.Name] = (string)asset.Value;
                 }
             }
+            if (root["objects"] is JObject objects)
+            {
+                foreach (var entry in objects.Properties())
+                {
+                    var typeName = (string)entry.Value["type"];
+                    var type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(typeName)).FirstOrDefault(t => t != null);
+                    var asset = ScriptableObject.CreateInstance(type);
+                    if (asset != null)
+                    {
+                        JsonUtility.FromJsonOverwrite(entry.Value["data"]?.ToString() ?? "{}", asset);
+                        asset.name = entry.Name;
+                        bundle._objects.Add(asset);
+                    }
+                }
+            }
             return bundle;
         }
 
@@ -72,7 +90,7 @@ namespace UnityEngine
         public Object LoadAsset(string name)
         {
             var key = Find(name);
-            return key == null ? null : Load(key);
+            return key == null ? _objects.FirstOrDefault(o => string.Equals(o.name, name, StringComparison.OrdinalIgnoreCase)) : Load(key);
         }
 
         public T LoadAsset<T>(string name) where T : Object
@@ -82,7 +100,7 @@ namespace UnityEngine
 
         public Object[] LoadAllAssets()
         {
-            return _texts.Keys.Select(k => (Object)Load(k)).ToArray();
+            return _texts.Keys.Select(k => (Object)Load(k)).Concat(_objects).ToArray();
         }
 
         public T[] LoadAllAssets<T>() where T : Object
@@ -101,12 +119,13 @@ namespace UnityEngine
         {
             if (unloadAllLoadedObjects)
             {
-                foreach (var asset in _loaded)
+                foreach (var asset in _loaded.Concat(_objects))
                 {
                     Destroy(asset);
                 }
             }
             _loaded.Clear();
+            _objects.Clear();
             _texts.Clear();
         }
     }

@@ -54,6 +54,9 @@ namespace Evrofen.Tests
                 host.Link(loading, "Start", host.Probe(1), "EmptyMessage");
                 host.Link(loading, "Progress", host.Probe(2), "DataMessage");
                 host.Link(loading, "Stop", host.Probe(3), "EmptyMessage");
+                var send = host.Add("MelriRa.SendLoadingExternalResourceMessage");
+                ServiceFixture.Trigger(host, 100, send, "Start");
+                ServiceFixture.Trigger(host, 101, send, "Stop");
                 var loaded = new Dictionary<string, object>();
                 host.Run();
                 GlobalEvent.Instance.Subscribe<ExternalResourceManager.ResourcesLoaded>(r => loaded.Add(r.Id, r.Data));
@@ -94,6 +97,66 @@ namespace Evrofen.Tests
                 manager.GetText("info", (text, cached) => answers.Add(text));
                 Assert.True(ServiceFixture.FramesUntil(() => answers.Count == 6));
                 Assert.Equal("text v2", File.ReadAllText(cachedInfo));
+
+                // Other loaders report through the same messages.
+                ServiceFixture.Fire(100);
+                ServiceFixture.Fire(101);
+                Assert.Equal(new[] { 7, 7 }, new[] { host.Count(1), host.Count(3) });
+            }
+        }
+
+        [Fact]
+        public void GamesLocalization_DownloadsALanguageBundleCachesAndDeletesItAndFallsBackWhenADownloadFails()
+        {
+            ServiceFixture.FreshApp();
+            using (var server = new TestServer())
+            using (var host = new DiagramHost())
+            {
+                var chinese = "{\"objects\":{\"Chinese\":{\"type\":\"Evrofen.Localization.LocalizationData\",\"data\":"
+                    + "{\"Tags\":[{\"Name\":\"Play\",\"ResourceType\":0}],\"Languages\":[{\"Name\":\"Chinese\",\"Resources\":[{\"Tag\":\"Play\",\"StringData\":\"Kaishi\"}]}]}}}}";
+                server.Text("AssetBundles/Android/chinese", chinese).Text("AssetBundles/Android/chinese.manifest", string.Format(Manifest, "00000000000000000000000000000abc"));
+                var languages = "{\"ExternalLanguages\":[{\"Id\":8,\"Url\":\"chinese\"},{\"Id\":9,\"Url\":\"greek\"}]}";
+                ServiceFixture.SettingDB(host, ServiceFixture.Setting("GameLocalSetting"), ServiceFixture.Setting("GameGlobalSetting", "Languages", languages),
+                    ServiceFixture.Setting("ExternalResourcesSetting", "AssetBundleUrl", server.Url + "AssetBundles/{0}/{1}"));
+                var start = host.Add("StartElement");
+                var info = ScriptableObject.CreateInstance<ExternalResourcesInfo>();
+                info.Resources = new ExternalResourcesInfo.ExternalResourceInfo[0];
+                var resources = host.Add("MelriRa.ExternalResources", new { Resources = host.Object(info) });
+                var localization = host.Add("MelriRa.GamesLocalization", new
+                {
+                    DefaultLocalization = host.Object(Player.GameAssets.LoadLocalization()),
+                    AutoDetectLanguage = false,
+                    LocalizationRules = Enumerable.Range(0, 11).Select(i => new { LocalizationId = i, Languages = new int[0] }).ToArray()
+                });
+                host.Link(start, "DoStart", resources, "Prepare", 0);
+                host.Link(start, "DoStart", localization, "Prepare", 1);
+                host.Run();
+                Func<string> play = () => ((KeyValuePair<string, Font>)Evrofen.Localization.GameLocalization.Instance.GetResourceByTag("Play")).Key;
+                Func<string> states = () =>
+                {
+                    var text = "";
+                    GlobalEvent.BaseEvent<MelriRa.GamesLocalization.GetLanguagesState>.Call(new MelriRa.GamesLocalization.GetLanguagesState(list =>
+                        text = string.Join(",", list.Skip(8).Select(l => (l.IsDefault ? "D" : "") + (l.IsChached ? "C" : "") + (l.IsSoon ? "S" : "")))));
+                    return text;
+                };
+                Assert.Equal("Play", play());
+                Assert.Equal(",,S", states());
+                var failed = new List<int>();
+                GlobalEvent.Instance.Subscribe<MelriRa.GamesLocalization.ErrorDownloadLanguage>(e => failed.Add(e.LanguageId));
+
+                GlobalEvent.BaseEvent<MelriRa.GamesLocalization.SetLanguage>.Call(new MelriRa.GamesLocalization.SetLanguage(8));
+                Assert.True(ServiceFixture.FramesUntil(() => play() == "Kaishi"));
+                Assert.Equal("C,,S", states());
+
+                // A language that does not download: the built-in first language is applied.
+                GlobalEvent.BaseEvent<MelriRa.GamesLocalization.SetLanguage>.Call(new MelriRa.GamesLocalization.SetLanguage(9));
+                ServiceFixture.FramesUntil(() => failed.Count == 1);
+                host.Errors.Clear();
+                Assert.Equal(new[] { 9 }, failed);
+                Assert.Equal("Play", play());
+
+                GlobalEvent.BaseEvent<MelriRa.GamesLocalization.DeleteLanguage>.Call(new MelriRa.GamesLocalization.DeleteLanguage(8));
+                Assert.Equal(",,S", states());
             }
         }
     }
