@@ -124,7 +124,9 @@ namespace Evrofen.Tests
                 Assert.True(ServiceFixture.FramesUntil(() => alerts.Count == 1));
                 Assert.Equal(new[] { "Play" }, alerts);
                 Assert.Equal(1, host.Count(4));
-                // Online again: the polling ends.
+                // Online again: the polling ends (once the check's other request has been answered).
+                Thread.Sleep(200);
+                EngineLoop.Frame();
                 requests = server.Requests.Count;
                 EngineLoop.Run(3f);
                 Thread.Sleep(100);
