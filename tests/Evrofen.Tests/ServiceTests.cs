@@ -90,11 +90,14 @@ namespace Evrofen.Tests
                 host.Link(ads, "Complete", host.Probe(1), "EmptyMessage");
                 Online(server);
                 host.Run();
+                var stages = new List<GameApp.MessageInterface.LaunchProgress.StageTypeEnum>();
+                GlobalEvent.Instance.Subscribe<GameApp.MessageInterface.LaunchProgress>(p => stages.Add(p.StageType));
                 ServiceFixture.Fire(100);
                 EngineLoop.Run(1.9f);
                 Assert.Equal(0, host.Count(1));
                 EngineLoop.Run(0.2f);
                 Assert.Equal(1, host.Count(1));
+                Assert.Equal(new[] { GameApp.MessageInterface.LaunchProgress.StageTypeEnum.Ads, GameApp.MessageInterface.LaunchProgress.StageTypeEnum.Other }, stages);
                 // The country is not known yet: ads for children, no consent.
                 Assert.Equal(Appodeal.INTERSTITIAL, Appodeal.InitializedTypes);
                 Assert.True(Appodeal.ChildDirectedTreatment);
@@ -105,6 +108,7 @@ namespace Evrofen.Tests
                 GameApp.Instance.GameSave.UnlockLevels = true;
                 ServiceFixture.Fire(100);
                 Assert.Equal(2, host.Count(1));
+                Assert.Equal(3, stages.Count);
                 Assert.Equal("crossPromoMode", Appodeal.SegmentFilters.Keys.Single());
                 Appodeal.SetLoadedForTest(Appodeal.INTERSTITIAL, true);
                 Assert.False(GameApp.Instance.AdsWrapper.IsLoaded);
