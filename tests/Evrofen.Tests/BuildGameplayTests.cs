@@ -394,7 +394,7 @@ namespace Evrofen.Tests
                 Assert.True(Singleton<GameDataStorage>.Instance.Load<GameApp.GameSaveStorage>().TutorialWasShowed);
             }
 
-            using (var host = new DiagramHost(restart: true))
+            using (var host = new DiagramHost(DiagramHost.Start.Restart))
             {
                 Singleton<GameApp>.Instance.GameInternal.CurrentLevelName = LevelName;
                 var level = BuildLevel(host);
@@ -449,7 +449,7 @@ namespace Evrofen.Tests
                 Assert.True(Singleton<GameDataStorage>.Instance.Load<GameApp.GameSaveStorage>().GetLevelData(LevelName).IntroWasShowed);
             }
 
-            using (var host = new DiagramHost(restart: true))
+            using (var host = new DiagramHost(DiagramHost.Start.Restart))
             {
                 Singleton<GameApp>.Instance.GameInternal.CurrentLevelName = LevelName;
                 var level = new Level();

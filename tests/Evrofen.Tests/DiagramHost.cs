@@ -28,11 +28,24 @@ namespace Evrofen.Tests
         public readonly List<DiagramController.ObjectLinkData> Objects = new List<DiagramController.ObjectLinkData>();
         public DiagramController Controller;
 
-        /// <param name="restart">The program starts again on the same device: the saved data of the last host stays.</param>
-        public DiagramHost(bool restart = false)
+        /// <summary>How the scene that a host loads comes to run.</summary>
+        public enum Start
+        {
+            /// <summary>A first start of the program on a new device.</summary>
+            FirstStart,
+            /// <summary>The program starts again on the same device: the saved data of the last host stays.</summary>
+            Restart,
+            /// <summary>The program goes on and loads another scene: its state and saved data stay.</summary>
+            NextScene
+        }
+
+        public DiagramHost(Start start = Start.FirstStart)
         {
             EngineLoop.Reset();
-            NewProgramStart(restart);
+            if (start != Start.NextScene)
+            {
+                NewProgramStart(start == Start.Restart);
+            }
             Application.writeLogToConsole = false;
             Application.logMessageReceived += OnLog;
         }

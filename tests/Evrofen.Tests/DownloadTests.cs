@@ -32,10 +32,10 @@ namespace Evrofen.Tests
         [Fact]
         public void ExternalResources_LoadTheStartPackWithProgressAndServeTheCacheWhenADownloadFails()
         {
-            ServiceFixture.FreshApp();
             using (var server = new TestServer())
             using (var host = new DiagramHost())
             {
+                ServiceFixture.FreshApp();
                 server.Text("info.txt", "text v1").Bytes("pic.png", new Texture2D(3, 2).EncodeToPNG())
                     .Text("levels", "{ \"assets\": { \"intro.txt\": \"first level\" } }").Text("levels.manifest", string.Format(Manifest, "0123456789abcdef0123456789abcdef"));
                 server.InHalves.Add("info.txt");
@@ -108,10 +108,10 @@ namespace Evrofen.Tests
         [Fact]
         public void GamesLocalization_DownloadsALanguageBundleCachesAndDeletesItAndFallsBackWhenADownloadFails()
         {
-            ServiceFixture.FreshApp();
             using (var server = new TestServer())
             using (var host = new DiagramHost())
             {
+                ServiceFixture.FreshApp();
                 var chinese = "{\"objects\":{\"Chinese\":{\"type\":\"Evrofen.Localization.LocalizationData\",\"data\":"
                     + "{\"Tags\":[{\"Name\":\"Play\",\"ResourceType\":0}],\"Languages\":[{\"Name\":\"Chinese\",\"Resources\":[{\"Tag\":\"Play\",\"StringData\":\"Kaishi\"}]}]}}}}";
                 server.Text("AssetBundles/Android/chinese", chinese).Text("AssetBundles/Android/chinese.manifest", string.Format(Manifest, "00000000000000000000000000000abc"));

@@ -24,10 +24,10 @@ namespace Evrofen.Tests
         [Fact]
         public void Network_GetPostHeadAndTheConnectionCheckOverSeveralUrls()
         {
-            ServiceFixture.FreshApp();
             using (var server = new TestServer())
             using (var host = new DiagramHost())
             {
+                ServiceFixture.FreshApp();
                 server.Text("text", "hello").Text("size", "12345");
                 server.Routes["echo"] = (request, body) => System.Text.Encoding.UTF8.GetBytes(request.ContentType.Split(';')[0] + ":" + body);
                 // The first URL answers late, the last one fails at once: the check must still end once, on WiFi.
@@ -88,10 +88,10 @@ namespace Evrofen.Tests
         [Fact]
         public void InternetChecking_PollsWhileOfflineAndOffersARestartOnceTheConnectionIsBack()
         {
-            ServiceFixture.FreshApp();
             using (var server = new TestServer())
             using (var host = new DiagramHost())
             {
+                ServiceFixture.FreshApp();
                 ServiceFixture.SettingDB(host, ServiceFixture.Setting("GameLocalSetting", "CheckingConnectionUrl", server.Url + "ok", "CheckingConnectionUrl2", server.Url + "ok", "InternetCheckingPeriod", "1"));
                 var check = Check(host);
                 var internet = host.Add("MelriRa.InternetChecking", new { InternetRespawnTag = new { Tag = "Play" } });
@@ -138,9 +138,9 @@ namespace Evrofen.Tests
         [Fact]
         public void UseMobileRequest_AsksTheUserAndAfterDontAskAnswersFromTheSavedChoice()
         {
-            ServiceFixture.FreshApp();
             using (var host = new DiagramHost())
             {
+                ServiceFixture.FreshApp();
                 ServiceFixture.SettingDB(host, ServiceFixture.Setting("GameLocalSetting"));
                 host.Add("MelriRa.MobileQuestionHandler", new { QuestionTag = new { Tag = "Play" } });
                 var request = host.Add("MelriRa.UseMobileRequestMessage");

@@ -24,16 +24,6 @@ namespace Evrofen.Tests
     /// </summary>
     internal static class ServiceFixture
     {
-        static ServiceFixture()
-        {
-            // This run's saved data and caches stay apart from other runs on the machine (the stand-in's default
-            // folder under the system's temp folder is shared by them).
-            if (Environment.GetEnvironmentVariable("EVROFEN_DATA") == null)
-            {
-                Application.dataFolder = Path.Combine(AppContext.BaseDirectory, "EvrofenData");
-            }
-        }
-
         public static void FreshApp()
         {
             foreach (var type in new[] { typeof(Singleton<GameApp>), typeof(Singleton<Network>), typeof(Singleton<ExternalResourceManager>) })

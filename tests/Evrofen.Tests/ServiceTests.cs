@@ -34,10 +34,10 @@ namespace Evrofen.Tests
         [Fact]
         public void Ads_TheLaunchWaitsForLoadedAdsWhichShowCloseAndReward()
         {
-            ServiceFixture.FreshApp();
             using (var server = new TestServer())
             using (var host = new DiagramHost())
             {
+                ServiceFixture.FreshApp();
                 GameApp.Instance.UserPermission.Country = GameApp.ContryTypeEnum.OTHER;
                 ServiceFixture.SettingDB(host, ServiceFixture.Setting("GameLocalSetting"));
                 var ads = host.Add("MelriRa.GamesAds", new { WaitLoadingTimeout = 5f, AdsType = new { _mask = -1 } });
@@ -80,10 +80,10 @@ namespace Evrofen.Tests
         [Fact]
         public void Ads_TheLaunchWaitEndsAtItsLimitAndUnlockedLevelsGetNoAds()
         {
-            ServiceFixture.FreshApp();
             using (var server = new TestServer())
             using (var host = new DiagramHost())
             {
+                ServiceFixture.FreshApp();
                 ServiceFixture.SettingDB(host, ServiceFixture.Setting("GameLocalSetting"));
                 var ads = host.Add("MelriRa.GamesAds", new { WaitLoadingTimeout = 2f, AdsType = new { _mask = 1 << (int)AdsTypeEnum.INTERSTITIAL } });
                 ServiceFixture.Trigger(host, 100, ads, "Prepare");
@@ -118,10 +118,10 @@ namespace Evrofen.Tests
         [Fact]
         public void Analytics_GameMessagesBecomeEventsAndConsentIsRespected()
         {
-            ServiceFixture.FreshApp();
-            GameApp.Instance.UserPermission.Country = GameApp.ContryTypeEnum.OTHER;
             using (var host = new DiagramHost())
             {
+                ServiceFixture.FreshApp();
+                GameApp.Instance.UserPermission.Country = GameApp.ContryTypeEnum.OTHER;
                 ServiceFixture.SettingDB(host, ServiceFixture.Setting("GameLocalSetting", "YandexApiKey", "metrica-key"));
                 var analytics = host.Add("MelriRa.GamesAnalytics");
                 host.Link(host.Add("StartElement"), "DoStart", analytics, "Prepare");
@@ -138,7 +138,7 @@ namespace Evrofen.Tests
             }
 
             // The handlers of a later scene, with analytics on.
-            using (var host = new DiagramHost())
+            using (var host = new DiagramHost(DiagramHost.Start.NextScene))
             {
                 ServiceFixture.SettingDB(host, ServiceFixture.Setting("GameLocalSetting"));
                 host.Add("MelriRa.BaseAnalyticsEventHandler");
@@ -156,10 +156,10 @@ namespace Evrofen.Tests
             }
 
             // An EU user who did not agree: no GameAnalytics, no location; one who disabled data collection: nothing.
-            ServiceFixture.FreshApp();
-            GameApp.Instance.UserPermission.Country = GameApp.ContryTypeEnum.GDPR;
             using (var host = new DiagramHost())
             {
+                ServiceFixture.FreshApp();
+                GameApp.Instance.UserPermission.Country = GameApp.ContryTypeEnum.GDPR;
                 ServiceFixture.SettingDB(host, ServiceFixture.Setting("GameLocalSetting", "YandexApiKey", "metrica-key"));
                 var analytics = host.Add("MelriRa.GamesAnalytics");
                 ServiceFixture.Trigger(host, 100, analytics, "Prepare");
@@ -186,10 +186,10 @@ namespace Evrofen.Tests
         [Fact]
         public void Push_OpenedPushDataReachesAnalyticsAndTheGameButNotForCoppaCountries()
         {
-            ServiceFixture.FreshApp();
-            GameApp.Instance.UserPermission.Country = GameApp.ContryTypeEnum.OTHER;
             using (var host = new DiagramHost())
             {
+                ServiceFixture.FreshApp();
+                GameApp.Instance.UserPermission.Country = GameApp.ContryTypeEnum.OTHER;
                 ServiceFixture.SettingDB(host, ServiceFixture.Setting("GameLocalSetting", "YandexApiKey", "metrica-key", "OneSignalKey", "push-key"));
                 var start = host.Add("StartElement");
                 var analytics = host.Add("MelriRa.GamesAnalytics");
@@ -209,10 +209,10 @@ namespace Evrofen.Tests
                 Assert.Equal("PushOpened(PushCampainID=spring)", Reported());
             }
 
-            ServiceFixture.FreshApp();
-            GameApp.Instance.UserPermission.Country = GameApp.ContryTypeEnum.COPPA;
             using (var host = new DiagramHost())
             {
+                ServiceFixture.FreshApp();
+                GameApp.Instance.UserPermission.Country = GameApp.ContryTypeEnum.COPPA;
                 ServiceFixture.SettingDB(host, ServiceFixture.Setting("GameLocalSetting"));
                 var start = host.Add("StartElement");
                 var push = host.Add("MelriRa.GamesPushNotification");
@@ -229,10 +229,10 @@ namespace Evrofen.Tests
         [Fact]
         public void CountryDetector_SetsGdprCoppaOrOtherFromTheCountryServiceAndUndefinedWhenItFails()
         {
-            ServiceFixture.FreshApp();
             using (var server = new TestServer())
             using (var host = new DiagramHost())
             {
+                ServiceFixture.FreshApp();
                 var country = "";
                 server.Routes["country"] = (request, body) => country == null ? null : System.Text.Encoding.UTF8.GetBytes(country);
                 ServiceFixture.SettingDB(host, ServiceFixture.Setting("GameLocalSetting", "CountryDetectUrl", server.Url + "country"));
@@ -271,10 +271,10 @@ namespace Evrofen.Tests
             var permissions = new[] { (int)PermissionRequest.AndroidPermission.RECORD_AUDIO, (int)PermissionRequest.AndroidPermission.ACCESS_FINE_LOCATION };
             foreach (var refused in new[] { "", "android.permission.RECORD_AUDIO" })
             {
-                ServiceFixture.FreshApp();
-                AndroidPermissionsManager.SetGrantedForTest(refused, false);
                 using (var host = new DiagramHost())
                 {
+                    ServiceFixture.FreshApp();
+                    AndroidPermissionsManager.SetGrantedForTest(refused, false);
                     var request = host.Add("MelriRa.PermissionRequest", new { RequiredPermission = permissions });
                     host.Link(request, "RequiredPermit", host.Probe(1), "EmptyMessage");
                     host.Link(request, "RequiredNotPermit", host.Probe(2), "EmptyMessage");
@@ -302,9 +302,9 @@ namespace Evrofen.Tests
         [Fact]
         public void PlayTimeAndABTest_PlayTimeIsSavedEachPeriodAndTheUsersGroupPicksTheMonetization()
         {
-            ServiceFixture.FreshApp();
             using (var host = new DiagramHost())
             {
+                ServiceFixture.FreshApp();
                 var variants = "{\"Variants\":[{\"UseAds\":true,\"FreeLevels\":2,\"RewardLevels\":1,\"PaidLevels\":1},{\"UseAds\":false,\"FreeLevels\":1,\"RewardLevels\":0,\"PaidLevels\":2}]}";
                 var config = "{\"Id\":4,\"TestingGroups\":[{\"Id\":3,\"Variant\":2},{\"Id\":5,\"Variant\":1}]}";
                 ServiceFixture.SettingDB(host, ServiceFixture.Setting("GameLocalSetting"), ServiceFixture.Setting("ABTestSetting", "ABTestVariants", variants, "ABTestConfig", config));
@@ -339,9 +339,9 @@ namespace Evrofen.Tests
         [Fact]
         public void CUDLR_ConsoleCommandsSwitchTheServicesAndSetTheABTestGroup()
         {
-            ServiceFixture.FreshApp();
             using (var host = new DiagramHost())
             {
+                ServiceFixture.FreshApp();
                 ServiceFixture.SettingDB(host, ServiceFixture.Setting("GameLocalSetting"));
                 host.Add("MelriRa.CUDLRWrapper");
                 host.Run();
@@ -367,14 +367,14 @@ namespace Evrofen.Tests
         [Fact]
         public void Display_FrameRateQualityGuiScaleAndTheRenderTextureFile()
         {
-            ServiceFixture.FreshApp();
-            GameApp.Instance.GameSetting.Quality = GameApp.QualityLevelEnum.Medium;
             var width = Screen.width;
             Screen.width = 2400;
             try
             {
                 using (var host = new DiagramHost())
                 {
+                    ServiceFixture.FreshApp();
+                    GameApp.Instance.GameSetting.Quality = GameApp.QualityLevelEnum.Medium;
                     ServiceFixture.SettingDB(host, ServiceFixture.Setting("GameLocalSetting", "AspectForApplyCoefficient", "1.8", "GUIScaleCoefficient", "1.25"));
                     var receiver = new GameObject("Ground");
                     var renderer = new GameObject("Mesh", typeof(Renderer));
@@ -415,9 +415,9 @@ namespace Evrofen.Tests
         [Fact]
         public void NativeWrapper_SharesMailsAndOpensStoreLinks()
         {
-            ServiceFixture.FreshApp();
             using (var host = new DiagramHost())
             {
+                ServiceFixture.FreshApp();
                 var email = ServiceFixture.Setting("GameLocalSetting").Parameters.First(p => p.Name == "ConnectEmail").DefaultValue;
                 ServiceFixture.SettingDB(host, ServiceFixture.Setting("GameLocalSetting"));
                 host.Run();
