@@ -48,6 +48,45 @@ namespace Player
             return go;
         }
 
+        /// <summary>A button whose label shows the localized text of that tag.</summary>
+        public GameObject Button(string name, Transform parent, string tag)
+        {
+            var go = Button(name, parent);
+            LocalizedText(go.transform.Find("Text").gameObject, tag);
+            return go;
+        }
+
+        /// <summary>A text widget; with a tag its text follows the localization.</summary>
+        public GameObject Text(string name, Transform parent, string tag = null)
+        {
+            var go = Object(name, parent, true, typeof(RectTransform), typeof(UnityEngine.UI.Text));
+            if (tag != null)
+            {
+                LocalizedText(go, tag);
+            }
+            return go;
+        }
+
+        /// <summary>A toggle with its label.</summary>
+        public static GameObject Toggle(string name, Transform parent)
+        {
+            var go = Object(name, parent, true, typeof(UnityEngine.UI.Image), typeof(UnityEngine.UI.Toggle));
+            Object("Text", go.transform, true, typeof(UnityEngine.UI.Text));
+            return go;
+        }
+
+        /// <summary>A ScrollSnap carousel, paged through its content by the two buttons; the result is the content.</summary>
+        public static Transform Carousel(string name, Transform parent, GameObject previous, GameObject next)
+        {
+            var go = Object(name, parent, true, typeof(RectTransform), typeof(UnityEngine.UI.ScrollRect), typeof(UnityEngine.UI.Extensions.ScrollSnap));
+            var content = Object("Content", go.transform, true, typeof(RectTransform));
+            go.GetComponent<UnityEngine.UI.ScrollRect>().content = content.GetComponent<RectTransform>();
+            var snap = go.GetComponent<UnityEngine.UI.Extensions.ScrollSnap>();
+            snap.prevButton = previous.GetComponent<UnityEngine.UI.Button>();
+            snap.nextButton = next.GetComponent<UnityEngine.UI.Button>();
+            return content.transform;
+        }
+
         /// <summary>A window: a panel with the CanvasGroup that AbstractWindowElement fades; transparent and closed to input until opened.</summary>
         public static GameObject Window(string name, Transform parent)
         {

@@ -22,16 +22,17 @@ namespace Evrofen.Tests
                 Assert.True(loading.GetComponent<CanvasGroup>().alpha > 0f);
                 Assert.Equal("Loading...", loadingText.text);
                 // The launch asks the country service over real HTTP, so frames go on in real time until it
-                // has answered and the main screen is open.
+                // has answered and the main screen is shown; offline, the no-internet alert stands over it.
                 var main = GameObject.Find("Canvas/MainScreen").GetComponent<CanvasGroup>();
+                var alert = GameObject.Find("Canvas/AlertWindow").GetComponent<CanvasGroup>();
                 var deadline = DateTime.UtcNow.AddSeconds(20);
-                while (!(main.interactable && main.alpha == 1f) && DateTime.UtcNow < deadline)
+                while (!(alert.interactable && main.alpha == 1f) && DateTime.UtcNow < deadline)
                 {
                     EngineLoop.Run(0.1f);
                     Thread.Sleep(10);
                 }
 
-                Assert.True(main.interactable && main.alpha == 1f);
+                Assert.True(alert.interactable && main.alpha == 1f);
                 Assert.False(loading.activeSelf);
                 Assert.Equal("Play", GameObject.Find("PlayButton/Text").GetComponent<Text>().text);
                 Assert.Equal(1, Singleton<GameApp>.Instance.PromoParameters.LaunchCount);

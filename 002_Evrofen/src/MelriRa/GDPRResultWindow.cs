@@ -81,6 +81,7 @@ namespace MelriRa
             // The feedback set by the last Show is called without a null check, so a Show must
             // always carry a callback before the close button can be pressed.
             _currentResultFeedback(_currentAgreeState);
+            this.CloseWindow(null);
         }
     }
 }

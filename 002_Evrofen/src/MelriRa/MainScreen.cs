@@ -92,9 +92,9 @@ namespace MelriRa
                                 }, ChildWindowOpened, () =>
                                 {
                                     ChildWindowClosed();
-                                    // Interstitials on the menu are only requested when
-                                    // UnlockLevels is set.
-                                    if (Singleton<GameApp>.Instance.GameSave.UnlockLevels)
+                                    // Interstitials on the menu are only requested while
+                                    // the levels are locked.
+                                    if (!Singleton<GameApp>.Instance.GameSave.UnlockLevels)
                                     {
                                         GlobalEvent.BaseEvent<GamesAds.ShowAds>.Call(new GamesAds.ShowAds(GamesAds.AdsTypeEnum.INTERSTITIAL, "Menu_cp"));
                                     }
@@ -106,7 +106,7 @@ namespace MelriRa
                         else
                         {
                             ChildWindowClosed();
-                            if (Singleton<GameApp>.Instance.GameSave.UnlockLevels)
+                            if (!Singleton<GameApp>.Instance.GameSave.UnlockLevels)
                             {
                                 GlobalEvent.BaseEvent<GamesAds.ShowAds>.Call(new GamesAds.ShowAds(GamesAds.AdsTypeEnum.INTERSTITIAL, "Menu_cp"));
                             }
@@ -132,7 +132,7 @@ namespace MelriRa
                         }, ChildWindowOpened, () =>
                         {
                             ChildWindowClosed();
-                            if (Singleton<GameApp>.Instance.GameSave.UnlockLevels)
+                            if (!Singleton<GameApp>.Instance.GameSave.UnlockLevels)
                             {
                                 GlobalEvent.BaseEvent<GamesAds.ShowAds>.Call(new GamesAds.ShowAds(GamesAds.AdsTypeEnum.INTERSTITIAL, "Menu_cp"));
                             }
@@ -144,7 +144,7 @@ namespace MelriRa
                 else
 				{
                     ChildWindowClosed();
-					if (Singleton<GameApp>.Instance.GameSave.UnlockLevels)
+					if (!Singleton<GameApp>.Instance.GameSave.UnlockLevels)
 					{
 						GlobalEvent.BaseEvent<GamesAds.ShowAds>.Call(new GamesAds.ShowAds(GamesAds.AdsTypeEnum.INTERSTITIAL, "Menu_cp"));
 					}

@@ -13,7 +13,7 @@ namespace MelriRa
     {
         #region Filed & Property
 
-        private const string _validateServerUrl = "https://iap.store-validation.example/google/validate";
+        private string _validateServerUrl => SingletonElement<SettingDB>.Instance["GameLocalSetting"].GetParamterValue<string>("IAPValidationUrl");
 
         /// <summary>
         /// True makes the wrapper return Pending and confirm the purchase only once the server has
