@@ -31,10 +31,21 @@ namespace Player
 
         public static DiagramController Load()
         {
+            return Load((Action<Setting>)null);
+        }
+
+        /// <summary>The first scene, with each Setting asset handed to <paramref name="adjustSetting"/> as it is loaded.</summary>
+        public static DiagramController Load(Action<Setting> adjustSetting)
+        {
             var scene = new SceneBuilder(DiagramName);
             var canvas = SceneBuilder.Canvas();
 
-            var settings = Array.ConvertAll(SettingAssets, name => scene.Link(GameAssets.LoadSetting(name)));
+            var settings = Array.ConvertAll(SettingAssets, name =>
+            {
+                var setting = GameAssets.LoadSetting(name);
+                adjustSetting?.Invoke(setting);
+                return scene.Link(setting);
+            });
             var localization = scene.Link(GameAssets.LoadLocalization());
             var rules = new object[8];
             var systemLanguages = new[] { SystemLanguage.English, SystemLanguage.Russian, SystemLanguage.Spanish, SystemLanguage.German, SystemLanguage.Italian, SystemLanguage.French, SystemLanguage.Portuguese, SystemLanguage.Turkish };
@@ -88,6 +99,10 @@ namespace Player
             var settingDb = scene.Add(typeof(SettingDB), new { Settings = settings });
             var language = scene.Add(typeof(MelriRa.GamesLocalization), new { DefaultLocalization = localization, AutoDetectLanguage = true, LocalizationRules = rules });
             var country = scene.Add(typeof(CountryDetector));
+            var externalResources = ScriptableObject.CreateInstance<ExternalResourcesInfo>();
+            externalResources.name = "ExternalResources";
+            externalResources.Resources = new ExternalResourcesInfo.ExternalResourceInfo[0];
+            var resources = scene.Add(typeof(ExternalResources), new { Resources = scene.Link(externalResources) });
             var analytics = scene.Add(typeof(GamesAnalytics));
             var push = scene.Add(typeof(GamesPushNotification));
             var ads = scene.Add(typeof(GamesAds), new { WaitLoadingTimeout = 5f, AdsType = new { _mask = -1 } });
@@ -99,7 +114,8 @@ namespace Player
             scene.Connect(start, "DoStart", settingDb, "Load");
             scene.Connect(settingDb, "Loaded", audio, "Prepare", 0);
             scene.Connect(settingDb, "Loaded", language, "Prepare", 1);
-            scene.Connect(settingDb, "Loaded", country, "Detect", 2);
+            scene.Connect(settingDb, "Loaded", resources, "Prepare", 2);
+            scene.Connect(settingDb, "Loaded", country, "Detect", 3);
             scene.Connect(country, "Complete", push, "PreInitialize", 0);
             scene.Connect(country, "Complete", analytics, "Prepare", 1);
             scene.Connect(analytics, "Complete", push, "PostInitialize");

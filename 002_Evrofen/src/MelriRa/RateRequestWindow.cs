@@ -307,7 +307,7 @@ namespace MelriRa
 
             for (int i = 0; i < stars.childCount; i++)
             {
-                var image = stars.GetChild(i).GetComponentInChildren<Image>();
+                var image = stars.GetChild(i).GetComponentInChildren<Image>(true);
                 var color = image.color;
                 // Stars with an index below the number are fully opaque and the rest transparent;
                 // with 3, children 0 to 2 are shown.
