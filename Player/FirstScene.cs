@@ -15,8 +15,9 @@ namespace Player
     /// <summary>
     /// The game's first scene as the Unity scene would hold it: a root object with the DiagramController, whose scene
     /// diagram is saved with Evrofen.Serialization and handed over as a TextAsset, and the objects it links: the
-    /// launch (settings, language, country, analytics, push, ads, the launch message), the loading screen and the
-    /// main screen with their widgets, the audio and the level controller.
+    /// launch (settings, external resources, language, country, analytics, push, ads, A/B test, network check,
+    /// purchases, the launch message), the loading screen, the main screen and the menu's windows with their widgets,
+    /// the audio, the level and shop controllers.
     /// </summary>
     public static class FirstScene
     {
