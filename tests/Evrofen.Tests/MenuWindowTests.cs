@@ -338,7 +338,7 @@ namespace Evrofen.Tests
         }
 
         [Fact]
-        public void RateWindow_HighRatingOpensTheShareInvite_LowRatingOffersAMessage_OfflineAnAlert()
+        public void RateWindow_HighRatingOpensTheShareInvite_LowRatingOffersAMessage_AndItOpensAgain()
         {
             using (var server = new LocalServer())
             using (var host = new DiagramHost())
