@@ -6,13 +6,14 @@ using UnityEngine.UI;
 namespace Player
 {
     /// <summary>
-    /// What a person would see, printed beside the log: a window when it opens or closes, and a text when it changes.
+    /// What a person would see, printed beside the log: a window when it opens or closes, and a text when it changes, shows or hides.
     /// Nothing is rendered here, so this is the screen.
     /// </summary>
     public static class ScreenLog
     {
         private static readonly Dictionary<int, bool> _windows = new Dictionary<int, bool>();
         private static readonly Dictionary<int, string> _texts = new Dictionary<int, string>();
+        private static readonly Dictionary<int, string> _names = new Dictionary<int, string>();
 
         public static void Start()
         {
@@ -31,15 +32,28 @@ namespace Player
                 }
                 _windows[window.GetInstanceID()] = open;
             }
+            var hidden = new HashSet<int>(_texts.Keys);
             foreach (var text in UnityEngine.Object.FindObjectsOfType<Text>())
             {
                 string shown;
                 if (!_texts.TryGetValue(text.GetInstanceID(), out shown) || shown != text.text)
                 {
-                    Console.WriteLine("[Screen] " + text.transform.parent.name + "/" + text.name + ": \"" + text.text + "\"");
+                    Console.WriteLine("[Screen] " + Name(text) + ": \"" + text.text + "\"");
                 }
                 _texts[text.GetInstanceID()] = text.text;
+                _names[text.GetInstanceID()] = Name(text);
+                hidden.Remove(text.GetInstanceID());
             }
+            foreach (var id in hidden)
+            {
+                Console.WriteLine("[Screen] " + _names[id] + " hidden");
+                _texts.Remove(id);
+            }
+        }
+
+        private static string Name(Text text)
+        {
+            return text.transform.parent.name + "/" + text.name;
         }
     }
 }
