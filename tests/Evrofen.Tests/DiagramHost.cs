@@ -25,6 +25,8 @@ namespace Evrofen.Tests
         public readonly List<KeyValuePair<int, object>> Received = new List<KeyValuePair<int, object>>();
         public readonly List<string> Errors = new List<string>();
         public readonly List<string> Log = new List<string>();
+        /// <summary>Errors that hold one of these texts do not fail the test, also those that come late.</summary>
+        public readonly List<string> IgnoredErrors = new List<string>();
         public readonly List<DiagramController.ObjectLinkData> Objects = new List<DiagramController.ObjectLinkData>();
         public DiagramController Controller;
 
@@ -151,6 +153,7 @@ namespace Evrofen.Tests
         {
             Application.logMessageReceived -= OnLog;
             EngineLoop.Reset();
+            Errors.RemoveAll(e => IgnoredErrors.Any(e.Contains));
             Assert.True(Errors.Count == 0, string.Join("\n", Errors));
         }
     }

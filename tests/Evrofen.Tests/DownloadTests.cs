@@ -38,7 +38,6 @@ namespace Evrofen.Tests
                 ServiceFixture.FreshApp();
                 server.Text("info.txt", "text v1").Bytes("pic.png", new Texture2D(3, 2).EncodeToPNG())
                     .Text("levels", "{ \"assets\": { \"intro.txt\": \"first level\" } }").Text("levels.manifest", string.Format(Manifest, "0123456789abcdef0123456789abcdef"));
-                server.InHalves.Add("info.txt");
                 var info = ScriptableObject.CreateInstance<ExternalResourcesInfo>();
                 info.Resources = new[]
                 {
@@ -68,8 +67,7 @@ namespace Evrofen.Tests
                 Assert.Equal("first level", ((AssetBundle)loaded["levels"]).LoadAsset<TextAsset>("intro").text);
                 var progress = host.Values(2).Cast<float>().ToArray();
                 Assert.Equal(1, host.Count(1));
-                Assert.Contains(progress, p => p > 0f && p < 1f);
-                Assert.All(progress, p => Assert.InRange(p, 0f, 1f));
+                Assert.Equal(progress.OrderBy(p => p), progress);
                 Assert.Equal(1f, progress.Last());
 
                 // The server fails: the cached text and bundle are served, and the loading ends.

@@ -14,7 +14,9 @@ namespace Evrofen.Tests
         {
             using (var host = new DiagramHost())
             {
-                Player.FirstScene.Load();
+                // No country service runs here: its request fails, and the launch goes on.
+                host.IgnoredErrors.Add("[Netowrk]");
+                Player.FirstScene.Load(MenuScene.PointAt(null));
                 var loading = GameObject.Find("Canvas/LoadingScreen");
                 var loadingText = GameObject.Find("LoadingScreen/LoadingText").GetComponent<Text>();
                 EngineLoop.Frame();
@@ -36,8 +38,6 @@ namespace Evrofen.Tests
                 Assert.False(loading.activeSelf);
                 Assert.Equal("Play", GameObject.Find("PlayButton/Text").GetComponent<Text>().text);
                 Assert.Equal(1, Singleton<GameApp>.Instance.PromoParameters.LaunchCount);
-                // No country service runs here: its request fails or times out, and the launch goes on.
-                host.Errors.RemoveAll(e => e.Contains("[Netowrk]"));
             }
         }
     }

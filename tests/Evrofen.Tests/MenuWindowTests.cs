@@ -26,24 +26,25 @@ namespace Evrofen.Tests
         /// <summary>Loads the scene and runs it to the main screen; with a server, its settings point at it, so the launch finds the network.</summary>
         public MenuScene(DiagramHost host, LocalServer server = null)
         {
-            Controller = Player.FirstScene.Load(setting =>
+            // The launch asks the country service over real HTTP (no server there), so frames go on in real time;
+            // the requests that find no server log errors, also late ones.
+            host.IgnoredErrors.Add("[Netowrk]");
+            Controller = Player.FirstScene.Load(PointAt(server));
+            RunUntil(() => Window("MainScreen").alpha == 1f && (IsOpen("AlertWindow") || IsOpen("DialogWindow") || IsOpen("MainScreen")));
+        }
+
+        /// <summary>Points the settings at the server's URLs (if any) and the other shipped 127.0.0.1:8765 URLs at a port where nothing listens.</summary>
+        public static Action<Setting> PointAt(LocalServer server)
+        {
+            var dead = ServiceFixture.DeadUrl();
+            return setting =>
             {
-                if (server == null)
-                {
-                    return;
-                }
                 foreach (var parameter in setting.Parameters)
                 {
                     string value;
-                    if (server.Settings.TryGetValue(parameter.Name, out value))
-                    {
-                        parameter.DefaultValue = value;
-                    }
+                    parameter.DefaultValue = server != null && server.Settings.TryGetValue(parameter.Name, out value) ? value : parameter.DefaultValue?.Replace("http://127.0.0.1:8765/", dead);
                 }
-            });
-            // The launch asks the country service over real HTTP (no server there), so frames go on in real time.
-            RunUntil(() => Window("MainScreen").alpha == 1f && (IsOpen("AlertWindow") || IsOpen("DialogWindow") || IsOpen("MainScreen")));
-            host.Errors.RemoveAll(e => e.Contains("[Netowrk]"));
+            };
         }
 
         /// <summary>The launch's notices answered: the offline alert and the quality and voice dialogs.</summary>
@@ -113,7 +114,7 @@ namespace Evrofen.Tests
     internal sealed class LocalServer : IDisposable
     {
         public readonly string Url;
-        public readonly Dictionary<string, string> Answers = new Dictionary<string, string> { { "/check", "ok" } };
+        public readonly System.Collections.Concurrent.ConcurrentDictionary<string, string> Answers = new System.Collections.Concurrent.ConcurrentDictionary<string, string>(new Dictionary<string, string> { { "/check", "ok" } });
         public readonly List<string> Posted = new List<string>();
 
         /// <summary>
@@ -165,10 +166,7 @@ namespace Evrofen.Tests
                     }
                 }
                 string answer;
-                lock (Answers)
-                {
-                    Answers.TryGetValue(context.Request.Url.AbsolutePath, out answer);
-                }
+                Answers.TryGetValue(context.Request.Url.AbsolutePath, out answer);
                 context.Response.StatusCode = answer == null ? 404 : 200;
                 var bytes = Encoding.UTF8.GetBytes(answer ?? "not found");
                 context.Response.OutputStream.Write(bytes, 0, bytes.Length);
@@ -392,7 +390,6 @@ namespace Evrofen.Tests
                 MenuScene.Click("OtherGamesCloseButton");
                 Assert.False(MenuScene.IsOpen("OtherGamesWindow"));
                 Assert.True(MenuScene.IsOpen("MainScreen"));
-                host.Errors.RemoveAll(e => e.Contains("[Netowrk]"));
             }
         }
 

@@ -36,10 +36,9 @@ namespace Evrofen.Tests
                 ServiceFixture.SettingDB(host, ServiceFixture.Setting("GameLocalSetting", "CheckingConnectionUrl", server.Url + "slow", "CheckingConnectionUrl2", dead + "ok"));
                 host.Link(host.Add("StartElement"), "DoStart", Check(host), "Check");
                 host.Run();
-                Assert.True(ServiceFixture.FramesUntil(() => host.Count(2) == 1));
+                Assert.True(ServiceFixture.FramesUntil(() => host.Count(2) == 1 && server.Answered == 1));
                 host.Errors.Clear();
-                Thread.Sleep(300);
-                EngineLoop.Run(0.5f);
+                ServiceFixture.FramesUntil(() => host.Count(1) + host.Count(2) + host.Count(3) > 1, 0.5f);
                 Assert.Equal(new[] { 0, 1, 0 }, new[] { host.Count(1), host.Count(2), host.Count(3) });
                 Assert.True(GameApp.Instance.Statuses.InternetAvailable);
 
@@ -56,7 +55,7 @@ namespace Evrofen.Tests
 
                 // No URL answers: None, once; requests then fail at once without reaching the network.
                 var requests = server.Requests.Count;
-                server.Routes.Remove("slow");
+                server.Routes.TryRemove("slow", out _);
                 Network.Instance.CheckConnection(new[] { server.Url + "slow", dead }, () => answers.Add(Network.Instance.NetworkType));
                 Assert.True(ServiceFixture.FramesUntil(() => answers.Count == 6));
                 EngineLoop.Run(0.5f);
@@ -119,18 +118,15 @@ namespace Evrofen.Tests
                 Assert.Empty(alerts);
                 host.Errors.Clear();
 
+                // Online again: one check finds it, and the polling ends.
                 server.Text("ok", "up");
+                requests = server.Requests.Count;
                 EngineLoop.Run(1f);
-                Assert.True(ServiceFixture.FramesUntil(() => alerts.Count == 1));
+                Assert.True(ServiceFixture.FramesUntil(() => alerts.Count == 1 && server.Answered == requests + 2));
                 Assert.Equal(new[] { "Play" }, alerts);
                 Assert.Equal(1, host.Count(4));
-                // Online again: the polling ends (once the check's other request has been answered).
-                Thread.Sleep(200);
-                EngineLoop.Frame();
-                requests = server.Requests.Count;
-                EngineLoop.Run(3f);
-                Thread.Sleep(100);
-                Assert.Equal(requests, server.Requests.Count);
+                ServiceFixture.FramesUntil(() => server.Requests.Count > requests + 2, 1f);
+                Assert.Equal(requests + 2, server.Requests.Count);
                 host.Errors.Clear();
             }
         }

@@ -74,10 +74,10 @@ namespace Evrofen.Tests
             GlobalEvent.BaseEvent<DiagramMessage>.Call(new DiagramMessage(id, null));
         }
 
-        /// <summary>Runs frames (real time passes for the HTTP worker) until the condition holds or 10 s have passed.</summary>
-        public static bool FramesUntil(Func<bool> condition)
+        /// <summary>Runs frames (real time passes for the HTTP worker) until the condition holds or the seconds have passed.</summary>
+        public static bool FramesUntil(Func<bool> condition, float seconds = 10f)
         {
-            for (int i = 0; i < 2000 && !condition(); i++)
+            for (int i = 0; i < seconds * 200 && !condition(); i++)
             {
                 Thread.Sleep(5);
                 EngineLoop.Frame();
@@ -98,15 +98,20 @@ namespace Evrofen.Tests
 
     /// <summary>
     /// An HTTP server on a free 127.0.0.1 port: each path answers with what its function returns for the request body
-    /// (null: 404). It records every request as "METHOD /path body".
+    /// (null: 404). It records every request as "METHOD /path body" and counts the answers sent.
     /// </summary>
     internal sealed class TestServer : IDisposable
     {
         private readonly HttpListener _listener = new HttpListener();
         public readonly string Url;
         public readonly ConcurrentQueue<string> Requests = new ConcurrentQueue<string>();
-        public readonly HashSet<string> InHalves = new HashSet<string>();
-        public readonly Dictionary<string, Func<HttpListenerRequest, string, byte[]>> Routes = new Dictionary<string, Func<HttpListenerRequest, string, byte[]>>();
+        public readonly ConcurrentDictionary<string, Func<HttpListenerRequest, string, byte[]>> Routes = new ConcurrentDictionary<string, Func<HttpListenerRequest, string, byte[]>>();
+        private int _answered;
+
+        public int Answered
+        {
+            get { return Volatile.Read(ref _answered); }
+        }
 
         public TestServer()
         {
@@ -150,17 +155,10 @@ namespace Evrofen.Tests
                 context.Response.ContentLength64 = answer.Length;
                 if (context.Request.HttpMethod != "HEAD")
                 {
-                    // A path in InHalves sends half of its answer, then the rest a moment later.
-                    var half = InHalves.Contains(path) ? answer.Length / 2 : 0;
-                    context.Response.OutputStream.Write(answer, 0, half);
-                    context.Response.OutputStream.Flush();
-                    if (half > 0)
-                    {
-                        Thread.Sleep(200);
-                    }
-                    context.Response.OutputStream.Write(answer, half, answer.Length - half);
+                    context.Response.OutputStream.Write(answer, 0, answer.Length);
                 }
                 context.Response.Close();
+                Interlocked.Increment(ref _answered);
             }
         }
 

@@ -261,6 +261,7 @@ namespace Evrofen.Tests
                 var requests = server.Requests.Count;
                 ServiceFixture.Fire(100);
                 Assert.Equal(6, host.Count(1));
+                ServiceFixture.FramesUntil(() => server.Requests.Count > requests, 0.5f);
                 Assert.Equal(requests, server.Requests.Count);
             }
         }
