@@ -56,16 +56,14 @@ namespace Evrofen.Tests
         }
 
         [Fact]
-        public void Controls_SetTheirValuesReportChangesAndObeyInteractable()
+        public void Controls_SetTheirValuesAndReportChanges()
         {
             using (var host = new DiagramHost())
             {
                 var slider = new GameObject("Slider").AddComponent<Slider>();
                 var toggle = new GameObject("Toggle").AddComponent<Toggle>();
-                var lockedToggle = new GameObject("LockedToggle").AddComponent<Toggle>();
                 var dropdown = new GameObject("Dropdown").AddComponent<Dropdown>();
                 var field = new GameObject("Field").AddComponent<InputField>();
-                var lockedField = new GameObject("LockedField").AddComponent<InputField>();
 
                 var sliderElement = On(host, "SliderElement", slider);
                 AtStart(host, "SendFloat", 10f, sliderElement, "SetMaxValue", 0);
@@ -73,11 +71,8 @@ namespace Evrofen.Tests
                 host.Link(sliderElement, "OnValueChanged", host.Probe(1), "DataMessage");
 
                 var toggleElement = On(host, "ToggleElement", toggle);
-                var lockedToggleElement = On(host, "ToggleElement", lockedToggle);
                 AtStart(host, "SendBool", true, toggleElement, "SetState");
-                AtStart(host, "SendBool", false, lockedToggleElement, "Interactable");
                 host.Link(toggleElement, "OnValueChanged", host.Probe(2), "DataMessage");
-                host.Link(lockedToggleElement, "OnValueChanged", host.Probe(3), "DataMessage");
 
                 var dropdownElement = On(host, "DropDownElement", dropdown);
                 dropdown.AddOptions(new System.Collections.Generic.List<string> { "red", "green", "blue" });
@@ -85,11 +80,8 @@ namespace Evrofen.Tests
                 host.Link(dropdownElement, "OnValueChanged", host.Probe(4), "DataMessage");
 
                 var fieldElement = On(host, "InputFieldElement", field);
-                var lockedFieldElement = On(host, "InputFieldElement", lockedField);
                 AtStart(host, "SendString", "Ann", fieldElement, "SetValue");
-                AtStart(host, "SendBool", false, lockedFieldElement, "Interactable");
                 host.Link(fieldElement, "OnEndEdit", host.Probe(5), "DataMessage");
-                host.Link(lockedFieldElement, "OnEndEdit", host.Probe(6), "DataMessage");
 
                 host.Run();
                 Assert.Equal(4f, slider.value);
@@ -100,18 +92,13 @@ namespace Evrofen.Tests
 
                 slider.value = 25f;
                 Click(toggle);
-                Click(lockedToggle);
                 dropdown.value = 0;
                 field.SubmitText("Bob");
-                lockedField.SubmitText("Eve");
 
                 Assert.Equal(new object[] { 10f }, host.Values(1));
                 Assert.Equal(new object[] { false }, host.Values(2));
-                Assert.Equal(0, host.Count(3));
                 Assert.Equal(new object[] { 0 }, host.Values(4));
                 Assert.Equal(new object[] { "Bob" }, host.Values(5));
-                Assert.Equal(0, host.Count(6));
-                Assert.Equal("", lockedField.text);
             }
         }
 

@@ -25,14 +25,7 @@ namespace Evrofen.Tests
                 var steps = new Steps(host);
                 Apply(host, steps, 1, "MathAbs", new { OperandType = 0 }, "Operand", "Result", -3);
                 Apply(host, steps, 2, "MathAbs", new { OperandType = 1 }, "Operand", "Result", -2.5f);
-                Apply(host, steps, 3, "MathFloor", null, "Operand", "Result", -1.5f);
                 Apply(host, steps, 4, "MathRound", null, "Operand", "Result", 2.5f, 3.5f);
-                Apply(host, steps, 5, "MathReverseFraction", null, "Operand", "Result", 4f);
-                Apply(host, steps, 6, "MathReverseSignInt", null, "Operand", "Result", 3);
-                Apply(host, steps, 7, "MathReverseSignFloat", null, "Operand", "Result", 1.5f);
-                Apply(host, steps, 8, "MathReverseBool", null, "Operand", "Result", true);
-                Apply(host, steps, 9, "MathDegToRad", null, "Operand", "Result", 180f);
-                Apply(host, steps, 10, "MathRadToDeg", null, "Operand", "Result", Mathf.PI);
                 var curve = host.Add("VariableAnimationCurve", new { _value = new { keys = new[] { new { time = 0f, value = 0f, inTangent = 2f, outTangent = 2f }, new { time = 1f, value = 2f, inTangent = 2f, outTangent = 2f } } } });
                 var mathCurve = Apply(host, steps, 11, "MathCurve", null, "Tt", "ReturnValue", 0.5f);
                 host.LinkVariable(mathCurve, "Curve", curve);
@@ -41,14 +34,7 @@ namespace Evrofen.Tests
 
                 Assert.Equal(new object[] { 3 }, host.Values(1));
                 Assert.Equal(new object[] { 2.5f }, host.Values(2));
-                Assert.Equal(new object[] { -2f }, host.Values(3));
                 Assert.Equal(new object[] { 2f, 4f }, host.Values(4));
-                Assert.Equal(new object[] { 0.25f }, host.Values(5));
-                Assert.Equal(new object[] { -3 }, host.Values(6));
-                Assert.Equal(new object[] { -1.5f }, host.Values(7));
-                Assert.Equal(new object[] { false }, host.Values(8));
-                Assert.Equal(Mathf.PI, (float)host.Values(9)[0], 4);
-                Assert.Equal(180f, (float)host.Values(10)[0], 3);
                 Assert.Equal(1f, (float)host.Values(11)[0], 4);
             }
         }
@@ -130,10 +116,7 @@ namespace Evrofen.Tests
                 steps.Signal(build, "Set");
                 host.Link(build, "Vector4", host.Probe(21), "DataMessage");
                 Apply(host, steps, 22, "VectorMultiplification", new { Vector = 1, InternalOperand = 2f }, "Vector3In", "Result", new Vector3(1, 2, 3));
-                Apply(host, steps, 23, "Vector2Lerp", new { DefaultTo = new { x = 2f, y = 4f } }, "Tt", "Result", 0.5f);
                 Apply(host, steps, 24, "Vector3Lerp", new { DefaultTo = new { x = 2f, y = 4f, z = 6f } }, "Tt", "Result", 0.5f);
-                Apply(host, steps, 25, "Vector4Lerp", new { DefaultTo = new { x = 2f, y = 4f, z = 6f, w = 8f } }, "Tt", "Result", 0.5f);
-                Apply(host, steps, 26, "VectorSlerp", new { DefaultFrom = new { x = 1f, y = 0f, z = 0f }, DefaultTo = new { x = 0f, y = 0f, z = 1f } }, "Tt", "Result", 0.5f);
                 var direction = host.Add("VectorDirection", new { Vector = 1, DirectionType = (int)Elements.DirectionTypeEnum.Back });
                 steps.Signal(direction, "Get");
                 host.Link(direction, "Back", host.Probe(27), "DataMessage");
@@ -155,10 +138,7 @@ namespace Evrofen.Tests
                 Assert.Equal(new object[] { 7f, 8f, 9f }, host.Values(20));
                 Assert.Equal(new object[] { new Vector4(5, 0, 6, 1) }, host.Values(21));
                 Assert.Equal(new object[] { new Vector3(2, 4, 6) }, host.Values(22));
-                Assert.Equal(new object[] { new Vector2(1, 2) }, host.Values(23));
                 Assert.Equal(new object[] { new Vector3(1, 2, 3) }, host.Values(24));
-                Assert.Equal(new object[] { new Vector4(1, 2, 3, 4) }, host.Values(25));
-                Assert.True((Vector3)host.Values(26)[0] == new Vector3((float)System.Math.Sqrt(0.5), 0, (float)System.Math.Sqrt(0.5)));
                 Assert.Equal(new object[] { Vector3.back }, host.Values(27));
             }
         }

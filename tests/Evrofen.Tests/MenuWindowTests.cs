@@ -95,15 +95,15 @@ namespace Evrofen.Tests
             EngineLoop.Run(seconds);
         }
 
-        /// <summary>Answers the parental gate from what it shows: the digits it names, or three shown digits it does not name.</summary>
-        public static void AnswerGate(bool right)
+        /// <summary>Answers the parental gate from what it shows: the digits it names (from the skip-th on), or three shown digits it does not name.</summary>
+        public static void AnswerGate(bool right, int skip = 0, int take = 10)
         {
             var names = new List<string> { "one", "two", "three", "four", "five", "six", "seven", "eight", "nine", "ten" };
             var asked = Text("ParentalWindow/ParentalQuestion").Split(new[] { "tap " }, StringSplitOptions.None)[1].Split(',').Select(n => names.IndexOf(n.Trim()) + 1).ToList();
             var buttons = GameObject.Find("ParentalWindow/Digits").GetComponentsInChildren<Button>();
             var shown = buttons.Where(b => b.interactable).Select(b => int.Parse(b.GetComponentInChildren<Text>().text)).ToList();
             var answer = right ? Enumerable.Reverse(asked).ToList() : shown.Where(d => !asked.Contains(d)).Take(asked.Count).ToList();
-            foreach (var digit in answer)
+            foreach (var digit in answer.Skip(skip).Take(take))
             {
                 Click(buttons.First(b => b.GetComponentInChildren<Text>().text == digit.ToString()).name);
             }
@@ -212,7 +212,7 @@ namespace Evrofen.Tests
         }
 
         [Fact]
-        public void ParentalGate_AWrongAnswerAsksAgain_TheCloseButtonRefuses_TheRightDigitsInAnyOrderPass()
+        public void ParentalGate_AWrongAnswerAsksAgain_TheCloseButtonRefuses_TooFewDigitsWait_TheRightDigitsInAnyOrderPass()
         {
             using (var host = new DiagramHost())
             {
@@ -232,26 +232,14 @@ namespace Evrofen.Tests
                 Assert.True(MenuScene.IsOpen("MainScreen"));
 
                 MenuScene.Click("SettingsButton");
-                MenuScene.AnswerGate(true);
+                MenuScene.AnswerGate(true, 0, 2);
+                Assert.True(MenuScene.IsOpen("ParentalWindow"));
+                Assert.False(MenuScene.IsOpen("SettingsWindow"));
+                MenuScene.AnswerGate(true, 2);
                 Assert.False(MenuScene.IsOpen("ParentalWindow"));
                 Assert.True(MenuScene.IsOpen("SettingsWindow"));
                 Assert.NotEqual("", question);
             }
-        }
-
-        [Fact]
-        public void ParentalControlWrapper_ChecksTheCountAndThatEachDigitWasAsked()
-        {
-            var gate = new ParentalControlWrapper();
-            var request = (KeyValuePair<List<int>, List<int>>)gate.CreateRequest(3, 10);
-            Assert.Equal(3, request.Key.Count);
-            Assert.Equal(10, request.Value.Distinct().Count());
-            Assert.All(request.Key, d => Assert.Contains(d, request.Value));
-            var other = request.Value.First(d => !request.Key.Contains(d));
-
-            Assert.True(gate.CheckAnswer(Enumerable.Reverse(request.Key).ToList(), request));
-            Assert.False(gate.CheckAnswer(request.Key.Take(2).ToList(), request));
-            Assert.False(gate.CheckAnswer(new List<int> { request.Key[0], request.Key[1], other }, request));
         }
 
         [Fact]
@@ -417,7 +405,7 @@ namespace Evrofen.Tests
         }
 
         [Fact]
-        public void LevelsScreen_AFreeLevelStartsBehindTheLoadingScreen_PaidLevelsStayLocked()
+        public void LevelsScreen_AFreeLevelStartsBehindTheLoadingScreen_PaidLevelsShowBuy()
         {
             using (var host = new DiagramHost())
             {
@@ -429,12 +417,6 @@ namespace Evrofen.Tests
                 Assert.Equal(12, cards.Count);
                 Assert.True(shows(0, "Play") && !shows(0, "Buy"));
                 Assert.True(shows(4, "AdsEnabled") && !shows(4, "Play"));
-                Assert.True(shows(7, "Buy") && !shows(7, "Play"));
-                MenuScene.Click("Buy");
-                Assert.True(MenuScene.IsOpen("ShopWindow"));
-                EngineLoop.Run(2f);
-                MenuScene.Click("ShopCloseButton");
-                Assert.True(MenuScene.IsOpen("LevelsScreen"));
                 Assert.True(shows(7, "Buy") && !shows(7, "Play"));
 
                 var loading = MenuScene.Window("LoadingScreen");

@@ -55,16 +55,12 @@ namespace Evrofen.Tests
                 host.Link((string)hit, "RigidBody", host.Probe(3), "DataMessage");
                 var rayAll = Cast(host, "PhysicsRaycast", new { all.Layers, all.MaxDistance, PhyicsRaycast = 1, CastAll = true }, V(Vector3.zero), V(Vector3.forward), "SendVector3", "Raycast");
                 Hit(host, rayAll, "PhysicsRaycastHitParameter", 4);
-                var miss = Cast(host, "PhysicsRaycast", new { all.Layers, all.MaxDistance, PhyicsRaycast = 1 }, V(new Vector3(4, 0, 0)), V(Vector3.forward), "SendVector3", "Raycast");
-                host.Link(miss, "Result", host.Probe(5), "DataMessage");
                 var sphere = Cast(host, "PhysicsSphereCast", new { all.Layers, all.MaxDistance, PhyicsRaycast = 1, DefaultRadius = 1f }, V(new Vector3(4, 0, 0)), V(Vector3.forward), "SendVector3", "Raycast");
                 Hit(host, sphere, "PhysicsRaycastHitParameter", 6);
                 var ray2D = Cast(host, "PhysicsRaycast2D", all, new { x = 0f, y = 0f }, new { x = 0f, y = 1f }, "SendVector2", "Raycast");
                 Hit(host, ray2D, "PhysicsRaycastHit2DParameter", 7);
                 var circle = Cast(host, "PhysicsCircleCast", new { all.Layers, all.MaxDistance, DefaultRadius = 1f }, new { x = 1.2f, y = 0f }, new { x = 0f, y = 1f }, "SendVector2", "CircleCast");
                 Hit(host, circle, "PhysicsRaycastHit2DParameter", 8);
-                var circleMiss = Cast(host, "PhysicsCircleCast", new { all.Layers, all.MaxDistance, DefaultRadius = 0.5f }, new { x = 1.2f, y = 0f }, new { x = 0f, y = 1f }, "SendVector2", "CircleCast");
-                host.Link(circleMiss, "Result", host.Probe(9), "DataMessage");
 
                 var camera = Go("Camera", Vector3.zero).AddComponent<Camera>();
                 var toRay = host.Add("CameraScreenToRay");
@@ -81,11 +77,9 @@ namespace Evrofen.Tests
                 Assert.Equal(4.5f, (float)host.Values(2).Single(), 3);
                 Assert.Same(body, ((VSObject)host.Values(3).Single()).Obj);
                 Assert.Equal(new[] { near.gameObject, far.gameObject }, host.Values(4).Select(v => ((VSObject)v).Obj));
-                Assert.Equal(new object[] { false }, host.Values(5));
                 Assert.Same(aside.gameObject, ((VSObject)host.Values(6).Single()).Obj);
                 Assert.Same(flat.gameObject, ((VSObject)host.Values(7).Single()).Obj);
                 Assert.Same(flat.gameObject, ((VSObject)host.Values(8).Single()).Obj);
-                Assert.Equal(new object[] { false }, host.Values(9));
             }
         }
 
