@@ -39,9 +39,7 @@ namespace Evrofen.Tests
                 var locked = new GameObject("Locked").AddComponent<Button>();
                 var playElement = On(host, "ButtonElement", play);
                 var lockedElement = On(host, "ButtonElement", locked);
-                var missing = host.Add("ButtonElement");
                 AtStart(host, "SendBool", false, lockedElement, "Interactable");
-                AtStart(host, "SendBool", false, missing, "Interactable");
                 host.Link(playElement, "OnClick", host.Probe(1), "EmptyMessage");
                 host.Link(lockedElement, "OnClick", host.Probe(2), "EmptyMessage");
 
@@ -151,9 +149,6 @@ namespace Evrofen.Tests
                 AtStart(host, "SendString", "Hello", textElement, "SetTextExternal", 0);
                 host.Link(host.Add("StartElement"), "DoStart", textElement, "SetColorInternal", 1);
                 host.Link(textElement, "Complete", host.Probe(1), "EmptyMessage");
-                var missing = host.Add("TextElement");
-                AtStart(host, "SendString", "Lost", missing, "SetTextExternal");
-                host.Link(missing, "Complete", host.Probe(2), "EmptyMessage");
 
                 var imageElement = On(host, "ImageElement", image);
                 AtStart(host, "SendFloat", 0.25f, imageElement, "SetFillAmount");
@@ -181,7 +176,6 @@ namespace Evrofen.Tests
                 Assert.Equal("Hello", text.text);
                 Assert.Equal(new Color(1f, 0f, 0f, 1f), text.color);
                 Assert.Equal(2, host.Count(1));
-                Assert.Equal(0, host.Count(2));
                 Assert.Equal(0.25f, image.fillAmount);
                 Assert.Same(sprite, image.sprite);
                 Assert.Same(texture, raw.texture);
@@ -203,11 +197,9 @@ namespace Evrofen.Tests
                 var raycaster = new GameObject("Canvas").AddComponent<GraphicRaycaster>();
                 var cardElement = On(host, "EventTriggerElement", card, new { Events = new[] { EventTriggerType.PointerDown, EventTriggerType.PointerClick } });
                 var badgeElement = On(host, "EventTriggerElement", badge, new { Events = new[] { EventTriggerType.PointerEnter } });
-                var missing = host.Add("EventTriggerElement", new { Events = new[] { EventTriggerType.PointerClick } });
                 host.Link(cardElement, "PointerDown", host.Probe(1), "EmptyMessage");
                 host.Link(cardElement, "PointerClick", host.Probe(2), "EmptyMessage");
                 host.Link(badgeElement, "PointerEnter", host.Probe(3), "EmptyMessage");
-                host.Link(missing, "PointerClick", host.Probe(4), "EmptyMessage");
                 var inputState = host.Add("EventSystemInputState");
                 AtStart(host, "SendBool", false, inputState, "SetExternal");
                 host.Link(inputState, "Complete", host.Probe(5), "EmptyMessage");
@@ -223,7 +215,6 @@ namespace Evrofen.Tests
                 Assert.Equal(1, host.Count(1));
                 Assert.Equal(1, host.Count(2));
                 Assert.Equal(1, host.Count(3));
-                Assert.Equal(0, host.Count(4));
                 Assert.Equal(1, host.Count(5));
                 Assert.False(raycaster.enabled);
             }

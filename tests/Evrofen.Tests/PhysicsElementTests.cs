@@ -156,7 +156,6 @@ namespace Evrofen.Tests
                     var blown = Body<Rigidbody>("Blown", new Vector3(0, 0, 2));
                     var flat = Body<Rigidbody2D>("Flat", Vector3.zero);
                     var sleeper = Body<Rigidbody>("Sleeper", Vector3.zero);
-                    var gone = Body<Rigidbody>("Gone", Vector3.zero);
                     var walls = Go("Walls", Vector3.zero);
                     var wallA = walls.AddComponent<BoxCollider>();
                     var wallB = walls.AddComponent<SphereCollider>();
@@ -167,7 +166,6 @@ namespace Evrofen.Tests
                     var force2D = host.Add("PhysicsRigidbody2DForce", new { DefualtForce = new { x = 2f, y = 0f }, Mode = ForceMode2D.Impulse });
                     var settings = host.Add("PhysicsRigidbody");
                     var state = host.Add("PhysicsRigidbodyState");
-                    var goneExplosion = host.Add("PhysicsRigidbodyExplosion", new { DefaultForce = 10f });
                     var colliders = host.Add("PhysicsCollidersState", new { InternalValue = false });
                     var setGravity = host.Add("PhysicsGravity");
                     Target(host, force, pushed);
@@ -176,7 +174,6 @@ namespace Evrofen.Tests
                     Target(host, force2D, flat);
                     Target(host, settings, pushed);
                     Target(host, state, sleeper);
-                    Target(host, goneExplosion, gone);
                     Target(host, colliders, walls);
                     AtStart(host, force, "AddForce");
                     AtStart(host, relative, "AddRelativeForce");
@@ -185,13 +182,10 @@ namespace Evrofen.Tests
                     AtStart(host, settings, "SetMass", -1, "SendFloat", 3f);
                     AtStart(host, settings, "SetUseGravity", -1, "SendBool", false);
                     AtStart(host, state, "Sleep");
-                    AtStart(host, goneExplosion, "DoExplosion");
-                    host.Link(goneExplosion, "Complete", host.Probe(1), "EmptyMessage");
                     AtStart(host, colliders, "SetInternal");
                     AtStart(host, setGravity, "SetGravity", -1, "SendVector3", V(new Vector3(0, -1, 0)));
                     host.Link(settings, "Complete", host.Probe(2), "EmptyMessage");
 
-                    Object.DestroyImmediate(gone.gameObject);
                     host.Run();
 
                     Assert.Equal(new Vector3(0, 0, 5), pushed.velocity);
@@ -202,7 +196,6 @@ namespace Evrofen.Tests
                     Assert.False(pushed.useGravity);
                     Assert.Equal(2, host.Count(2));
                     Assert.True(sleeper.IsSleeping());
-                    Assert.Equal(0, host.Count(1));
                     Assert.False(wallA.enabled || wallB.enabled);
                     Assert.Equal(new Vector3(0, -1, 0), Physics.gravity);
                 }

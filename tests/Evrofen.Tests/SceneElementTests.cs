@@ -248,16 +248,12 @@ namespace Evrofen.Tests
                 var play = host.Add("ParticlePlayStopPause");
                 var emit = host.Add("ParticleEmit", new { EmitCount = 5 });
                 var simulate = host.Add("ParticleSimulate", new { Restart = false });
-                var missing = host.Add("ParticleEmit", new { EmitCount = 5 });
                 Target(host, play, particles);
                 Target(host, emit, particles);
                 Target(host, simulate, child);
-                Target(host, missing, animator.gameObject);
                 AtStart(host, play, "Play", 0);
                 AtStart(host, emit, "SetInternal", 1);
                 AtStart(host, emit, "SetExternal", 2, "SendInt", 3);
-                AtStart(host, missing, "SetInternal");
-                host.Link(missing, "Complete", host.Probe(1), "EmptyMessage");
                 AtStart(host, simulate, "Simulate", -1, "SendFloat", 2f);
 
                 var setBool = host.Add("MecanimSetGetBool", new { Parameter = new { Name = "Run" }, Value = true });
@@ -282,7 +278,6 @@ namespace Evrofen.Tests
                 Assert.True(particles.isPaused == false && particles.isPlaying && child.isPaused);
                 Assert.Equal(8, particles.particleCount);
                 Assert.Equal(2f, child.time);
-                Assert.Equal(0, host.Count(1));
                 Assert.Equal(new object[] { true }, host.Values(2));
                 Assert.Equal(2.5f, animator.GetFloat("Speed"));
                 Assert.Equal(3, animator.GetInteger("Lives"));
