@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
 using System.Threading;
 using DorvoRix;
 using Evrofen;
@@ -24,8 +21,9 @@ namespace Evrofen.Tests
         public readonly DiagramController Controller;
 
         /// <summary>Loads the scene and runs it to the main screen; with a server, its settings point at it, so the launch finds the network.</summary>
-        public MenuScene(DiagramHost host, LocalServer server = null)
+        public MenuScene(DiagramHost host, TestServer server = null)
         {
+            server?.Text("check", "ok");
             // The launch asks the country service over real HTTP (no server there), so frames go on in real time;
             // the requests that find no server log errors, also late ones.
             host.IgnoredErrors.Add("[Netowrk]");
@@ -33,16 +31,30 @@ namespace Evrofen.Tests
             RunUntil(() => Window("MainScreen").alpha == 1f && (IsOpen("AlertWindow") || IsOpen("DialogWindow") || IsOpen("MainScreen")));
         }
 
-        /// <summary>Points the settings at the server's URLs (if any) and the other shipped 127.0.0.1:8765 URLs at a port where nothing listens.</summary>
-        public static Action<Setting> PointAt(LocalServer server)
+        /// <summary>
+        /// Points the settings at the server (if any): the connection check, the other games' catalogue and images and
+        /// the purchase validation; no catalogue bundle is asked for, so the store's products come from the scene. The
+        /// other shipped 127.0.0.1:8765 URLs point at a port where nothing listens.
+        /// </summary>
+        public static Action<Setting> PointAt(TestServer server)
         {
             var dead = ServiceFixture.DeadUrl();
+            var url = server == null ? null : server.Url;
+            var settings = new Dictionary<string, string>
+            {
+                { "CheckingConnectionUrl", url + "check" },
+                { "CheckingConnectionUrl2", url + "check" },
+                { "AnotherGamesCatalog", url + "catalog" },
+                { "AnotherGamesImages", url + "images/{0}" },
+                { "IAPValidationUrl", url + "validate" },
+                { "IAPCatalog", "" }
+            };
             return setting =>
             {
                 foreach (var parameter in setting.Parameters)
                 {
                     string value;
-                    parameter.DefaultValue = server != null && server.Settings.TryGetValue(parameter.Name, out value) ? value : parameter.DefaultValue?.Replace("http://127.0.0.1:8765/", dead);
+                    parameter.DefaultValue = server != null && settings.TryGetValue(parameter.Name, out value) ? value : parameter.DefaultValue?.Replace("http://127.0.0.1:8765/", dead);
                 }
             };
         }
@@ -107,76 +119,6 @@ namespace Evrofen.Tests
             {
                 Click(buttons.First(b => b.GetComponentInChildren<Text>().text == digit.ToString()).name);
             }
-        }
-    }
-
-    /// <summary>A web server on 127.0.0.1: answers each path with what the test set (else 404) and keeps the bodies posted to it.</summary>
-    internal sealed class LocalServer : IDisposable
-    {
-        public readonly string Url;
-        public readonly System.Collections.Concurrent.ConcurrentDictionary<string, string> Answers = new System.Collections.Concurrent.ConcurrentDictionary<string, string>(new Dictionary<string, string> { { "/check", "ok" } });
-        public readonly List<string> Posted = new List<string>();
-
-        /// <summary>
-        /// The settings that point at this server: the connection check, the other games' catalogue and images and
-        /// the purchase validation; no catalogue bundle is asked for, so the store's products come from the scene.
-        /// </summary>
-        public readonly Dictionary<string, string> Settings;
-        private readonly HttpListener _listener = new HttpListener();
-
-        public LocalServer()
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            Url = "http://127.0.0.1:" + port + "/";
-            Settings = new Dictionary<string, string>
-            {
-                { "CheckingConnectionUrl", Url + "check" },
-                { "CheckingConnectionUrl2", Url + "check" },
-                { "AnotherGamesCatalog", Url + "catalog" },
-                { "AnotherGamesImages", Url + "images/{0}" },
-                { "IAPValidationUrl", Url + "validate" },
-                { "IAPCatalog", "" }
-            };
-            _listener.Prefixes.Add(Url);
-            _listener.Start();
-            new Thread(Serve) { IsBackground = true }.Start();
-        }
-
-        private void Serve()
-        {
-            while (_listener.IsListening)
-            {
-                HttpListenerContext context;
-                try
-                {
-                    context = _listener.GetContext();
-                }
-                catch (Exception)
-                {
-                    return;
-                }
-                if (context.Request.HasEntityBody)
-                {
-                    lock (Posted)
-                    {
-                        Posted.Add(new System.IO.StreamReader(context.Request.InputStream).ReadToEnd());
-                    }
-                }
-                string answer;
-                Answers.TryGetValue(context.Request.Url.AbsolutePath, out answer);
-                context.Response.StatusCode = answer == null ? 404 : 200;
-                var bytes = Encoding.UTF8.GetBytes(answer ?? "not found");
-                context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                context.Response.Close();
-            }
-        }
-
-        public void Dispose()
-        {
-            _listener.Close();
         }
     }
 
@@ -326,7 +268,7 @@ namespace Evrofen.Tests
         [Fact]
         public void RateWindow_HighRatingOpensTheShareInvite_LowRatingOffersAMessage_AndItOpensAgain()
         {
-            using (var server = new LocalServer())
+            using (var server = new TestServer())
             using (var host = new DiagramHost())
             {
                 PaperPlaneTools.RateBox.ResetForTest();
@@ -362,10 +304,10 @@ namespace Evrofen.Tests
         [Fact]
         public void OtherGamesWindow_ShowsTheCatalogueFromTheSettingsUrlInPages()
         {
-            using (var server = new LocalServer())
+            using (var server = new TestServer())
             using (var host = new DiagramHost())
             {
-                server.Answers["/catalog"] = "{\"Version\":1,\"Games\":[{\"UID\":\"a\",\"Title\":\"Game A\",\"ImageUrl\":\"a.png\",\"StoreUrl\":\"http://127.0.0.1/a\",\"Status\":1},{\"UID\":\"b\",\"Title\":\"Game B\",\"ImageUrl\":\"b.png\",\"StoreUrl\":\"http://127.0.0.1/b\",\"Status\":2}]}";
+                server.Text("catalog", "{\"Version\":1,\"Games\":[{\"UID\":\"a\",\"Title\":\"Game A\",\"ImageUrl\":\"a.png\",\"StoreUrl\":\"http://127.0.0.1/a\",\"Status\":1},{\"UID\":\"b\",\"Title\":\"Game B\",\"ImageUrl\":\"b.png\",\"StoreUrl\":\"http://127.0.0.1/b\",\"Status\":2}]}");
                 new MenuScene(host, server).ToMainScreen();
                 MenuScene.Click("OtherGamesButton");
                 MenuScene.RunUntil(() => GameObject.Find("OtherGamesScroll/Content") != null && GameObject.Find("OtherGamesScroll/Content").transform.Cast<Transform>().Count(c => c.gameObject.activeSelf) == 3, 10f);

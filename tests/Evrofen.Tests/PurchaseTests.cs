@@ -21,7 +21,7 @@ namespace Evrofen.Tests
         /// <summary>The online launch, the purchase results it announces, and the shop opened from the first paid level's card.</summary>
         private static readonly List<string> results = new List<string>();
 
-        private static MenuScene OpenShopFromAPaidLevel(DiagramHost host, LocalServer server)
+        private static MenuScene OpenShopFromAPaidLevel(DiagramHost host, TestServer server)
         {
             // The store's controller stays with the process, as in Unity: a new start of the program has none.
             foreach (var name in new[] { "_storeController", "_storeExtensionProvider" })
@@ -52,6 +52,12 @@ namespace Evrofen.Tests
             Assert.False(Singleton<GameApp>.Instance.GameSave.UnlockLevels);
         }
 
+        /// <summary>The bodies posted to the server's validation path.</summary>
+        private static string[] Posted(TestServer server)
+        {
+            return server.Requests.Where(r => r.StartsWith("POST /validate ")).Select(r => r.Substring("POST /validate ".Length)).ToArray();
+        }
+
         private static bool PaidCardLocked()
         {
             var card = GameObject.Find("LevelsScroll/Content").transform.Cast<Transform>().Where(c => c.gameObject.activeSelf).ElementAt(7);
@@ -61,7 +67,7 @@ namespace Evrofen.Tests
         [Fact]
         public void Purchase_IsDeclinedUnpaid_AndTheTestsApprovedReceiptIsRefusedByTheLocalValidator()
         {
-            using (var server = new LocalServer())
+            using (var server = new TestServer())
             using (var host = new DiagramHost())
             {
                 OpenShopFromAPaidLevel(host, server);
@@ -70,7 +76,7 @@ namespace Evrofen.Tests
                 StandardPurchasingModule.TestApprovesNextPurchase(Payload);
                 BuyAndSeeItFail();
                 Assert.Equal(new[] { "PurchaseFailed unlock_all", "ValidationFailed unlock_all" }, results);
-                Assert.Empty(server.Posted);
+                Assert.Empty(Posted(server));
 
                 MenuScene.Click("ShopCloseButton");
                 Assert.True(MenuScene.IsOpen("LevelsScreen"));
@@ -82,23 +88,23 @@ namespace Evrofen.Tests
         [Fact]
         public void Purchase_TheServerValidatorPostsTheReceiptToTheSettingsUrl_AndOnlyItsOkUnlocksTheLevels()
         {
-            using (var server = new LocalServer())
+            using (var server = new TestServer())
             using (var host = new DiagramHost())
             {
                 Singleton<GameApp>.Instance.IoC.Register<IIAPValidator, ServerValidator>();
-                server.Answers["/validate"] = "{\"response\":{\"status\":403,\"message\":\"refused\"}}";
+                server.Text("validate", "{\"response\":{\"status\":403,\"message\":\"refused\"}}");
                 OpenShopFromAPaidLevel(host, server);
 
                 StandardPurchasingModule.TestApprovesNextPurchase(Payload);
                 BuyAndSeeItFail();
-                Assert.Equal(new[] { "{\"orderId\":\"GPA.1\",\"productId\":\"local.evrofen.unlock_all\"}" }, server.Posted);
+                Assert.Equal(new[] { "{\"orderId\":\"GPA.1\",\"productId\":\"local.evrofen.unlock_all\"}" }, Posted(server));
                 Assert.True(PaidCardLocked());
 
-                server.Answers["/validate"] = "{\"response\":{\"status\":200,\"message\":\"OK\"}}";
+                server.Text("validate", "{\"response\":{\"status\":200,\"message\":\"OK\"}}");
                 StandardPurchasingModule.TestApprovesNextPurchase(Payload);
                 MenuScene.Click("ShopBuyButton");
                 MenuScene.RunUntil(() => Singleton<GameApp>.Instance.GameSave.UnlockLevels, 10f);
-                Assert.Equal(2, server.Posted.Count);
+                Assert.Equal(2, Posted(server).Length);
                 Assert.Equal(new[] { "ValidationFailed unlock_all", "Purchased unlock_all" }, results);
                 // The bought level starts behind the loading screen.
                 MenuScene.RunUntil(() => host.Log.Contains("[Scene] Roller loaded (the level's scene is not written here)"), 5f);

@@ -1,10 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Text;
-using System.Threading;
 using Evrofen.Elements;
 using UnityEngine;
 using UnityEngine.Advertisements;
@@ -97,49 +93,6 @@ namespace Evrofen.Tests
             }
         }
 
-        /// <summary>Serves fixed answers on a free 127.0.0.1 port until disposed.</summary>
-        private sealed class Server : IDisposable
-        {
-            private readonly HttpListener _listener = new HttpListener();
-            public readonly string Url;
-
-            public Server(Dictionary<string, byte[]> files)
-            {
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-                Url = "http://127.0.0.1:" + port + "/";
-                _listener.Prefixes.Add(Url);
-                _listener.Start();
-                new Thread(() =>
-                {
-                    while (_listener.IsListening)
-                    {
-                        HttpListenerContext context;
-                        try
-                        {
-                            context = _listener.GetContext();
-                        }
-                        catch (Exception)
-                        {
-                            return;
-                        }
-                        byte[] body;
-                        context.Response.StatusCode = files.TryGetValue(context.Request.Url.AbsolutePath.TrimStart('/'), out body) ? 200 : 404;
-                        body = body ?? Encoding.UTF8.GetBytes("not here");
-                        context.Response.OutputStream.Write(body, 0, body.Length);
-                        context.Response.Close();
-                    }
-                }) { IsBackground = true }.Start();
-            }
-
-            public void Dispose()
-            {
-                _listener.Close();
-            }
-        }
-
         private static byte[] Png(int width, int height)
         {
             var bytes = new byte[33];
@@ -152,16 +105,10 @@ namespace Evrofen.Tests
         [Fact]
         public void WWW_ReturnsTextTextureAndBundleAssetAndLogsAFailedDownload()
         {
-            var files = new Dictionary<string, byte[]>
-            {
-                { "one.txt", Encoding.UTF8.GetBytes("first") },
-                { "two.txt", Encoding.UTF8.GetBytes("second") },
-                { "pic.png", Png(3, 2) },
-                { "levels", Encoding.UTF8.GetBytes("{ \"assets\": { \"Assets/Texts/greeting.txt\": \"hi there\" } }") },
-            };
-            using (var server = new Server(files))
+            using (var server = new TestServer())
             using (var host = new DiagramHost())
             {
+                server.Text("one.txt", "first").Text("two.txt", "second").Bytes("pic.png", Png(3, 2)).Text("levels", "{ \"assets\": { \"Assets/Texts/greeting.txt\": \"hi there\" } }");
                 var start = host.Add("StartElement");
                 var text = host.Add("WWWElement", new { DataType = (int)WWWDataType.Text });
                 var texture = host.Add("WWWElement", new { DataType = (int)WWWDataType.Texture, Url = server.Url + "pic.png" });
@@ -182,11 +129,7 @@ namespace Evrofen.Tests
                 host.Link(assets, "TextAsset", host.Probe(3), "DataMessage");
 
                 host.Run();
-                for (var i = 0; i < 1000 && (host.Count(1) < 2 || host.Count(2) < 1 || host.Count(3) < 1 || host.Errors.Count < 1); i++)
-                {
-                    Thread.Sleep(5);
-                    EngineLoop.Frame();
-                }
+                ServiceFixture.FramesUntil(() => host.Count(1) == 2 && host.Count(2) == 1 && host.Count(3) == 1 && host.Errors.Count == 1);
 
                 Assert.Equal(new[] { "first", "second" }, host.Values(1).Cast<string>().OrderBy(s => s).ToArray());
                 var picture = ((VSObject)host.Values(2).Single()).Get<Texture2D>();
