@@ -1,5 +1,3 @@
-using System;
-using System.Threading;
 using Evrofen;
 using UnityEngine;
 using UnityEngine.UI;
@@ -27,14 +25,7 @@ namespace Evrofen.Tests
                 // has answered and the main screen is shown; offline, the no-internet alert stands over it.
                 var main = GameObject.Find("Canvas/MainScreen").GetComponent<CanvasGroup>();
                 var alert = GameObject.Find("Canvas/AlertWindow").GetComponent<CanvasGroup>();
-                var deadline = DateTime.UtcNow.AddSeconds(20);
-                while (!(alert.interactable && main.alpha == 1f) && DateTime.UtcNow < deadline)
-                {
-                    EngineLoop.Run(0.1f);
-                    Thread.Sleep(10);
-                }
-
-                Assert.True(alert.interactable && main.alpha == 1f);
+                Assert.True(ServiceFixture.FramesUntil(() => alert.interactable && main.alpha == 1f, 20f));
                 Assert.False(loading.activeSelf);
                 Assert.Equal("Play", GameObject.Find("PlayButton/Text").GetComponent<Text>().text);
                 Assert.Equal(1, Singleton<GameApp>.Instance.PromoParameters.LaunchCount);

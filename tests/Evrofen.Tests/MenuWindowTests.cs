@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Threading;
 using DorvoRix;
 using Evrofen;
 using MelriRa;
@@ -71,13 +70,7 @@ namespace Evrofen.Tests
 
         public static void RunUntil(Func<bool> done, float seconds = 20f)
         {
-            var deadline = DateTime.UtcNow.AddSeconds(seconds);
-            while (!done() && DateTime.UtcNow < deadline)
-            {
-                EngineLoop.Run(0.1f);
-                Thread.Sleep(10);
-            }
-            Assert.True(done());
+            Assert.True(ServiceFixture.FramesUntil(done, seconds));
         }
 
         public static CanvasGroup Window(string name)
