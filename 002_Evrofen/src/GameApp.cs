@@ -498,10 +498,6 @@ public class GameApp : Singleton<GameApp>
 
             public sealed class ShowAnotherGames : WindowEvent<ShowAnotherGames>
             {
-                public ShowAnotherGames()
-                {
-                }
-
                 public ShowAnotherGames(Action opened, Action closed) : base(opened, closed)
                 {
                 }
@@ -509,10 +505,6 @@ public class GameApp : Singleton<GameApp>
 
             public sealed class ShowCompleteWindow : WindowEvent<ShowCompleteWindow>
             {
-                public ShowCompleteWindow()
-                {
-                }
-
                 public ShowCompleteWindow(Action opened, Action closed) : base(opened, closed)
                 {
                 }

@@ -3,7 +3,4 @@
 /// </summary>
 public interface IRootPart
 {
-    void Initialize();
-
-    void RegisterRotateCallback(System.Action start, System.Action update, System.Action stop);
 }

@@ -1,5 +1,13 @@
 // Namespaces that game files import but take nothing from; declared empty so the using directives resolve.
 
+namespace DorvoRix.Variables
+{
+}
+
+namespace DorvoRix.Extensions
+{
+}
+
 namespace Evrofen.Logging
 {
 }

@@ -369,7 +369,7 @@ namespace Evrofen.Tests
             using (var host = new DiagramHost())
             {
                 new MenuScene(host).ToMainScreen();
-                GlobalEvent.BaseEvent<GameApp.MessageInterface.GUI.ShowCompleteWindow>.Call();
+                GlobalEvent.BaseEvent<GameApp.MessageInterface.GUI.ShowCompleteWindow>.Call(new GameApp.MessageInterface.GUI.ShowCompleteWindow(null, null));
                 EngineLoop.Run(0.5f);
                 Assert.True(MenuScene.IsOpen("CompleteWindow"));
                 MenuScene.Click("CompleteContinueButton");

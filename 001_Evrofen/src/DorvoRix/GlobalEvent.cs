@@ -46,8 +46,8 @@ namespace DorvoRix
         {
             Required,
             NonRequired,
-            Obligatory = Required,
             Multiple,
+            Obligatory = Required,
         }
 
         private Dictionary<Type, List<HandlerParameter>> m_subscribers = new Dictionary<Type, List<HandlerParameter>>();

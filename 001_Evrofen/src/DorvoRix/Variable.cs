@@ -72,5 +72,3 @@ namespace DorvoRix
         }
     }
 }
-
-namespace DorvoRix.Variables { }

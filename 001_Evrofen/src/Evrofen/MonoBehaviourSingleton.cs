@@ -11,7 +11,7 @@ namespace Evrofen
     {
         static T _instance;
         /// <summary>
-        /// Looked up lazily with FindObjectOfType and cached. It stays null, and the search
+        /// Set in Awake, else looked up lazily with FindObjectOfType and cached. It stays null, and the search
         /// repeats, while no instance exists. A destroyed instance compares equal to null, which
         /// triggers a new search.
         /// </summary>

@@ -105,7 +105,7 @@ namespace Evrofen
 			switch (channelMode)
 			{
 				// Default mode does not track the sound in _playingSounds, so it never blocks the
-				// two limited modes.
+				// limited modes.
 				case SoundChannelMode.Default:
 					if (delay > 0)
 					{

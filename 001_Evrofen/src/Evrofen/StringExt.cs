@@ -8,5 +8,3 @@ namespace Evrofen
         }
     }
 }
-
-namespace DorvoRix.Extensions { }

@@ -1,5 +1,3 @@
-using System.Collections.Generic;
-
 namespace MelriRa
 {
     /// <summary>
@@ -17,15 +15,9 @@ namespace MelriRa
 
         void SendEvent(string message, string paramName, string stringValue, float numberValue, bool isHierarhy = false);
 
-        void SendEvent(string message, Dictionary<string, object> data);
-
-        void SendTransactionData(string productId, decimal price, string currency, string receipt, string signature);
-
         void SendTransactionData(string productName, string cartType, string productId, decimal price, string currency, string receipt, string signature);
 
         void SendUserId(string userId);
-
-        void SendUserAttribute(int gender, int birthYear);
 
         void ResumeSession();
 

@@ -1,6 +1,6 @@
-using System.Collections.Generic;
 namespace MelriRa
 {
+    using System.Collections.Generic;
     using Evrofen;
     using Evrofen.Elements;
     using Evrofen.Localization;

@@ -1,7 +1,7 @@
 namespace MelriRa
 {
     using System;
-using System.Collections.Generic;
+    using System.Collections.Generic;
     using Evrofen;
     using Evrofen.Elements;
     using Evrofen.Localization;

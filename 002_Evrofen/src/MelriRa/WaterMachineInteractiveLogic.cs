@@ -229,7 +229,6 @@ namespace MelriRa
 
 			var flowerbedAnimator = currentInteractiveObject.GetComponentInChildren<Animator>();
 
-
             // A positive dot product means the watering point lies ahead of the vehicle, so it
             // drives forward; otherwise it reverses to reach it.
             var angle = Vector3.Dot(personage.forward, (wateringPoint.position - personage.position).normalized);
