@@ -45,7 +45,7 @@ public static class AndroidPermissionsManager
     }
 
     /// <summary>Only a test calls this: the user grants or refuses this permission.</summary>
-    public static void SetGrantedForTest(string permissionName, bool granted)
+    internal static void SetGrantedForTest(string permissionName, bool granted)
     {
         if (granted)
         {
@@ -58,7 +58,7 @@ public static class AndroidPermissionsManager
     }
 
     /// <summary>Only a test calls this: every permission granted again and the requests forgotten.</summary>
-    public static void ResetForTest()
+    internal static void ResetForTest()
     {
         _denied.Clear();
         Requested.Clear();

@@ -82,7 +82,7 @@ public class YandexAppMetricaAndroid : IYandexAppMetrica
     }
 
     /// <summary>Only a test calls this: forgets everything reported, as at a fresh start of the app.</summary>
-    public static void ResetForTest()
+    internal static void ResetForTest()
     {
         ActiveConfig = null;
         SessionActive = false;

@@ -195,7 +195,7 @@ namespace AppodealAds.Unity.Api
         /// <summary>
         /// Only a test calls this: makes ads of the given types loaded (the listeners hear of the load) or not loaded.
         /// </summary>
-        public static void SetLoadedForTest(int adTypes, bool loaded)
+        internal static void SetLoadedForTest(int adTypes, bool loaded)
         {
             if (!loaded)
             {
@@ -222,7 +222,7 @@ namespace AppodealAds.Unity.Api
         /// Only a test calls this: ends the shown ad of one type as the user did. An interstitial: clicked (if so), then
         /// closed. A rewarded video: finished with its reward (if watched to the end), then closed. A banner: clicked.
         /// </summary>
-        public static void SimulateShowResult(int adType, bool finished, bool clicked, double rewardAmount = 0, string rewardName = null)
+        internal static void SimulateShowResult(int adType, bool finished, bool clicked, double rewardAmount = 0, string rewardName = null)
         {
             if (adType == INTERSTITIAL)
             {
@@ -247,7 +247,7 @@ namespace AppodealAds.Unity.Api
         }
 
         /// <summary>Only a test calls this: forgets everything set, as at a fresh start of the app.</summary>
-        public static void ResetForTest()
+        internal static void ResetForTest()
         {
             _interstitialListener = null;
             _rewardedVideoListener = null;

@@ -18,10 +18,10 @@ namespace CUDLR
         }
 
         /// <summary>
-        /// Only the host or a test calls this (in place of a command typed in the remote console): runs the command
+        /// Only a test's own call runs a command (in place of one typed in the remote console): runs the command
         /// named by the first word, with the other words as its arguments. Returns false when no command has that name.
         /// </summary>
-        public static bool Run(string commandLine)
+        internal static bool Run(string commandLine)
         {
             var words = (commandLine ?? string.Empty).Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
             if (words.Length == 0)

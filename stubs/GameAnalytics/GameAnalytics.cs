@@ -67,7 +67,7 @@ namespace GameAnalyticsSDK
         }
 
         /// <summary>Only a test calls this: forgets everything sent, as at a fresh start of the app.</summary>
-        public static void ResetForTest()
+        internal static void ResetForTest()
         {
             Initialized = false;
             Gender = GAGender.Undefined;

@@ -57,7 +57,7 @@ public static class OneSignal
     /// Only a test calls this: the user opens a push notification with this data. It reaches the handler only once the
     /// SDK is initialized and, when consent is required, the user gave it; returns whether it was delivered.
     /// </summary>
-    public static bool DeliverOpenedNotificationForTest(Dictionary<string, object> additionalData)
+    internal static bool DeliverOpenedNotificationForTest(Dictionary<string, object> additionalData)
     {
         if (Initialized == null || Initialized.notificationOpenedDelegate == null || (RequiresUserPrivacyConsent && !UserProvidedConsent))
         {
@@ -74,7 +74,7 @@ public static class OneSignal
     }
 
     /// <summary>Only a test calls this: forgets everything set, as at a fresh start of the app.</summary>
-    public static void ResetForTest()
+    internal static void ResetForTest()
     {
         Initialized = null;
         RequiresUserPrivacyConsent = false;

@@ -126,7 +126,7 @@ namespace PaperPlaneTools
         }
 
         /// <summary>Only a test calls this: a fresh rate box, as at a fresh start of the app (the PlayerPrefs stay).</summary>
-        public static void ResetForTest()
+        internal static void ResetForTest()
         {
             _instance = null;
         }

@@ -27,7 +27,7 @@ namespace UnityEngine.Purchasing
         /// Only a test calls this: the next purchase succeeds, with this store payload (for Google Play, the JSON
         /// {"json": ..., "signature": ...}) wrapped in the product's Unity receipt.
         /// </summary>
-        public static void TestApprovesNextPurchase(string storePayload)
+        internal static void TestApprovesNextPurchase(string storePayload)
         {
             ApprovedPayload = storePayload ?? string.Empty;
         }

@@ -1,5 +1,5 @@
 // Stand-in for Unity Ads (UnityEngine.Advertisements; the ads service is not available here): no ad ever loads by itself.
-// A placement is ready only after the host's own call Advertisement.MakeReady(placementId, result); Show then reports
+// A placement is ready only after a test's own call Advertisement.MakeReady(placementId, result); Show then reports
 // that result and uses the ad up. Show of a placement that is not ready reports Failed.
 using System;
 using System.Collections.Generic;
@@ -40,8 +40,8 @@ namespace UnityEngine.Advertisements
             get { return false; }
         }
 
-        /// <summary>Not a Unity member: the host makes an ad of the placement ready and chooses how its showing ends.</summary>
-        public static void MakeReady(string placementId, ShowResult result)
+        /// <summary>Not a Unity member: only a test's own call makes an ad of the placement ready and chooses how its showing ends.</summary>
+        internal static void MakeReady(string placementId, ShowResult result)
         {
             ready[placementId ?? DefaultPlacement] = result;
         }

@@ -65,7 +65,7 @@ namespace UnityEngine
         }
 
         /// <summary>Only a test calls this: forgets the answers and the recorded calls.</summary>
-        public static void ResetForTest()
+        internal static void ResetForTest()
         {
             _answers.Clear();
             CallLog.Clear();
