@@ -18,6 +18,12 @@ namespace AppodealAds.Unity.Api
         private static IRewardedVideoAdListener _rewardedVideoListener;
         private static IBannerAdListener _bannerListener;
 
+        static Appodeal()
+        {
+            // A loaded ad or a test's setting never carries over into the next run.
+            UnityEngine.EngineLoop.ResetHooks += ResetForTest;
+        }
+
         /// <summary>Ad types passed to initialize, combined.</summary>
         public static int InitializedTypes { get; private set; }
 

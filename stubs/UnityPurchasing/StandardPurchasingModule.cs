@@ -18,6 +18,12 @@ namespace UnityEngine.Purchasing
         /// <summary>The store payload of the purchase that a test approved, null when none is.</summary>
         internal static string ApprovedPayload;
 
+        static StandardPurchasingModule()
+        {
+            // An approval never carries over into the next run.
+            EngineLoop.ResetHooks += () => ApprovedPayload = null;
+        }
+
         public static StandardPurchasingModule Instance()
         {
             return _instance ?? (_instance = new StandardPurchasingModule());
