@@ -37,12 +37,12 @@ namespace PaperPlaneTools
         /// <summary>Alerts shown, in order.</summary>
         public readonly List<Alert> ShownAlerts = new List<Alert>();
 
-        /// <summary>The store page: the App Store's on iOS, Google Play's elsewhere.</summary>
+        /// <summary>The store page, as a store link without a host: the App Store's on iOS, Google Play's elsewhere.</summary>
         public static string GetStoreUrl(string appStoreId, string googlePlayId)
         {
             if (Application.platform == RuntimePlatform.IPhonePlayer)
             {
-                return "itms-apps://itunes.apple.com/app/id" + appStoreId;
+                return "itms-apps://app/id" + appStoreId;
             }
             return "market://details?id=" + googlePlayId;
         }
