@@ -72,7 +72,7 @@ namespace UnityEngine
             {
                 foreach (var animator in Object.FindObjectsOfType<Animator>().Where(a => a.enabled))
                 {
-                    animator.Step(EngineLoop.FrameStep);
+                    animator.Step(EngineLoop.FrameStep * Time.timeScale);
                 }
             };
         }

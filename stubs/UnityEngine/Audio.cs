@@ -110,6 +110,12 @@ namespace UnityEngine
             _offset = 0f;
         }
 
+        // A disabled or destroyed source stops playing.
+        private void OnDisable()
+        {
+            Stop();
+        }
+
         public void Pause()
         {
             if (_playing && !_paused)

@@ -320,6 +320,12 @@ namespace UnityEngine
                 Debug.LogException(e.InnerException);
                 return null;
             }
+            catch (ArgumentException e)
+            {
+                // The message's argument does not fit the method's parameter.
+                Debug.LogException(e);
+                return null;
+            }
         }
 
         public static void Guard(Action action)

@@ -268,6 +268,11 @@ namespace UnityEngine
 
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
+            if (!activeInHierarchy)
+            {
+                // No message reaches an inactive GameObject.
+                return;
+            }
             var received = false;
             foreach (var component in components.ToList())
             {

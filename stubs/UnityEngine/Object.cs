@@ -131,10 +131,7 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
         {
-            var clone = Instantiate(original);
-            var go = clone as GameObject ?? (clone as Component)?.gameObject;
-            go?.transform.SetParent(parent, worldPositionStays);
-            return clone;
+            return (T)Instantiate(original, clone => clone.transform.SetParent(parent, worldPositionStays));
         }
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
@@ -144,17 +141,21 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
         {
-            var clone = Instantiate(original, parent, false);
-            var go = clone as GameObject ?? (clone as Component)?.gameObject;
-            if (go != null)
+            return (T)Instantiate(original, clone =>
             {
-                go.transform.position = position;
-                go.transform.rotation = rotation;
-            }
-            return clone;
+                clone.transform.SetParent(parent, false);
+                clone.transform.position = position;
+                clone.transform.rotation = rotation;
+            });
         }
 
         public static Object Instantiate(Object original)
+        {
+            return Instantiate(original, (Action<GameObject>)null);
+        }
+
+        // The clone of a GameObject gets its parent and pose (place) before it is activated, so Awake and OnEnable see them.
+        private static Object Instantiate(Object original, Action<GameObject> place)
         {
             if (IsNull(original))
             {
@@ -178,6 +179,7 @@ namespace UnityEngine
             {
                 RemapReferences(pair.Value, map);
             }
+            place?.Invoke(cloneGo);
             cloneGo.ActivateClone();
             return map[original];
         }

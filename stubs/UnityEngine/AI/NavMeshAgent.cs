@@ -21,7 +21,7 @@ namespace UnityEngine.AI
             {
                 foreach (var agent in Object.FindObjectsOfType<NavMeshAgent>().Where(a => a.enabled))
                 {
-                    agent.Step(EngineLoop.FrameStep);
+                    agent.Step(EngineLoop.FrameStep * Time.timeScale);
                 }
             };
         }
