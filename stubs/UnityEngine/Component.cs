@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Component, Behaviour and MonoBehaviour (the Unity engine is not available here): the
-// lifecycle messages (Awake, OnEnable, Start, OnDisable, OnDestroy) called by name as Unity does, coroutines and Invoke.
+// lifecycle messages (Awake, OnEnable, Start, OnDisable, OnDestroy) called by name as Unity does, and coroutines.
 using System;
 using System.Collections;
 using System.Linq;
@@ -106,11 +106,6 @@ namespace UnityEngine
             return gameObject.GetComponent(type);
         }
 
-        public bool TryGetComponent<T>(out T component)
-        {
-            return gameObject.TryGetComponent(out component);
-        }
-
         public T[] GetComponents<T>()
         {
             return gameObject.GetComponents<T>();
@@ -129,21 +124,6 @@ namespace UnityEngine
         public T GetComponentInParent<T>()
         {
             return gameObject.GetComponentInParent<T>();
-        }
-
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            return gameObject.GetComponentsInParent<T>(includeInactive);
-        }
-
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            gameObject.SendMessage(methodName, value, options);
-        }
-
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            gameObject.BroadcastMessage(methodName, value, options);
         }
     }
 
@@ -190,13 +170,6 @@ namespace UnityEngine
 
     public class MonoBehaviour : Behaviour
     {
-        public bool useGUILayout { get; set; } = true;
-
-        public static void print(object message)
-        {
-            Debug.Log(message);
-        }
-
         public Coroutine StartCoroutine(IEnumerator routine)
         {
             if (routine == null)
@@ -208,18 +181,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
                 return null;
             }
-            return EngineLoop.StartCoroutine(this, routine, null);
-        }
-
-        public Coroutine StartCoroutine(string methodName)
-        {
-            return StartCoroutine(methodName, null);
-        }
-
-        public Coroutine StartCoroutine(string methodName, object value)
-        {
-            var routine = Messages.Invoke(this, methodName, value) as IEnumerator;
-            return routine == null ? null : StartCoroutine(routine);
+            return EngineLoop.StartCoroutine(this, routine);
         }
 
         public void StopCoroutine(IEnumerator routine)
@@ -236,41 +198,6 @@ namespace UnityEngine
             {
                 EngineLoop.StopCoroutines(this, c => c == routine);
             }
-        }
-
-        public void StopCoroutine(string methodName)
-        {
-            EngineLoop.StopCoroutines(this, c => c.methodName == methodName);
-        }
-
-        public void StopAllCoroutines()
-        {
-            EngineLoop.StopCoroutines(this, null);
-        }
-
-        public void Invoke(string methodName, float time)
-        {
-            EngineLoop.AddInvoke(this, methodName, time, -1f);
-        }
-
-        public void InvokeRepeating(string methodName, float time, float repeatRate)
-        {
-            EngineLoop.AddInvoke(this, methodName, time, repeatRate);
-        }
-
-        public void CancelInvoke()
-        {
-            EngineLoop.invokes.RemoveAll(i => i.Owner == this);
-        }
-
-        public void CancelInvoke(string methodName)
-        {
-            EngineLoop.invokes.RemoveAll(i => i.Owner == this && i.MethodName == methodName);
-        }
-
-        public bool IsInvoking(string methodName)
-        {
-            return EngineLoop.invokes.Any(i => i.Owner == this && i.MethodName == methodName);
         }
     }
 }

@@ -15,7 +15,6 @@ namespace UnityEngine
 
         internal MonoBehaviour owner;
         internal IEnumerator routine;
-        internal string methodName;
         internal bool finished;
         internal Coroutine parent;
         internal Coroutine child;

@@ -1,6 +1,6 @@
 // Stand-in for the Unity player loop (the Unity engine is not available here; this class has no Unity name): the host
 // (Player, tests) drives it frame by frame. Each frame advances game time by a fixed step so that runs repeat, then runs
-// FixedUpdate steps, Start, Update, coroutines, Invoke, LateUpdate, OnGUI, end-of-frame coroutines and pending destroys.
+// FixedUpdate steps, Start, Update, coroutines, timers, LateUpdate, OnGUI, end-of-frame coroutines and pending destroys.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -14,7 +14,6 @@ namespace UnityEngine
         internal static readonly List<GameObject> gameObjects = new List<GameObject>();
         internal static readonly List<Object> pendingDestroy = new List<Object>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
-        internal static readonly List<InvokeEntry> invokes = new List<InvokeEntry>();
         private static readonly List<KeyValuePair<float, Action>> timers = new List<KeyValuePair<float, Action>>();
 
         public const float FrameStep = 1f / 60f;
@@ -40,7 +39,7 @@ namespace UnityEngine
             RunStarts();
             CallAll("Update");
             Resume(Coroutine.Phase.Update);
-            RunInvokes();
+            RunTimers();
             CallAll("LateUpdate");
             CallAll("OnGUI");
             Resume(Coroutine.Phase.EndOfFrame);
@@ -73,7 +72,6 @@ namespace UnityEngine
             gameObjects.Clear();
             pendingDestroy.Clear();
             coroutines.Clear();
-            invokes.Clear();
             timers.Clear();
             Time.Reset();
             ResetHooks?.Invoke();
@@ -138,43 +136,13 @@ namespace UnityEngine
             }
         }
 
-        private static void RunInvokes()
+        private static void RunTimers()
         {
             foreach (var timer in timers.Where(t => t.Key <= Time.time).ToList())
             {
                 timers.Remove(timer);
                 Messages.Guard(timer.Value);
             }
-            foreach (var entry in invokes.Where(i => i.Time <= Time.time).ToList())
-            {
-                if (entry.Owner.destroyed)
-                {
-                    invokes.Remove(entry);
-                    continue;
-                }
-                if (entry.Repeat >= 0f)
-                {
-                    entry.Time += entry.Repeat;
-                }
-                else
-                {
-                    invokes.Remove(entry);
-                }
-                Messages.Send(entry.Owner, entry.MethodName, null);
-            }
-        }
-
-        internal static void AddInvoke(MonoBehaviour owner, string methodName, float time, float repeat)
-        {
-            invokes.Add(new InvokeEntry { Owner = owner, MethodName = methodName, Time = Time.time + time, Repeat = repeat });
-        }
-
-        internal class InvokeEntry
-        {
-            public MonoBehaviour Owner;
-            public string MethodName;
-            public float Time;
-            public float Repeat;
         }
 
         private static void DestroyPending()
@@ -190,9 +158,9 @@ namespace UnityEngine
             }
         }
 
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
-            var coroutine = new Coroutine { owner = owner, routine = routine, methodName = methodName };
+            var coroutine = new Coroutine { owner = owner, routine = routine };
             coroutines.Add(coroutine);
             Advance(coroutine);
             return coroutine;

@@ -46,8 +46,6 @@ namespace UnityEngine
 
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
-        public bool isStatic { get; set; }
-
         public bool activeSelf
         {
             get { return _activeSelf; }
@@ -162,17 +160,6 @@ namespace UnityEngine
             return components.FirstOrDefault(c => !c.destroyed && type.IsInstanceOfType(c));
         }
 
-        public Component GetComponent(string type)
-        {
-            return components.FirstOrDefault(c => !c.destroyed && c.GetType().Name == type);
-        }
-
-        public bool TryGetComponent<T>(out T component)
-        {
-            component = GetComponent<T>();
-            return component != null;
-        }
-
         public T[] GetComponents<T>()
         {
             return components.Where(c => !c.destroyed).OfType<T>().ToArray();
@@ -191,11 +178,6 @@ namespace UnityEngine
         public T GetComponentInChildren<T>(bool includeInactive)
         {
             return GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
-        }
-
-        public Component GetComponentInChildren(Type type)
-        {
-            return GetComponentsInChildren(type, false).FirstOrDefault();
         }
 
         public T[] GetComponentsInChildren<T>()
@@ -241,16 +223,6 @@ namespace UnityEngine
             return default(T);
         }
 
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            var found = new List<T>();
-            for (var t = transform; t != null; t = t.parent)
-            {
-                found.AddRange(t.gameObject.GetComponents<T>());
-            }
-            return found.ToArray();
-        }
-
         public void SendMessage(string methodName)
         {
             SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
@@ -287,15 +259,6 @@ namespace UnityEngine
             }
         }
 
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-            foreach (var child in transform.children.ToList())
-            {
-                child.gameObject.BroadcastMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-            }
-        }
-
         public static GameObject Find(string name)
         {
             var path = name.Split('/');
@@ -325,11 +288,6 @@ namespace UnityEngine
             return true;
         }
 
-        public static GameObject FindWithTag(string tag)
-        {
-            return FindGameObjectWithTag(tag);
-        }
-
         public static GameObject FindGameObjectWithTag(string tag)
         {
             return FindGameObjectsWithTag(tag).FirstOrDefault();
@@ -338,11 +296,6 @@ namespace UnityEngine
         public static GameObject[] FindGameObjectsWithTag(string tag)
         {
             return EngineLoop.gameObjects.Where(g => g.activeInHierarchy && g.tag == tag).ToArray();
-        }
-
-        public static GameObject CreatePrimitive(PrimitiveType type)
-        {
-            return new GameObject(type.ToString());
         }
 
         internal GameObject CloneHierarchy(Dictionary<Object, Object> map, Transform parent)
@@ -398,6 +351,4 @@ namespace UnityEngine
             base.DestroyNow();
         }
     }
-
-    public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
 }

@@ -29,17 +29,11 @@ namespace UnityEngine
 
         public static bool multiTouchEnabled { get; set; } = true;
         public static bool backButtonLeavesApp { get; set; }
-        public static bool touchSupported => true;
-        public static bool mousePresent => true;
-        public static bool isGyroAvailable => true;
         public static Vector3 mousePosition { get; private set; }
         public static Vector3 acceleration { get; private set; }
         public static Gyroscope gyro { get; } = new Gyroscope();
         public static Compass compass { get; } = new Compass();
         public static LocationService location { get; } = new LocationService();
-        public static bool anyKey => !axesReset && held.Count > 0;
-        public static bool anyKeyDown => !axesReset && down.Count > 0;
-
         public static bool GetKey(KeyCode key) => !axesReset && held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => !axesReset && down.Contains(key);
         public static bool GetKeyUp(KeyCode key) => !axesReset && up.Contains(key);
@@ -50,16 +44,6 @@ namespace UnityEngine
         // Only the first touch is reported while multiTouchEnabled is false.
         public static Touch[] touches => Visible().ToArray();
         public static int touchCount => Visible().Count;
-
-        public static Touch GetTouch(int index)
-        {
-            var list = Visible();
-            if (index < 0 || index >= list.Count)
-            {
-                throw new ArgumentException("Index out of bounds.");
-            }
-            return list[index];
-        }
 
         // Keyboard axes snap to -1/0/1 (no smoothing); an axis the host set overrides its keys.
         public static float GetAxis(string axisName) => GetAxisRaw(axisName);
@@ -93,35 +77,12 @@ namespace UnityEngine
             axesReset = true;
         }
 
-        // Host: holds (true) or releases (false) a key or mouse button from the next frame on.
-        public static void SetKey(KeyCode key, bool down)
-        {
-            if (down)
-            {
-                hostHeld.Add(key);
-            }
-            else
-            {
-                hostHeld.Remove(key);
-            }
-        }
-
         // Host: presses the key in the next frame (GetKeyDown) and releases it in the frame after (GetKeyUp); repeated presses queue up.
         public static void PressKey(KeyCode key)
         {
             var at = NextFree(key);
             Schedule(at, key, () => hostHeld.Add(key));
             Schedule(at + 1, key, () => hostHeld.Remove(key));
-        }
-
-        // Host: moves the pointer at once and holds or releases mouse button 0..6 from the next frame on.
-        public static void SetMouse(Vector3 position, int button, bool down)
-        {
-            mousePosition = position;
-            if (MouseKey(button) != KeyCode.None)
-            {
-                SetKey(MouseKey(button), down);
-            }
         }
 
         // Host: moves the pointer at once ("Mouse X"/"Mouse Y" give the move at the next frame).
@@ -146,18 +107,6 @@ namespace UnityEngine
             pendingTouches = touches?.ToArray() ?? new Touch[0];
         }
 
-        // Host: a finger that touches down (Began) in the next frame and lifts (Ended) in the frame after.
-        public static void TapTouch(Vector2 position, int fingerId = 0)
-        {
-            var tag = "finger " + fingerId;
-            var at = NextFree(tag);
-            var began = new Touch { fingerId = fingerId, position = position, rawPosition = position, tapCount = 1, phase = TouchPhase.Began, pressure = 1f, maximumPossiblePressure = 1f };
-            var ended = began;
-            ended.phase = TouchPhase.Ended;
-            Schedule(at, tag, () => Upsert(began));
-            Schedule(at + 1, tag, () => Upsert(ended));
-        }
-
         // Host: sets a named axis (also defines an axis the default input manager lacks); it overrides the keys until ClearAxis.
         public static void SetAxis(string name, float value)
         {
@@ -174,12 +123,6 @@ namespace UnityEngine
         public static void SetAcceleration(Vector3 value)
         {
             acceleration = value;
-        }
-
-        // Host: the location fix that location.lastData returns (gyro and compass readings are set on Input.gyro / Input.compass).
-        public static void SetLocation(LocationInfo info)
-        {
-            location.data = info;
         }
 
         // Host: clears every key, pointer, touch, axis and sensor value and pending change (tests; also on EngineLoop.Reset).
@@ -236,19 +179,6 @@ namespace UnityEngine
 
         private static float Button(params KeyCode[] keys) => keys.Any(GetKey) ? 1f : 0f;
 
-        private static void Upsert(Touch touch)
-        {
-            var index = touchList.FindIndex(t => t.fingerId == touch.fingerId);
-            if (index < 0)
-            {
-                touchList.Add(touch);
-            }
-            else
-            {
-                touchList[index] = touch;
-            }
-        }
-
         private static int NextFree(object tag)
         {
             var at = frame + 1;
@@ -281,29 +211,13 @@ namespace UnityEngine
         Canceled = 4
     }
 
-    public enum TouchType
-    {
-        Direct = 0,
-        Indirect = 1,
-        Stylus = 2
-    }
-
     public struct Touch
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 rawPosition { get; set; }
         public Vector2 deltaPosition { get; set; }
         public float deltaTime { get; set; }
-        public int tapCount { get; set; }
         public TouchPhase phase { get; set; }
-        public TouchType type { get; set; }
-        public float pressure { get; set; }
-        public float maximumPossiblePressure { get; set; }
-        public float radius { get; set; }
-        public float radiusVariance { get; set; }
-        public float altitudeAngle { get; set; }
-        public float azimuthAngle { get; set; }
     }
 
     // Readings are host-settable here (read-only in Unity) and are returned whether or not enabled is set.
@@ -366,9 +280,6 @@ namespace UnityEngine
         public float latitude { get; set; }
         public float longitude { get; set; }
         public float altitude { get; set; }
-        public float horizontalAccuracy { get; set; }
-        public float verticalAccuracy { get; set; }
-        public double timestamp { get; set; }
     }
 
     // Start moves status at once to startStatus (Running unless the host says otherwise), or to Failed if the user disallows location.
