@@ -8,17 +8,7 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static bool isDebugBuild
-        {
-            get { return true; }
-        }
-
         public static void Log(object message)
-        {
-            Write(LogType.Log, message);
-        }
-
-        public static void Log(object message, Object context)
         {
             Write(LogType.Log, message);
         }
@@ -33,22 +23,12 @@ namespace UnityEngine
             Write(LogType.Warning, message);
         }
 
-        public static void LogWarning(object message, Object context)
-        {
-            Write(LogType.Warning, message);
-        }
-
         public static void LogWarningFormat(string format, params object[] args)
         {
             Write(LogType.Warning, string.Format(format, args));
         }
 
         public static void LogError(object message)
-        {
-            Write(LogType.Error, message);
-        }
-
-        public static void LogError(object message, Object context)
         {
             Write(LogType.Error, message);
         }
@@ -61,31 +41,6 @@ namespace UnityEngine
         public static void LogException(Exception exception)
         {
             Application.Log(exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? "", LogType.Exception);
-        }
-
-        public static void LogAssertion(object message)
-        {
-            Write(LogType.Assert, message);
-        }
-
-        public static void Assert(bool condition, object message = null)
-        {
-            if (!condition)
-            {
-                Write(LogType.Assert, message ?? "Assertion failed");
-            }
-        }
-
-        public static void DrawLine(Vector3 start, Vector3 end, Color color = default(Color), float duration = 0f)
-        {
-        }
-
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color = default(Color), float duration = 0f)
-        {
-        }
-
-        public static void Break()
-        {
         }
 
         private static void Write(LogType type, object message)

@@ -16,8 +16,6 @@ namespace UnityEngine
         public Vector3 localPosition { get; set; } = Vector3.zero;
         public Quaternion localRotation { get; set; } = Quaternion.identity;
         public Vector3 localScale { get; set; } = Vector3.one;
-        public bool hasChanged { get; set; }
-
         public Transform parent
         {
             get { return _parent; }
@@ -102,42 +100,9 @@ namespace UnityEngine
             return rotation * direction;
         }
 
-        public Vector3 InverseTransformDirection(Vector3 direction)
-        {
-            return Quaternion.Inverse(rotation) * direction;
-        }
-
-        public Vector3 TransformVector(Vector3 vector)
-        {
-            return TransformPoint(vector) - TransformPoint(Vector3.zero);
-        }
-
         public void Translate(Vector3 translation, Space relativeTo = Space.Self)
         {
             position += relativeTo == Space.Self ? TransformDirection(translation) : translation;
-        }
-
-        public void Translate(float x, float y, float z, Space relativeTo = Space.Self)
-        {
-            Translate(new Vector3(x, y, z), relativeTo);
-        }
-
-        public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
-        {
-            var delta = Quaternion.Euler(eulers);
-            if (relativeTo == Space.Self)
-            {
-                localRotation = localRotation * delta;
-            }
-            else
-            {
-                rotation = delta * rotation;
-            }
-        }
-
-        public void Rotate(float x, float y, float z, Space relativeTo = Space.Self)
-        {
-            Rotate(new Vector3(x, y, z), relativeTo);
         }
 
         public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self)
@@ -151,20 +116,6 @@ namespace UnityEngine
             var delta = Quaternion.AngleAxis(angle, axis);
             position = point + delta * (position - point);
             rotation = delta * rotation;
-        }
-
-        public void LookAt(Transform target)
-        {
-            LookAt(target.position);
-        }
-
-        public void LookAt(Vector3 worldPosition)
-        {
-            var direction = worldPosition - position;
-            if (direction != Vector3.zero)
-            {
-                rotation = Quaternion.LookRotation(direction);
-            }
         }
 
         public void SetParent(Transform parent)
@@ -270,31 +221,6 @@ namespace UnityEngine
         public void SetAsLastSibling()
         {
             SetSiblingIndex(int.MaxValue);
-        }
-
-        public void SetAsFirstSibling()
-        {
-            SetSiblingIndex(0);
-        }
-
-        public bool IsChildOf(Transform parent)
-        {
-            for (var t = this; t != null; t = t._parent)
-            {
-                if (t == parent)
-                {
-                    return true;
-                }
-            }
-            return false;
-        }
-
-        public void DetachChildren()
-        {
-            foreach (var child in children.ToList())
-            {
-                child.SetParent(null);
-            }
         }
 
         public IEnumerator GetEnumerator()
