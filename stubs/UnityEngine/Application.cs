@@ -69,11 +69,9 @@ namespace UnityEngine
         public static string identifier { get; set; } = "com.evrofen.game";
         public static string version { get; set; } = "1.0";
         public static string productName { get; set; } = "Evrofen";
-        public static string companyName { get; set; } = "Evrofen";
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
         public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
         public static bool isQuitting { get; private set; }
 
         public static void OpenURL(string url)

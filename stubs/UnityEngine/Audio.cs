@@ -6,18 +6,11 @@ namespace UnityEngine
 {
     public enum AudioType { UNKNOWN = 0, ACC = 1, AIFF = 2, IT = 10, MOD = 12, MPEG = 13, OGGVORBIS = 14, S3M = 17, WAV = 20, XM = 21, XMA = 22, VAG = 23, AUDIOQUEUE = 24 }
 
-    public enum AudioDataLoadState { Unloaded, Loading, Loaded, Failed }
-
     public sealed class AudioClip : Object
     {
         public int samples { get; private set; }
         public int channels { get; private set; }
         public int frequency { get; private set; }
-        public AudioDataLoadState loadState
-        {
-            get { return AudioDataLoadState.Loaded; }
-        }
-
         public float length
         {
             get { return frequency == 0 ? 0f : (float)samples / frequency; }
@@ -26,11 +19,6 @@ namespace UnityEngine
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {
             return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency };
-        }
-
-        public bool LoadAudioData()
-        {
-            return true;
         }
     }
 
@@ -47,8 +35,6 @@ namespace UnityEngine
         public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
         public bool mute { get; set; }
-        public bool playOnAwake { get; set; } = true;
-        public float spatialBlend { get; set; }
         public int priority { get; set; } = 128;
 
         private float Elapsed
@@ -99,10 +85,6 @@ namespace UnityEngine
             _startedAt = Time.unscaledTime;
         }
 
-        public void PlayOneShot(AudioClip clip, float volumeScale = 1f)
-        {
-        }
-
         public void Stop()
         {
             _playing = false;
@@ -124,21 +106,6 @@ namespace UnityEngine
                 _paused = true;
             }
         }
-
-        public void UnPause()
-        {
-            if (_paused)
-            {
-                _paused = false;
-                _startedAt = Time.unscaledTime;
-            }
-        }
-    }
-
-    public sealed class AudioListener : Behaviour
-    {
-        public static float volume { get; set; } = 1f;
-        public static bool pause { get; set; }
     }
 }
 
@@ -146,7 +113,6 @@ namespace UnityEngine.Audio
 {
     public class AudioMixerGroup : Object
     {
-        public AudioMixer audioMixer { get; set; }
     }
 
     public class AudioMixer : Object

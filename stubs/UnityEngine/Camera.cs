@@ -5,8 +5,6 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
-
     public enum ScreenOrientation { Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5 }
 
     public static class SleepTimeout
@@ -19,7 +17,6 @@ namespace UnityEngine
     {
         public static int width { get; set; } = 1920;
         public static int height { get; set; } = 1080;
-        public static float dpi { get; set; } = 160f;
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
         public static bool fullScreen { get; set; } = true;
         public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
@@ -38,11 +35,8 @@ namespace UnityEngine
         public bool orthographic { get; set; }
         public float orthographicSize { get; set; } = 5f;
         public float nearClipPlane { get; set; } = 0.3f;
-        public float farClipPlane { get; set; } = 1000f;
         public float depth { get; set; }
         public int cullingMask { get; set; } = -1;
-        public Color backgroundColor { get; set; } = Color.black;
-        public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
         public RenderTexture targetTexture { get; set; }
 
         public static Camera main
@@ -124,10 +118,6 @@ namespace UnityEngine
         public Ray ScreenPointToRay(Vector3 position)
         {
             return ViewportPointToRay(ScreenToViewportPoint(position));
-        }
-
-        public void Render()
-        {
         }
     }
 

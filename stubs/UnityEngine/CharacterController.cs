@@ -35,7 +35,6 @@ namespace UnityEngine
         public float radius { get; set; } = 0.5f;
         public float slopeLimit { get; set; } = 45f;
         public float stepOffset { get; set; } = 0.3f;
-        public float skinWidth { get; set; } = 0.08f;
         public bool isGrounded { get; private set; }
         public Vector3 velocity { get; private set; }
         public CollisionFlags collisionFlags { get; private set; }
@@ -77,15 +76,6 @@ namespace UnityEngine
                 }, SendMessageOptions.DontRequireReceiver);
             }
             return flags;
-        }
-
-        /// <summary>Moves by speed (per second, y ignored) with gravity; true when grounded afterwards.</summary>
-        public bool SimpleMove(Vector3 speed)
-        {
-            var fall = isGrounded ? 0f : velocity.y;
-            fall += Physics.gravity.y * Time.deltaTime;
-            Move(new Vector3(speed.x, fall, speed.z) * Time.deltaTime);
-            return isGrounded;
         }
     }
 }

@@ -31,10 +31,5 @@ namespace UnityEngine
             var index = Array.IndexOf(BuiltinLayers, layerName);
             return string.IsNullOrEmpty(layerName) ? -1 : index;
         }
-
-        public static string LayerToName(int layer)
-        {
-            return layer >= 0 && layer < BuiltinLayers.Length ? BuiltinLayers[layer] : "";
-        }
     }
 }

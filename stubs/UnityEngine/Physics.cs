@@ -11,8 +11,6 @@ namespace UnityEngine
     {
         public Vector3 point { get; set; }
         public Vector3 normal { get; set; }
-        public Collider thisCollider { get; set; }
-        public Collider otherCollider { get; set; }
     }
 
     public struct ContactPoint2D
@@ -20,7 +18,6 @@ namespace UnityEngine
         public Vector2 point { get; set; }
         public Vector2 normal { get; set; }
         public Collider2D collider { get; set; }
-        public Collider2D otherCollider { get; set; }
     }
 
     public class Collider : Component
@@ -214,7 +211,6 @@ namespace UnityEngine
     public class Collision2D
     {
         public Collider2D collider { get; set; }
-        public Collider2D otherCollider { get; set; }
         public Vector2 relativeVelocity { get; set; }
         public ContactPoint2D[] contacts { get; set; } = new ContactPoint2D[0];
 
@@ -248,11 +244,6 @@ namespace UnityEngine
         public bool IsSleeping()
         {
             return _sleeping;
-        }
-
-        public bool IsAwake()
-        {
-            return !_sleeping;
         }
 
         public void Sleep()

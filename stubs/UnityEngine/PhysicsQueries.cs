@@ -115,12 +115,6 @@ namespace UnityEngine
             return hits.OrderBy(h => h.distance).ToArray();
         }
 
-        /// <summary>The enabled colliders whose bounds overlap the sphere.</summary>
-        public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = AllLayers)
-        {
-            return Colliders<Collider>(layerMask).Where(c => c.enabled && Cast.Distance(position, c.bounds) <= radius).ToArray();
-        }
-
         internal static IEnumerable<T> Colliders<T>(int layerMask) where T : Component
         {
             return EngineLoop.gameObjects.ToList().Where(go => !go.destroyed && go.activeInHierarchy && (layerMask & (1 << go.layer)) != 0)

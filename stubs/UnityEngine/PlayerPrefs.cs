@@ -68,17 +68,6 @@ namespace UnityEngine
             }
         }
 
-        public static void DeleteKey(string key)
-        {
-            lock (Sync)
-            {
-                if (Values.Remove(key))
-                {
-                    Write();
-                }
-            }
-        }
-
         public static void DeleteAll()
         {
             lock (Sync)

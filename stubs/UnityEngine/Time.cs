@@ -17,7 +17,6 @@ namespace UnityEngine
             get { return fixedDeltaTime; }
         }
         public static float timeScale { get; set; } = 1f;
-        public static float maximumDeltaTime { get; set; } = 0.3333333f;
         public static int frameCount { get; private set; }
         internal static int fixedStepCount { get; private set; }
 

@@ -11,7 +11,6 @@ namespace UnityEngine.AI
         public float stoppingDistance { get; set; }
         public bool isStopped { get; set; }
         public bool hasPath { get; private set; }
-        public bool pathPending => false;
         public Vector3 velocity { get; set; }
         private Vector3 _destination;
 
@@ -42,12 +41,6 @@ namespace UnityEngine.AI
             _destination = target;
             hasPath = true;
             return true;
-        }
-
-        public void ResetPath()
-        {
-            hasPath = false;
-            velocity = Vector3.zero;
         }
 
         private void Step(float deltaTime)

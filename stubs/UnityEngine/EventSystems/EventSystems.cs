@@ -23,8 +23,6 @@ namespace UnityEngine.EventSystems
     public interface ISubmitHandler : IEventSystemHandler { void OnSubmit(BaseEventData eventData); }
     public interface ICancelHandler : IEventSystemHandler { void OnCancel(BaseEventData eventData); }
 
-    public enum MoveDirection { Left, Up, Right, Down, None }
-
     public class AbstractEventData
     {
         public bool used { get; private set; }
@@ -48,7 +46,6 @@ namespace UnityEngine.EventSystems
         }
 
         public object currentInputModule { get; private set; }
-        public GameObject selectedObject { get; set; }
     }
 
     public class AxisEventData : BaseEventData
@@ -56,17 +53,6 @@ namespace UnityEngine.EventSystems
         public AxisEventData(EventSystem eventSystem) : base(eventSystem)
         {
         }
-
-        public Vector2 moveVector { get; set; }
-        public MoveDirection moveDir { get; set; }
-    }
-
-    public struct RaycastResult
-    {
-        public GameObject gameObject { get; set; }
-        public float distance;
-        public Vector3 worldPosition;
-        public Vector2 screenPosition;
     }
 
     public class PointerEventData : BaseEventData
@@ -76,27 +62,13 @@ namespace UnityEngine.EventSystems
         public PointerEventData(EventSystem eventSystem) : base(eventSystem)
         {
         }
-
-        public int pointerId { get; set; }
         public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
         public Vector2 pressPosition { get; set; }
-        public Vector2 scrollDelta { get; set; }
-        public float clickTime { get; set; }
         public int clickCount { get; set; }
         public bool dragging { get; set; }
-        public bool eligibleForClick { get; set; }
         public InputButton button { get; set; }
-        public GameObject pointerEnter { get; set; }
         public GameObject pointerPress { get; set; }
-        public GameObject pointerDrag { get; set; }
-        public GameObject lastPress { get; private set; }
-        public GameObject rawPointerPress { get; set; }
-        public Camera enterEventCamera { get; set; }
-        public Camera pressEventCamera { get; set; }
-        public RaycastResult pointerCurrentRaycast { get; set; }
-        public RaycastResult pointerPressRaycast { get; set; }
-        public List<GameObject> hovered { get; } = new List<GameObject>();
     }
 
     public class UIBehaviour : MonoBehaviour
@@ -111,21 +83,9 @@ namespace UnityEngine.EventSystems
     {
         public static EventSystem current { get; set; }
         public GameObject currentSelectedGameObject { get; private set; }
-        public bool sendNavigationEvents { get; set; } = true;
-
         public void SetSelectedGameObject(GameObject selected)
         {
             currentSelectedGameObject = selected;
-        }
-
-        public bool IsPointerOverGameObject()
-        {
-            return false;
-        }
-
-        public bool IsPointerOverGameObject(int pointerId)
-        {
-            return false;
         }
     }
 }

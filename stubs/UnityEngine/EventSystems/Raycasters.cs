@@ -9,10 +9,6 @@ namespace UnityEngine.EventSystems
     public class PhysicsRaycaster : BaseRaycaster
     {
     }
-
-    public class Physics2DRaycaster : PhysicsRaycaster
-    {
-    }
 }
 
 namespace UnityEngine.UI

@@ -12,8 +12,6 @@ namespace UnityEngine
 
         public bool receiveShadows { get; set; } = true;
         public int sortingOrder { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
-
         public Material material
         {
             get { return _materials.Length == 0 ? null : Instance(0); }
