@@ -9,7 +9,6 @@ namespace AppodealAds.Unity.Api
     public static class Appodeal
     {
         // Ad types are bit flags: the game combines them with bitwise OR.
-        public const int NONE = 0;
         public const int INTERSTITIAL = 1;
         public const int BANNER = 2;
         public const int REWARDED_VIDEO = 4;

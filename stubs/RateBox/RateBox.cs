@@ -1,7 +1,7 @@
 // Stand-in for PaperPlaneTools' Rate Box (PaperPlaneTools.RateBox), which cannot be had here: it decides from its
 // conditions (sessions, custom events, delays after install and launch, postpone cooldown, connection) whether the
 // rate prompt shows, keeps its counters in PlayerPrefs, and hands the alert to the custom window (AlertAdapter). With
-// no window set there is no platform dialog here: the alert is only recorded, and a test answers it (AnswerForTest).
+// no window set there is no platform dialog here: the alert is only recorded (ShownAlerts).
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -10,8 +10,6 @@ namespace PaperPlaneTools
 {
     public class RateBox
     {
-        public enum Answer { Rate, Postpone, Reject }
-
         private const string SessionCountKey = "RateBox.SessionCount";
         private const string CustomEventsCountKey = "RateBox.CustomEventsCount";
         private const string InstallTimeKey = "RateBox.InstallTime";
@@ -21,8 +19,6 @@ namespace PaperPlaneTools
         private static RateBox _instance;
 
         private DateTime _launchTime;
-        private Alert _currentAlert;
-
         public static RateBox Instance => _instance ?? (_instance = new RateBox());
 
         public bool DebugMode { get; set; }
@@ -65,12 +61,6 @@ namespace PaperPlaneTools
             Log("init, session " + PlayerPrefs.GetInt(SessionCountKey, 0));
         }
 
-        public void IncrementCustomCounter(int increment = 1)
-        {
-            PlayerPrefs.SetInt(CustomEventsCountKey, PlayerPrefs.GetInt(CustomEventsCountKey, 0) + increment);
-            PlayerPrefs.Save();
-        }
-
         /// <summary>Shows the prompt if every condition holds.</summary>
         public void Show()
         {
@@ -92,37 +82,13 @@ namespace PaperPlaneTools
                 NeutralButton = string.IsNullOrEmpty(text.PostponeButtonTitle) ? null : new Alert.Button(text.PostponeButtonTitle, Postpone),
                 NegativeButton = string.IsNullOrEmpty(text.RejectButtonTitle) ? null : new Alert.Button(text.RejectButtonTitle, Reject)
             };
-            _currentAlert = alert;
             ShownAlerts.Add(alert);
             Log("show [" + alert.Title + "]");
 
             if (AlertAdapter != null)
             {
-                AlertAdapter.SetOnDismiss(() => _currentAlert = null);
                 AlertAdapter.Show(alert);
             }
-        }
-
-        /// <summary>
-        /// Only a test calls this: the user presses a button of the alert on screen; its action runs and the alert is
-        /// dismissed. Returns false when no alert is shown or it has no such button.
-        /// </summary>
-        public bool AnswerForTest(Answer answer)
-        {
-            var alert = _currentAlert;
-            var button = alert == null ? null : answer == Answer.Rate ? alert.PositiveButton : answer == Answer.Postpone ? alert.NeutralButton : alert.NegativeButton;
-            if (button == null)
-            {
-                return false;
-            }
-
-            button.Handler?.Invoke();
-            if (AlertAdapter != null)
-            {
-                AlertAdapter.Dismiss();
-            }
-            _currentAlert = null;
-            return true;
         }
 
         /// <summary>Only a test calls this: a fresh rate box, as at a fresh start of the app (the PlayerPrefs stay).</summary>

@@ -38,8 +38,6 @@ namespace SQLite4Unity3d
 
         public bool StoreDateTimeAsTicks { get; private set; }
 
-        public bool IsInTransaction => _transaction != null;
-
         /// <summary>Creates the class's table (and an index for each [Unique] column) if it does not exist yet.</summary>
         public int CreateTable<T>(CreateFlags createFlags = CreateFlags.None)
         {

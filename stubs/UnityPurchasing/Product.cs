@@ -53,7 +53,6 @@ namespace UnityEngine.Purchasing
         /// <summary>The Unity receipt of the purchase, null while the product is not owned.</summary>
         public string receipt { get; internal set; }
         public string transactionID { get; internal set; }
-        public bool hasReceipt => !string.IsNullOrEmpty(receipt);
     }
 
     public class ProductCollection
