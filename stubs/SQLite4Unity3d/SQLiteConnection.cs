@@ -16,11 +16,6 @@ namespace SQLite4Unity3d
         private SqliteConnection _connection;
         private SqliteTransaction _transaction;
 
-        public SQLiteConnection(string databasePath, bool storeDateTimeAsTicks = false)
-            : this(databasePath, SQLiteOpenFlags.ReadWrite | SQLiteOpenFlags.Create, storeDateTimeAsTicks)
-        {
-        }
-
         public SQLiteConnection(string databasePath, SQLiteOpenFlags openFlags, bool storeDateTimeAsTicks = false)
         {
             DatabasePath = databasePath;

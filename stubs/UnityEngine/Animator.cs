@@ -71,17 +71,6 @@ namespace UnityEngine
             };
         }
 
-        /// <summary>The parameters in the order they were first set.</summary>
-        public AnimatorControllerParameter[] parameters
-        {
-            get { return _parameters.Values.ToArray(); }
-        }
-
-        public int parameterCount
-        {
-            get { return _parameters.Count; }
-        }
-
         private T Get<T>(string name)
         {
             return _values.TryGetValue(name ?? "", out var value) && value is T typed ? typed : default(T);

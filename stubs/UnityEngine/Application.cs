@@ -41,11 +41,6 @@ namespace UnityEngine
             get { return Folder("Data"); }
         }
 
-        public static string streamingAssetsPath
-        {
-            get { return Path.Combine(dataPath, "StreamingAssets"); }
-        }
-
         private static string Folder(string name)
         {
             var path = Path.Combine(dataFolder, name);
@@ -54,21 +49,8 @@ namespace UnityEngine
         }
 
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
-        public static bool isEditor
-        {
-            get { return false; }
-        }
-        public static bool isMobilePlatform
-        {
-            get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; }
-        }
-        public static bool isPlaying
-        {
-            get { return true; }
-        }
         public static string identifier { get; set; } = "com.evrofen.game";
         public static string version { get; set; } = "1.0";
-        public static string productName { get; set; } = "Evrofen";
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
         public static int targetFrameRate { get; set; } = -1;

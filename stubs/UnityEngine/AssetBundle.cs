@@ -138,10 +138,5 @@ namespace UnityEngine
         }
 
         public Object[] allAssets { get; private set; }
-
-        public Object asset
-        {
-            get { return allAssets.FirstOrDefault(); }
-        }
     }
 }

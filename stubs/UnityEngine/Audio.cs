@@ -34,8 +34,6 @@ namespace UnityEngine
         public float volume { get; set; } = 1f;
         public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool mute { get; set; }
-        public int priority { get; set; } = 128;
 
         private float Elapsed
         {

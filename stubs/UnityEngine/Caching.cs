@@ -75,11 +75,6 @@ namespace UnityEngine
         }
 
         public string path { get; private set; }
-
-        public bool valid
-        {
-            get { return path != null && System.IO.Directory.Exists(path); }
-        }
     }
 
     public static class Caching

@@ -5,8 +5,6 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum ScreenOrientation { Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5 }
-
     public static class SleepTimeout
     {
         public const int NeverSleep = -1;
@@ -19,7 +17,6 @@ namespace UnityEngine
         public static int height { get; set; } = 1080;
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
         public static bool fullScreen { get; set; } = true;
-        public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
 
         public static void SetResolution(int width, int height, bool fullscreen)
         {
@@ -130,14 +127,5 @@ namespace UnityEngine
         }
 
         public static RenderTexture active { get; set; }
-
-        public bool Create()
-        {
-            return true;
-        }
-
-        public void Release()
-        {
-        }
     }
 }

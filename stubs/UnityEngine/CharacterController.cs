@@ -16,16 +16,6 @@ namespace UnityEngine
         public Vector3 normal { get; set; }
         public Vector3 moveDirection { get; set; }
         public float moveLength { get; set; }
-
-        public GameObject gameObject
-        {
-            get { return collider == null ? null : collider.gameObject; }
-        }
-
-        public Transform transform
-        {
-            get { return collider == null ? null : collider.transform; }
-        }
     }
 
     public class CharacterController : Collider

@@ -9,7 +9,6 @@ namespace UnityEngine
         public bool isPlaying { get; private set; }
         public bool isPaused { get; private set; }
         public bool isEmitting { get; private set; }
-        public bool isStopped => !isPlaying && !isPaused;
         public int particleCount { get; private set; }
         public float time { get; set; }
 
@@ -49,14 +48,6 @@ namespace UnityEngine
             {
                 system.isPlaying = false;
                 system.isPaused = true;
-            }
-        }
-
-        public void Clear(bool withChildren = true)
-        {
-            foreach (var system in Systems(withChildren))
-            {
-                system.particleCount = 0;
             }
         }
 

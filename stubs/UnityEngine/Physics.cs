@@ -68,16 +68,6 @@ namespace UnityEngine
         {
             get { return collider == null ? null : collider.gameObject; }
         }
-
-        public Transform transform
-        {
-            get { return collider == null ? null : collider.transform; }
-        }
-
-        public Rigidbody rigidbody
-        {
-            get { return collider == null ? null : collider.attachedRigidbody; }
-        }
     }
 
     public class Rigidbody : Component
@@ -162,7 +152,6 @@ namespace UnityEngine
 
     public class Collider2D : Behaviour
     {
-        public bool isTrigger { get; set; }
         public Vector2 offset { get; set; }
 
         public Rigidbody2D attachedRigidbody
@@ -214,19 +203,9 @@ namespace UnityEngine
         public Vector2 relativeVelocity { get; set; }
         public ContactPoint2D[] contacts { get; set; } = new ContactPoint2D[0];
 
-        public Rigidbody2D rigidbody
-        {
-            get { return collider == null ? null : collider.attachedRigidbody; }
-        }
-
         public GameObject gameObject
         {
             get { return collider == null ? null : collider.gameObject; }
-        }
-
-        public Transform transform
-        {
-            get { return collider == null ? null : collider.transform; }
         }
     }
 
@@ -240,11 +219,6 @@ namespace UnityEngine
         public float drag { get; set; }
         public float angularDrag { get; set; } = 0.05f;
         private bool _sleeping;
-
-        public bool IsSleeping()
-        {
-            return _sleeping;
-        }
 
         public void Sleep()
         {

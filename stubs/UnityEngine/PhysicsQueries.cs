@@ -17,11 +17,6 @@ namespace UnityEngine
         {
             get { return collider == null ? null : collider.attachedRigidbody; }
         }
-
-        public Transform transform
-        {
-            get { return collider == null ? null : collider.transform; }
-        }
     }
 
     public struct RaycastHit2D
@@ -37,11 +32,6 @@ namespace UnityEngine
             get { return collider == null ? null : collider.attachedRigidbody; }
         }
 
-        public Transform transform
-        {
-            get { return collider == null ? null : collider.transform; }
-        }
-
         public static implicit operator bool(RaycastHit2D hit)
         {
             return hit.collider != null;
@@ -55,11 +45,6 @@ namespace UnityEngine
         public const int AllLayers = ~0;
 
         public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
-
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-        {
-            return Raycast(origin, direction, out _, maxDistance, layerMask);
-        }
 
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
         {
@@ -218,15 +203,6 @@ namespace UnityEngine
             }
             distance = enter;
             return true;
-        }
-
-        /// <summary>Distance from a point to a box (0 inside).</summary>
-        public static float Distance(Vector3 point, Bounds box)
-        {
-            var min = box.min;
-            var max = box.max;
-            var closest = new Vector3(Mathf.Clamp(point.x, min.x, max.x), Mathf.Clamp(point.y, min.y, max.y), Mathf.Clamp(point.z, min.z, max.z));
-            return Vector3.Distance(point, closest);
         }
     }
 }

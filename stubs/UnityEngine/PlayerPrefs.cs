@@ -30,29 +30,14 @@ namespace UnityEngine
             Set(key, value ?? "");
         }
 
-        public static int GetInt(string key)
-        {
-            return Get(key, 0);
-        }
-
         public static int GetInt(string key, int defaultValue)
         {
             return Get(key, defaultValue);
         }
 
-        public static float GetFloat(string key)
-        {
-            return Get(key, 0f);
-        }
-
         public static float GetFloat(string key, float defaultValue)
         {
             return Get(key, defaultValue);
-        }
-
-        public static string GetString(string key)
-        {
-            return Get(key, "");
         }
 
         public static string GetString(string key, string defaultValue)

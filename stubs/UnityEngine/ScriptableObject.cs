@@ -14,22 +14,6 @@ namespace UnityEngine
             return (T)CreateInstance(typeof(T));
         }
 
-        public static ScriptableObject CreateInstance(string className)
-        {
-            Type type = null;
-            foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
-            {
-                foreach (var candidate in assembly.GetTypes())
-                {
-                    if (candidate.Name == className && typeof(ScriptableObject).IsAssignableFrom(candidate))
-                    {
-                        type = candidate;
-                    }
-                }
-            }
-            return CreateInstance(type);
-        }
-
         public static ScriptableObject CreateInstance(Type type)
         {
             if (type == null || type.IsAbstract || !typeof(ScriptableObject).IsAssignableFrom(type))

@@ -12,10 +12,6 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get; private set; }
         public static float fixedTime { get; private set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedUnscaledDeltaTime
-        {
-            get { return fixedDeltaTime; }
-        }
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
         internal static int fixedStepCount { get; private set; }
@@ -25,19 +21,9 @@ namespace UnityEngine
             get { return _inFixed ? fixedDeltaTime : _deltaTime; }
         }
 
-        public static float smoothDeltaTime
-        {
-            get { return _deltaTime; }
-        }
-
         public static float realtimeSinceStartup
         {
             get { return unscaledTime; }
-        }
-
-        public static float timeSinceLevelLoad
-        {
-            get { return time; }
         }
 
         internal static void BeginFrame(float step)

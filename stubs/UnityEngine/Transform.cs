@@ -50,12 +50,6 @@ namespace UnityEngine
             set { rotation = Quaternion.Euler(value); }
         }
 
-        public Vector3 localEulerAngles
-        {
-            get { return localRotation.eulerAngles; }
-            set { localRotation = Quaternion.Euler(value); }
-        }
-
         public Vector3 lossyScale
         {
             get { return _parent == null ? localScale : Vector3.Scale(_parent.lossyScale, localScale); }

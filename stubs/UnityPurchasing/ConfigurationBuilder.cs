@@ -62,11 +62,6 @@ namespace UnityEngine.Purchasing
             return new ConfigurationBuilder(first);
         }
 
-        public ConfigurationBuilder AddProduct(string id, ProductType type)
-        {
-            return AddProduct(id, type, null);
-        }
-
         /// <summary>Adds a product; its store id is the one given for the store in use, else the product id.</summary>
         public ConfigurationBuilder AddProduct(string id, ProductType type, IDs storeIDs)
         {

@@ -64,8 +64,6 @@ namespace UnityEngine.Purchasing
             _products = products;
         }
 
-        public Product[] all => _products.ToArray();
-
         /// <summary>The product with this id (the game's own id, or the store's id), null if there is none.</summary>
         public Product WithID(string id)
         {

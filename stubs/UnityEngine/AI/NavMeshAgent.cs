@@ -25,12 +25,6 @@ namespace UnityEngine.AI
             };
         }
 
-        public Vector3 destination
-        {
-            get { return _destination; }
-            set { SetDestination(value); }
-        }
-
         public float remainingDistance
         {
             get { return hasPath ? Vector3.Distance(transform.position, _destination) : 0f; }

@@ -34,30 +34,10 @@ namespace UnityEngine.Advertisements
 
         public static bool isInitialized { get; private set; }
 
-        public static bool isShowing
-        {
-            get { return false; }
-        }
-
         /// <summary>Not a Unity member: only a test's own call makes an ad of the placement ready and chooses how its showing ends.</summary>
         internal static void MakeReady(string placementId, ShowResult result)
         {
             ready[placementId ?? DefaultPlacement] = result;
-        }
-
-        public static void Initialize(string gameId, bool testMode = false)
-        {
-            isInitialized = true;
-        }
-
-        public static bool IsReady()
-        {
-            return IsReady(null);
-        }
-
-        public static bool IsReady(string placementId)
-        {
-            return ready.ContainsKey(placementId ?? DefaultPlacement);
         }
 
         public static void Show(string placementId, ShowOptions showOptions)

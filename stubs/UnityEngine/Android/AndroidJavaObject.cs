@@ -31,19 +31,9 @@ namespace UnityEngine
             return Answer<T>(methodName, args);
         }
 
-        public void CallStatic(string methodName, params object[] args)
-        {
-            Answer<object>(methodName, args);
-        }
-
         public T CallStatic<T>(string methodName, params object[] args)
         {
             return Answer<T>(methodName, args);
-        }
-
-        public T Get<T>(string fieldName)
-        {
-            return Answer<T>(fieldName, new object[0]);
         }
 
         public T GetStatic<T>(string fieldName)

@@ -69,11 +69,6 @@ namespace UnityEngine.Events
             Add(call);
         }
 
-        public void RemoveListener(UnityAction call)
-        {
-            Remove(call);
-        }
-
         public void Invoke()
         {
             Call(l => ((UnityAction)l)());

@@ -11,17 +11,6 @@ namespace UnityEngine
         public WrapMode preWrapMode = WrapMode.ClampForever;
         public WrapMode postWrapMode = WrapMode.ClampForever;
 
-        public AnimationCurve()
-        {
-            keys = new Keyframe[0];
-        }
-
-        public AnimationCurve(params Keyframe[] keys)
-        {
-            this.keys = keys == null ? new Keyframe[0] : (Keyframe[])keys.Clone();
-            Array.Sort(this.keys, (a, b) => a.time.CompareTo(b.time));
-        }
-
         // Cubic Hermite between the two keys around time, using their tangents (slopes in value
         // per unit of time). Outside the keys, Loop and PingPong wrap time; every other mode
         // holds the end key's value. No keys gives 0, one key gives its value.

@@ -27,12 +27,6 @@ namespace UnityEngine
             set => m_Extents = value * 0.5f;
         }
 
-        public Vector3 extents
-        {
-            get => m_Extents;
-            set => m_Extents = value;
-        }
-
         public Vector3 min => m_Center - m_Extents;
 
         public Vector3 max => m_Center + m_Extents;

@@ -187,11 +187,6 @@ namespace UnityEngine.Networking
             get { return data == null ? null : System.Text.Encoding.UTF8.GetString(data); }
         }
 
-        public bool isDone
-        {
-            get { return data != null; }
-        }
-
         internal virtual void Receive(byte[] bytes, string url)
         {
             data = bytes;

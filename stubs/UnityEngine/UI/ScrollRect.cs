@@ -38,26 +38,10 @@ namespace UnityEngine.UI
             set { SetScrollbar(ref _verticalScrollbar, value, SetVerticalNormalizedPosition, 1); }
         }
 
-        public Vector2 normalizedPosition
-        {
-            get { return _position; }
-            set
-            {
-                SetNormalizedPosition(value.x, 0);
-                SetNormalizedPosition(value.y, 1);
-            }
-        }
-
         public float horizontalNormalizedPosition
         {
             get { return _position.x; }
             set { SetNormalizedPosition(value, 0); }
-        }
-
-        public float verticalNormalizedPosition
-        {
-            get { return _position.y; }
-            set { SetNormalizedPosition(value, 1); }
         }
 
         private void SetHorizontalNormalizedPosition(float value)
