@@ -9,7 +9,6 @@ namespace AppodealAds.Unity.Api
     public static class Appodeal
     {
         // Ad types are bit flags: the game combines them with bitwise OR.
-        public const int NONE = 0;
         public const int INTERSTITIAL = 1;
         public const int BANNER = 2;
         public const int REWARDED_VIDEO = 4;
@@ -17,6 +16,12 @@ namespace AppodealAds.Unity.Api
         private static IInterstitialAdListener _interstitialListener;
         private static IRewardedVideoAdListener _rewardedVideoListener;
         private static IBannerAdListener _bannerListener;
+
+        static Appodeal()
+        {
+            // A loaded ad or a test's setting never carries over into the next run.
+            UnityEngine.EngineLoop.ResetHooks += ResetForTest;
+        }
 
         /// <summary>Ad types passed to initialize, combined.</summary>
         public static int InitializedTypes { get; private set; }
@@ -195,7 +200,7 @@ namespace AppodealAds.Unity.Api
         /// <summary>
         /// Only a test calls this: makes ads of the given types loaded (the listeners hear of the load) or not loaded.
         /// </summary>
-        public static void SetLoadedForTest(int adTypes, bool loaded)
+        internal static void SetLoadedForTest(int adTypes, bool loaded)
         {
             if (!loaded)
             {
@@ -222,7 +227,7 @@ namespace AppodealAds.Unity.Api
         /// Only a test calls this: ends the shown ad of one type as the user did. An interstitial: clicked (if so), then
         /// closed. A rewarded video: finished with its reward (if watched to the end), then closed. A banner: clicked.
         /// </summary>
-        public static void SimulateShowResult(int adType, bool finished, bool clicked, double rewardAmount = 0, string rewardName = null)
+        internal static void SimulateShowResult(int adType, bool finished, bool clicked, double rewardAmount = 0, string rewardName = null)
         {
             if (adType == INTERSTITIAL)
             {
@@ -247,7 +252,7 @@ namespace AppodealAds.Unity.Api
         }
 
         /// <summary>Only a test calls this: forgets everything set, as at a fresh start of the app.</summary>
-        public static void ResetForTest()
+        internal static void ResetForTest()
         {
             _interstitialListener = null;
             _rewardedVideoListener = null;

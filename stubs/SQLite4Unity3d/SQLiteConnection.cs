@@ -16,11 +16,6 @@ namespace SQLite4Unity3d
         private SqliteConnection _connection;
         private SqliteTransaction _transaction;
 
-        public SQLiteConnection(string databasePath, bool storeDateTimeAsTicks = false)
-            : this(databasePath, SQLiteOpenFlags.ReadWrite | SQLiteOpenFlags.Create, storeDateTimeAsTicks)
-        {
-        }
-
         public SQLiteConnection(string databasePath, SQLiteOpenFlags openFlags, bool storeDateTimeAsTicks = false)
         {
             DatabasePath = databasePath;
@@ -37,8 +32,6 @@ namespace SQLite4Unity3d
         public string DatabasePath { get; private set; }
 
         public bool StoreDateTimeAsTicks { get; private set; }
-
-        public bool IsInTransaction => _transaction != null;
 
         /// <summary>Creates the class's table (and an index for each [Unique] column) if it does not exist yet.</summary>
         public int CreateTable<T>(CreateFlags createFlags = CreateFlags.None)

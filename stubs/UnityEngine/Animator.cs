@@ -14,18 +14,12 @@ namespace UnityEngine
     {
         public string name { get; set; }
         public AnimatorControllerParameterType type { get; set; }
-        public float defaultFloat { get; set; }
-        public int defaultInt { get; set; }
-        public bool defaultBool { get; set; }
     }
 
     public class AnimationEvent
     {
         public string functionName { get; set; }
         public string stringParameter { get; set; }
-        public float floatParameter { get; set; }
-        public int intParameter { get; set; }
-        public Object objectReferenceParameter { get; set; }
         public float time { get; set; }
     }
 
@@ -72,20 +66,9 @@ namespace UnityEngine
             {
                 foreach (var animator in Object.FindObjectsOfType<Animator>().Where(a => a.enabled))
                 {
-                    animator.Step(EngineLoop.FrameStep);
+                    animator.Step(EngineLoop.FrameStep * Time.timeScale);
                 }
             };
-        }
-
-        /// <summary>The parameters in the order they were first set.</summary>
-        public AnimatorControllerParameter[] parameters
-        {
-            get { return _parameters.Values.ToArray(); }
-        }
-
-        public int parameterCount
-        {
-            get { return _parameters.Count; }
         }
 
         private T Get<T>(string name)

@@ -5,10 +5,6 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
-
-    public enum ScreenOrientation { Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5 }
-
     public static class SleepTimeout
     {
         public const int NeverSleep = -1;
@@ -19,10 +15,8 @@ namespace UnityEngine
     {
         public static int width { get; set; } = 1920;
         public static int height { get; set; } = 1080;
-        public static float dpi { get; set; } = 160f;
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
         public static bool fullScreen { get; set; } = true;
-        public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
 
         public static void SetResolution(int width, int height, bool fullscreen)
         {
@@ -38,11 +32,8 @@ namespace UnityEngine
         public bool orthographic { get; set; }
         public float orthographicSize { get; set; } = 5f;
         public float nearClipPlane { get; set; } = 0.3f;
-        public float farClipPlane { get; set; } = 1000f;
         public float depth { get; set; }
         public int cullingMask { get; set; } = -1;
-        public Color backgroundColor { get; set; } = Color.black;
-        public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
         public RenderTexture targetTexture { get; set; }
 
         public static Camera main
@@ -125,10 +116,6 @@ namespace UnityEngine
         {
             return ViewportPointToRay(ScreenToViewportPoint(position));
         }
-
-        public void Render()
-        {
-        }
     }
 
     public class RenderTexture : Texture
@@ -140,14 +127,5 @@ namespace UnityEngine
         }
 
         public static RenderTexture active { get; set; }
-
-        public bool Create()
-        {
-            return true;
-        }
-
-        public void Release()
-        {
-        }
     }
 }

@@ -46,8 +46,6 @@ namespace UnityEngine
 
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
-        public bool isStatic { get; set; }
-
         public bool activeSelf
         {
             get { return _activeSelf; }
@@ -162,17 +160,6 @@ namespace UnityEngine
             return components.FirstOrDefault(c => !c.destroyed && type.IsInstanceOfType(c));
         }
 
-        public Component GetComponent(string type)
-        {
-            return components.FirstOrDefault(c => !c.destroyed && c.GetType().Name == type);
-        }
-
-        public bool TryGetComponent<T>(out T component)
-        {
-            component = GetComponent<T>();
-            return component != null;
-        }
-
         public T[] GetComponents<T>()
         {
             return components.Where(c => !c.destroyed).OfType<T>().ToArray();
@@ -191,11 +178,6 @@ namespace UnityEngine
         public T GetComponentInChildren<T>(bool includeInactive)
         {
             return GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
-        }
-
-        public Component GetComponentInChildren(Type type)
-        {
-            return GetComponentsInChildren(type, false).FirstOrDefault();
         }
 
         public T[] GetComponentsInChildren<T>()
@@ -241,33 +223,18 @@ namespace UnityEngine
             return default(T);
         }
 
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            var found = new List<T>();
-            for (var t = transform; t != null; t = t.parent)
-            {
-                found.AddRange(t.gameObject.GetComponents<T>());
-            }
-            return found.ToArray();
-        }
-
-        public void SendMessage(string methodName)
-        {
-            SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        }
-
         public void SendMessage(string methodName, object value)
         {
             SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
         }
 
-        public void SendMessage(string methodName, SendMessageOptions options)
-        {
-            SendMessage(methodName, null, options);
-        }
-
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
+            if (!activeInHierarchy)
+            {
+                // No message reaches an inactive GameObject.
+                return;
+            }
             var received = false;
             foreach (var component in components.ToList())
             {
@@ -279,15 +246,6 @@ namespace UnityEngine
             if (!received && options == SendMessageOptions.RequireReceiver)
             {
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
-            }
-        }
-
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-            foreach (var child in transform.children.ToList())
-            {
-                child.gameObject.BroadcastMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
             }
         }
 
@@ -320,11 +278,6 @@ namespace UnityEngine
             return true;
         }
 
-        public static GameObject FindWithTag(string tag)
-        {
-            return FindGameObjectWithTag(tag);
-        }
-
         public static GameObject FindGameObjectWithTag(string tag)
         {
             return FindGameObjectsWithTag(tag).FirstOrDefault();
@@ -333,11 +286,6 @@ namespace UnityEngine
         public static GameObject[] FindGameObjectsWithTag(string tag)
         {
             return EngineLoop.gameObjects.Where(g => g.activeInHierarchy && g.tag == tag).ToArray();
-        }
-
-        public static GameObject CreatePrimitive(PrimitiveType type)
-        {
-            return new GameObject(type.ToString());
         }
 
         internal GameObject CloneHierarchy(Dictionary<Object, Object> map, Transform parent)
@@ -393,6 +341,4 @@ namespace UnityEngine
             base.DestroyNow();
         }
     }
-
-    public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
 }

@@ -11,8 +11,6 @@ namespace UnityEngine
     {
         public Vector3 point { get; set; }
         public Vector3 normal { get; set; }
-        public Collider thisCollider { get; set; }
-        public Collider otherCollider { get; set; }
     }
 
     public struct ContactPoint2D
@@ -20,7 +18,6 @@ namespace UnityEngine
         public Vector2 point { get; set; }
         public Vector2 normal { get; set; }
         public Collider2D collider { get; set; }
-        public Collider2D otherCollider { get; set; }
     }
 
     public class Collider : Component
@@ -70,16 +67,6 @@ namespace UnityEngine
         public GameObject gameObject
         {
             get { return collider == null ? null : collider.gameObject; }
-        }
-
-        public Transform transform
-        {
-            get { return collider == null ? null : collider.transform; }
-        }
-
-        public Rigidbody rigidbody
-        {
-            get { return collider == null ? null : collider.attachedRigidbody; }
         }
     }
 
@@ -165,7 +152,6 @@ namespace UnityEngine
 
     public class Collider2D : Behaviour
     {
-        public bool isTrigger { get; set; }
         public Vector2 offset { get; set; }
 
         public Rigidbody2D attachedRigidbody
@@ -214,23 +200,12 @@ namespace UnityEngine
     public class Collision2D
     {
         public Collider2D collider { get; set; }
-        public Collider2D otherCollider { get; set; }
         public Vector2 relativeVelocity { get; set; }
         public ContactPoint2D[] contacts { get; set; } = new ContactPoint2D[0];
-
-        public Rigidbody2D rigidbody
-        {
-            get { return collider == null ? null : collider.attachedRigidbody; }
-        }
 
         public GameObject gameObject
         {
             get { return collider == null ? null : collider.gameObject; }
-        }
-
-        public Transform transform
-        {
-            get { return collider == null ? null : collider.transform; }
         }
     }
 
@@ -244,16 +219,6 @@ namespace UnityEngine
         public float drag { get; set; }
         public float angularDrag { get; set; } = 0.05f;
         private bool _sleeping;
-
-        public bool IsSleeping()
-        {
-            return _sleeping;
-        }
-
-        public bool IsAwake()
-        {
-            return !_sleeping;
-        }
 
         public void Sleep()
         {

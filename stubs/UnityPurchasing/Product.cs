@@ -53,7 +53,6 @@ namespace UnityEngine.Purchasing
         /// <summary>The Unity receipt of the purchase, null while the product is not owned.</summary>
         public string receipt { get; internal set; }
         public string transactionID { get; internal set; }
-        public bool hasReceipt => !string.IsNullOrEmpty(receipt);
     }
 
     public class ProductCollection
@@ -64,8 +63,6 @@ namespace UnityEngine.Purchasing
         {
             _products = products;
         }
-
-        public Product[] all => _products.ToArray();
 
         /// <summary>The product with this id (the game's own id, or the store's id), null if there is none.</summary>
         public Product WithID(string id)

@@ -18,6 +18,12 @@ namespace UnityEngine.Purchasing
         /// <summary>The store payload of the purchase that a test approved, null when none is.</summary>
         internal static string ApprovedPayload;
 
+        static StandardPurchasingModule()
+        {
+            // An approval never carries over into the next run.
+            EngineLoop.ResetHooks += () => ApprovedPayload = null;
+        }
+
         public static StandardPurchasingModule Instance()
         {
             return _instance ?? (_instance = new StandardPurchasingModule());
@@ -27,7 +33,7 @@ namespace UnityEngine.Purchasing
         /// Only a test calls this: the next purchase succeeds, with this store payload (for Google Play, the JSON
         /// {"json": ..., "signature": ...}) wrapped in the product's Unity receipt.
         /// </summary>
-        public static void TestApprovesNextPurchase(string storePayload)
+        internal static void TestApprovesNextPurchase(string storePayload)
         {
             ApprovedPayload = storePayload ?? string.Empty;
         }

@@ -11,7 +11,6 @@ namespace UnityEngine.AI
         public float stoppingDistance { get; set; }
         public bool isStopped { get; set; }
         public bool hasPath { get; private set; }
-        public bool pathPending => false;
         public Vector3 velocity { get; set; }
         private Vector3 _destination;
 
@@ -21,15 +20,9 @@ namespace UnityEngine.AI
             {
                 foreach (var agent in Object.FindObjectsOfType<NavMeshAgent>().Where(a => a.enabled))
                 {
-                    agent.Step(EngineLoop.FrameStep);
+                    agent.Step(EngineLoop.FrameStep * Time.timeScale);
                 }
             };
-        }
-
-        public Vector3 destination
-        {
-            get { return _destination; }
-            set { SetDestination(value); }
         }
 
         public float remainingDistance
@@ -42,12 +35,6 @@ namespace UnityEngine.AI
             _destination = target;
             hasPath = true;
             return true;
-        }
-
-        public void ResetPath()
-        {
-            hasPath = false;
-            velocity = Vector3.zero;
         }
 
         private void Step(float deltaTime)
