@@ -54,46 +54,12 @@ namespace Evrofen.Elements
 
         public Dictionary<string, object> GetInputPoints()
         {
-            Dictionary<string, object> points = new Dictionary<string, object>();
-
-            switch (HideFlag)
-            {
-                case HideSetGetFlags.HideSet:
-                    points.Add("Get", Get);
-                    break;
-                case HideSetGetFlags.HideGet:
-                    points.Add("SetExternal", SetExternal);
-                    points.Add("SetInternal", SetInternal);
-                    break;
-                case HideSetGetFlags.None:
-                    points.Add("SetExternal", SetExternal);
-                    points.Add("SetInternal", SetInternal);
-                    points.Add("Get", Get);
-                    break;
-            }
-
-            return points;
+            return SetGetPoints.Inputs(HideFlag, SetExternal, SetInternal, Get);
         }
 
         public Dictionary<string, object> GetOutputPoints()
         {
-            Dictionary<string, object> points = new Dictionary<string, object>();
-
-            switch (HideFlag)
-            {
-                case HideSetGetFlags.HideSet:
-                    points.Add("ReturnValue", ReturnValue);
-                    break;
-                case HideSetGetFlags.HideGet:
-                    points.Add("CompleteSet", CompleteSet);
-                    break;
-                case HideSetGetFlags.None:
-                    points.Add("ReturnValue", ReturnValue);
-                    points.Add("CompleteSet", CompleteSet);
-                    break;
-            }
-
-            return points;
+            return SetGetPoints.Outputs(HideFlag, CompleteSet, ReturnValue);
         }
     }
 }

@@ -43,31 +43,12 @@ namespace Evrofen.Elements
 
         public Dictionary<string, object> GetInputPoints()
         {
-            var points = new Dictionary<string, object>();
-            if (HideFlag != HideSetGetFlags.HideSet)
-            {
-                points.Add("SetExternal", SetExternal);
-                points.Add("SetInternal", SetInternal);
-            }
-            if (HideFlag != HideSetGetFlags.HideGet)
-            {
-                points.Add("Get", Get);
-            }
-            return points;
+            return SetGetPoints.Inputs(HideFlag, SetExternal, SetInternal, Get);
         }
 
         public Dictionary<string, object> GetOutputPoints()
         {
-            var points = new Dictionary<string, object>();
-            if (HideFlag != HideSetGetFlags.HideSet)
-            {
-                points.Add("CompleteSet", CompleteSet);
-            }
-            if (HideFlag != HideSetGetFlags.HideGet)
-            {
-                points.Add("ReturnValue", ReturnValue);
-            }
-            return points;
+            return SetGetPoints.Outputs(HideFlag, CompleteSet, ReturnValue);
         }
     }
 }
