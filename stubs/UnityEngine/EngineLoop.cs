@@ -41,6 +41,7 @@ namespace UnityEngine
             Resume(Coroutine.Phase.Update);
             RunTimers();
             CallAll("LateUpdate");
+            GUI.labels.Clear();
             CallAll("OnGUI");
             Resume(Coroutine.Phase.EndOfFrame);
             DestroyPending();

@@ -336,6 +336,8 @@ namespace Evrofen.Tests
                 Assert.False(MenuScene.IsOpen("GDPRResultWindow"));
                 Assert.False(Singleton<GameApp>.Instance.UserPermission.GDPRAccept);
                 Assert.True(Singleton<GameApp>.Instance.UserPermission.GlobalDisablingDataCollection);
+                MenuScene.Click("AdsDataButton");
+                Assert.True(MenuScene.IsOpen("GDPRWindow"));
             }
         }
 

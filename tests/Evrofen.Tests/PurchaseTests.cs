@@ -81,6 +81,8 @@ namespace Evrofen.Tests
                 MenuScene.Click("ShopCloseButton");
                 Assert.True(MenuScene.IsOpen("LevelsScreen"));
                 Assert.True(PaidCardLocked());
+                MenuScene.Click("Buy");
+                Assert.True(MenuScene.IsOpen("ShopWindow"));
                 host.Errors.RemoveAll(e => e.Contains("[IAP]"));
             }
         }

@@ -224,6 +224,23 @@ namespace Evrofen.Tests
                 Assert.Null(OneSignal.Initialized);
                 Assert.False(OneSignal.DeliverOpenedNotificationForTest(new Dictionary<string, object> { { "PushCampainID", "spring" } }));
             }
+
+            // An EU user consents only by agreeing to the GDPR request.
+            using (var host = new DiagramHost())
+            {
+                ServiceFixture.FreshApp();
+                GameApp.Instance.UserPermission.Country = GameApp.ContryTypeEnum.GDPR;
+                ServiceFixture.SettingDB(host, ServiceFixture.Setting("GameLocalSetting"));
+                var push = host.Add("MelriRa.GamesPushNotification");
+                host.Link(host.Add("StartElement"), "DoStart", push, "PreInitialize");
+                ServiceFixture.Trigger(host, 100, push, "PostInitialize");
+                host.Run();
+                ServiceFixture.Fire(100);
+                Assert.False(OneSignal.UserProvidedConsent);
+                GameApp.Instance.UserPermission.GDPRAccept = true;
+                ServiceFixture.Fire(100);
+                Assert.True(OneSignal.UserProvidedConsent);
+            }
         }
 
         [Fact]
@@ -393,6 +410,7 @@ namespace Evrofen.Tests
                     host.Link(host.Add("StartElement"), "DoStart", save, "SaveRT");
                     host.Run(0.5f);
 
+                    Assert.Equal(new[] { "60 FPS" }, GUI.labels);
                     Assert.Equal(30, Application.targetFrameRate);
                     Assert.Equal(SleepTimeout.NeverSleep, Screen.sleepTimeout);
                     Assert.False(Input.multiTouchEnabled);

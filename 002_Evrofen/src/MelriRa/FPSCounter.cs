@@ -11,8 +11,7 @@ namespace MelriRa
         private int _frames;
         private GUIStyle _styleFPS;
         /// <summary>
-        /// Start resets this to UpdateInteraval. OnGUI and Update are empty, so nothing is counted
-        /// or drawn.
+        /// Start resets this to UpdateInteraval; the shown rate is renewed each time it runs out.
         /// </summary>
         private float _timeleft = 0.5f;
         private string _currentFPS = string.Empty;
@@ -20,14 +19,28 @@ namespace MelriRa
         private void Start()
         {
             _timeleft = UpdateInteraval;
+            _styleFPS = new GUIStyle();
         }
 
         private void OnGUI()
         {
+            GUI.Label(new Rect(10, 10, 100, 20), _currentFPS, _styleFPS);
         }
 
         private void Update()
         {
+            // The rate of each frame is summed, and their mean is shown once per interval.
+            _timeleft -= Time.unscaledDeltaTime;
+            _accumulateFPS += 1f / Time.unscaledDeltaTime;
+            _frames++;
+
+            if (_timeleft <= 0f)
+            {
+                _currentFPS = (_accumulateFPS / _frames).ToString("F0") + " FPS";
+                _timeleft = UpdateInteraval;
+                _accumulateFPS = 0f;
+                _frames = 0;
+            }
         }
     }
 }

@@ -48,6 +48,8 @@ namespace MelriRa
             // The callback is kept so that whichever button is pressed can forward it to the
             // result window.
             _currentResultFeedback = ev.Result;
+            // Opened first, since a closed window is inactive and its widgets are not found in it.
+            OpenWindow();
 
             // Texts are localized on every show rather than by subscription, so a language change
             // while the dialog is open is not reflected. The privacy and don't-agree widgets get
@@ -57,8 +59,6 @@ namespace MelriRa
             Utils.GUI.SetTextLocalization(AgreeContainer.Get<GameObject>().GetComponentInChildren<Text>(), (GameLocalization.Instance.GetResourceByTag(AgreeTag.Tag)));
             Utils.GUI.SetImageLocalization(DontAgreeContainer.Get<GameObject>().GetComponentInChildren<Image>(), (GameLocalization.Instance.GetResourceByTag(DontAgreeTag.Tag)));
             Utils.GUI.SetTextLocalization(UnderstandContainer.Get<GameObject>().GetComponentInChildren<Text>(), (GameLocalization.Instance.GetResourceByTag(UnderstandTag.Tag)));
-
-            OpenWindow();
         }
 
         protected override void PrepareWidgets()

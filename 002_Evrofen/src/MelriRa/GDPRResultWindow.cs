@@ -6,6 +6,7 @@ namespace MelriRa
     using static DorvoRix.GlobalEvent;
     using Evrofen.Localization;
     using static Utils;
+    using GUI = Utils.GUI;
     using UnityEngine;
     using UnityEngine.UI;
 

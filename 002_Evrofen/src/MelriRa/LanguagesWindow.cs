@@ -7,6 +7,7 @@ namespace MelriRa
     using static DorvoRix.GlobalEvent;
     using Evrofen.Localization;
     using static Utils;
+    using GUI = Utils.GUI;
     using static GameApp.MessageInterface.GUI;
     using UnityEngine;
     using UnityEngine.UI;

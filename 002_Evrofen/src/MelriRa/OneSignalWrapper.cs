@@ -41,7 +41,9 @@ namespace MelriRa
 
         public void PostInitialize()
         {
-            OneSignal.UserDidProvideConsent(Singleton<GameApp>.Instance.UserPermission.GDPRRequestActive);
+            // A GDPR user consents by agreeing to the GDPR request, as for the ads; elsewhere no
+            // consent is asked.
+            OneSignal.UserDidProvideConsent(Singleton<GameApp>.Instance.UserPermission.Country != GameApp.ContryTypeEnum.GDPR || Singleton<GameApp>.Instance.UserPermission.GDPRAccept);
         }
     }
 }

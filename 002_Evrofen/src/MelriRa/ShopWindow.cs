@@ -64,6 +64,13 @@ namespace MelriRa
             // The result callback must be replaced on every opening; close, buy and ad paths all
             // report through it.
             _currentResultFeedback = ev.Result;
+            openedFeedback = ev.Opened;
+            closedFeedback = ev.Closed;
+
+            // Opened first, since a closed window is inactive and its widgets are not found in it.
+            // Outputs the configuration as an int once the open animation completes.
+            OpenWindow(() => Configurarion.Execute((int)ev.Config));
+
             AdButtonContainer.Get<GameObject>().SetActive(ev.Config == GameApp.MessageInterface.GUI.ShowShop.Configuration.WithAd);
 
             var rectTransform = BuyProductButtonContainer.Get<GameObject>().transform as RectTransform;
@@ -119,13 +126,6 @@ namespace MelriRa
             {
                 CloseButtonContainer.Get<GameObject>().SetActive(true);
             }).Start();
-
-            openedFeedback = ev.Opened;
-            closedFeedback = ev.Closed;
-
-
-            // Outputs the configuration as an int once the open animation completes.
-            OpenWindow(() => Configurarion.Execute((int)ev.Config));
         }
 
         protected override void PrepareWidgets()
