@@ -111,6 +111,40 @@ namespace Evrofen.Tests
         }
 
         [Fact]
+        public void Instance_RunBeforeTheFirstFrameLeavesTheSceneStart()
+        {
+            using (var host = new DiagramHost())
+            {
+                host.Link(host.Add("StartElement"), "DoStart", host.Probe(1), "EmptyMessage");
+                var controller = Player.FirstScene.Load(host.Objects, host.Diagram);
+                host.Listen();
+
+                controller.RunDiagramInstance(Player.FirstScene.NewDiagram("Instance"), null);
+                EngineLoop.Frame();
+
+                Assert.Equal(1, host.Count(1));
+            }
+        }
+
+        [Fact]
+        public void Message_SentFromAReceiverAfterAnInstanceStoppedReachesEveryHandler()
+        {
+            using (var host = new DiagramHost())
+            {
+                var receive = host.Add("ReceiveMessageElement", new { Message = new { Id = 2 } });
+                host.Link(receive, "EmptyMessage", host.Probe(1), "EmptyMessage");
+                var controller = host.Run();
+                var instance = Player.FirstScene.NewDiagram("Instance");
+                instance.Elements.AddElement(typeof(ReceiveMessageElement).FullName, Vector2.zero, "{}");
+                controller.StopDiagramInstance(controller.RunDiagramInstance(instance, null));
+
+                GlobalEvent.BaseEvent<DiagramMessage>.Call(new DiagramMessage(2, null));
+
+                Assert.Equal(new[] { 1, 2 }, host.Received.Select(m => m.Key));
+            }
+        }
+
+        [Fact]
         public void DiagramAddedAtRunTime_StartsAndJoinsTheFrameLoop()
         {
             using (var host = new DiagramHost())

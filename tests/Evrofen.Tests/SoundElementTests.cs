@@ -83,6 +83,35 @@ namespace Evrofen.Tests
         }
 
         [Fact]
+        public void StoppedSounds_FreeTheirChannelQueueAndGroup()
+        {
+            using (var host = new DiagramHost())
+            {
+                Source("a", "Voice", 1f);
+                var b = Source("b", "Voice", 1f);
+                var m = Source("m", "Music", 1f);
+                var start = host.Add("StartElement");
+                var only = host.Add("SoundPlayStopPauseSingle", new { Sound = new { Name = "a", Channel = "Voice" }, ChannelMode = (int)SoundChannelMode.ForbiddenAnyMultiply });
+                var queued = host.Add("SoundPlayStopPauseSingle", new { Sound = new { Name = "b", Channel = "Voice" }, ChannelMode = (int)SoundChannelMode.Queue });
+                var group = host.Add("SoundPlayStopPauseGroup", new { Sound = new { Group = "Music" } });
+                var quarter = host.Add("DelayElement", new { Delay = 0.25f });
+                foreach (var sound in new[] { only, queued, group })
+                {
+                    host.Link(start, "DoStart", sound, "Play");
+                }
+                host.Link(start, "DoStart", quarter, "Start");
+                host.Link(quarter, "Complete", only, "Stop");
+                host.Link(quarter, "Complete", group, "Stop", 0);
+                host.Link(quarter, "Complete", group, "Play", 1);
+
+                host.Run(0.5f);
+
+                Assert.True(b.isPlaying);
+                Assert.True(m.isPlaying);
+            }
+        }
+
+        [Fact]
         public void ChannelParameter_SetsAndGetsTheMixerParameter()
         {
             using (var host = new DiagramHost())

@@ -166,8 +166,8 @@ namespace DorvoRix
                 }
             }
 
-            // Start runs right away and its list is then removed, so this instance never gets
-            // Start again from the controller's own Start.
+            // Start runs right away and its list is then removed; the controller's own Start skips
+            // an instance without that list, so this instance never gets Start again.
             if (instanceData.MonoBehaviourMethods.ContainsKey("Start"))
             {
                 CallMonoBehaviourMethod("Start", instanceData.MonoBehaviourMethods, true);
@@ -639,7 +639,10 @@ namespace DorvoRix
         {
             foreach (var instance in _diagramInstances.Values)
             {
-                CallMonoBehaviourMethod(methodName, instance.MonoBehaviourMethods, once);
+                if (instance.MonoBehaviourMethods.ContainsKey(methodName))
+                {
+                    CallMonoBehaviourMethod(methodName, instance.MonoBehaviourMethods, once);
+                }
             }
 
             CallMonoBehaviourMethod(methodName, _monoBehaviourMethods, once);

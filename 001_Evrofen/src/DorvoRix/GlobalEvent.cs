@@ -147,17 +147,17 @@ namespace DorvoRix
 
             if (m_subscribers.ContainsKey(eventType))
             {
-                // Removed entries are collected and deleted after the loop, because deleting
-                // during the foreach would throw.
+                // Removed entries are collected and deleted after the loop. The loop walks a copy,
+                // so a nested raise of the same type may delete entries from the list meanwhile.
                 List<HandlerParameter> needToRemove = new List<HandlerParameter>( );
                 List<HandlerParameter> parameters = m_subscribers[eventType];
 
-                foreach (HandlerParameter parameter in parameters)
+                foreach (HandlerParameter parameter in parameters.ToArray())
                 {
                     if (!parameter.IsRemoved)
                     {
-                        // A handler that subscribes to the same event type during a raise changes
-                        // the list and makes the foreach throw.
+                        // A handler that subscribes to the same event type during a raise is first
+                        // called on the next raise.
                         parameter.WrapHandler(data);
                     }
                     else

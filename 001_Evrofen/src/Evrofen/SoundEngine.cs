@@ -159,6 +159,8 @@ namespace Evrofen
 			// hand.
 			StopWaitComplete(name);
             sound.Stop();
+            _playingSounds[channel].Remove(sound);
+            PlayNextQueued(channel);
         }
 
 		private void PlayNextQueued(string channel)
@@ -264,8 +266,8 @@ namespace Evrofen
         }
 
         /// <summary>
-        /// This overload and the named one both take one optional string, so a call with a single
-        /// argument picks the named-sound overload whose channel is defaulted.
+        /// A call with a single argument picks this overload, not the named-sound one whose channel
+        /// is defaulted, since the exact one-parameter match wins; PauseSound likewise.
         /// </summary>
         public void StopSound(string group = "Default")
         {
@@ -274,6 +276,7 @@ namespace Evrofen
                 AudioSource sound = _playingGroupSounds[group];
 				StopWaitComplete(group);
                 sound.Stop();
+                _playingGroupSounds.Remove(group);
             }
         }
 
