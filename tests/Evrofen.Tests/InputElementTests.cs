@@ -98,5 +98,32 @@ namespace Evrofen.Tests
                 Assert.Equal(new Vector3(0, 1, 0), statue.transform.position);
             }
         }
+
+        [Fact]
+        public void FPSWalker_FollowsItsObjectVariableToAnotherController()
+        {
+            using (var host = new DiagramHost())
+            {
+                Go("Ground", new Vector3(0, -0.5f, 0)).AddComponent<BoxCollider>().size = new Vector3(100, 1, 100);
+                var first = Go("First", new Vector3(0, 1, 0)).AddComponent<CharacterController>();
+                var second = Go("Second", new Vector3(10, 1, 0)).AddComponent<CharacterController>();
+                var variable = host.Add("VariableVSObject", new { _value = host.Object(first.gameObject) });
+                var walker = host.Add("FPSWalkerElement");
+                var change = host.Add("SetGetVariableVSObject");
+                host.LinkVariable(walker, "UnityObject", variable);
+                host.LinkVariable(change, "Variable", variable);
+                AtStart(host, walker, "MoveVertical", -1, "SendFloat", 1f);
+                var delay = host.Add("DelayElement", new { Delay = 0.5f });
+                var send = host.Add("SendVSObject", new { Value = host.Object(second.gameObject) });
+                AtStart(host, delay, "Start");
+                host.Link(delay, "Complete", send, "Input");
+                host.Link(send, "Output", change, "SetExternal");
+
+                host.Run(1f);
+
+                Assert.InRange(first.transform.position.z, 2.5f, 3.5f);
+                Assert.InRange(second.transform.position.z, 2.5f, 3.5f);
+            }
+        }
     }
 }

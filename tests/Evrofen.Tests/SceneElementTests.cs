@@ -202,6 +202,30 @@ namespace Evrofen.Tests
         }
 
         [Fact]
+        public void SpriteFlip_FollowsItsObjectVariableToAnotherSprite()
+        {
+            using (var host = new DiagramHost())
+            {
+                var first = Go("First", Vector3.zero).AddComponent<SpriteRenderer>();
+                var second = Go("Second", Vector3.zero).AddComponent<SpriteRenderer>();
+                var variable = host.Add("VariableVSObject", new { _value = host.Object(first.gameObject) });
+                var flip = host.Add("SpriteFlip");
+                var change = host.Add("SetGetVariableVSObject");
+                host.LinkVariable(flip, "UnityObject", variable);
+                host.LinkVariable(change, "Variable", variable);
+                var start = host.Add("StartElement");
+                AtStart(host, flip, "ExternalX", 0, "SendBool", true, start);
+                AtStart(host, change, "SetExternal", 1, "SendVSObject", host.Object(second.gameObject), start);
+                AtStart(host, flip, "ExternalY", 2, "SendBool", true, start);
+
+                host.Run();
+
+                Assert.True(first.flipX && !first.flipY);
+                Assert.True(second.flipY);
+            }
+        }
+
+        [Fact]
         public void NavMeshAgent_WalksToItsDestinationUntilStopped()
         {
             using (var host = new DiagramHost())

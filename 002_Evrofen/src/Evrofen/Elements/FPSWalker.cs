@@ -79,6 +79,7 @@ namespace Evrofen.Elements
 
         public override void Constructor()
         {
+            base.Constructor();
             SetWalkSpeed.Handler = (value) => SetWalkSpeedHandler(value);
             SetRunSpeed.Handler = (value) => SetRundSpeedHandler(value);
             MoveHorizontal.Handler = (value) => MoveHorizontalHandler(value);

@@ -20,6 +20,7 @@ namespace Evrofen.Elements
 
 		public override void Constructor()
 		{
+			base.Constructor();
 			ExternalX.Handler = ExternalXHandler;
 			ExternalY.Handler = ExternalYHandler;
 			InternalXY.Handler = InternalXYHandler;
