@@ -186,7 +186,7 @@ namespace Evrofen.Tests
         }
 
         [Fact]
-        public void Hashtable_AddsGetsSetsFindsAndRemoves()
+        public void Hashtable_AddsGetsSetsFindsRemovesAndClears()
         {
             using (var host = new DiagramHost())
             {
@@ -213,6 +213,7 @@ namespace Evrofen.Tests
                 steps.Send("a", contains, "ContainsKey");
                 steps.Send("b", contains, "ContainsKey");
                 steps.Send(7, contains, "ContainsValue");
+                steps.Signal(items, "Clear");
                 host.Link(items, "Complete", host.Probe(1), "EmptyMessage");
                 host.Link(setGet, "ReturnValue", host.Probe(2), "DataMessage");
                 host.Link(setGet, "CompleteSet", host.Probe(3), "EmptyMessage");
@@ -220,7 +221,7 @@ namespace Evrofen.Tests
 
                 host.Run();
 
-                Assert.Equal(2, host.Count(1));
+                Assert.Equal(4, host.Count(1));
                 Assert.Equal(new object[] { 1, 7 }, host.Values(2));
                 Assert.Equal(1, host.Count(3));
                 Assert.Equal(new object[] { false, true, true }, host.Values(4));

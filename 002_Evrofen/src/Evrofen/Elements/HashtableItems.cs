@@ -45,11 +45,15 @@ namespace Evrofen.Elements
             {
                 this.Variable.Value.Remove(key);
             }
+
+            this.Complete.Execute();
         }
 
         void ClearHandler()
         {
             this.Variable.Value.Clear();
+
+            this.Complete.Execute();
         }
 
         void ValidateHashtable()
