@@ -185,6 +185,10 @@ namespace Evrofen.Tests
                     AtStart(host, colliders, "SetInternal");
                     AtStart(host, setGravity, "SetGravity", -1, "SendVector3", V(new Vector3(0, -1, 0)));
                     host.Link(settings, "Complete", host.Probe(2), "EmptyMessage");
+                    foreach (var pushing in new[] { force, relative, force2D })
+                    {
+                        host.Link(pushing, "Complete", host.Probe(3), "EmptyMessage");
+                    }
 
                     host.Run();
 
@@ -195,6 +199,7 @@ namespace Evrofen.Tests
                     Assert.Equal(3f, pushed.mass);
                     Assert.False(pushed.useGravity);
                     Assert.Equal(2, host.Count(2));
+                    Assert.Equal(3, host.Count(3));
                     Assert.True(sleeper.IsSleeping());
                     Assert.False(wallA.enabled || wallB.enabled);
                     Assert.Equal(new Vector3(0, -1, 0), Physics.gravity);

@@ -19,11 +19,13 @@ namespace Evrofen.Elements
         protected override void DoAddForce()
         {
             unityObject.AddForce(force, Mode);
+            Complete.Execute();
         }
 
         protected override void DoAddForceAtPos()
         {
             unityObject.AddForceAtPosition(force, position, Mode);
+            Complete.Execute();
         }
 
         /// <summary>
@@ -33,6 +35,7 @@ namespace Evrofen.Elements
         protected override void DoAddRelativeForce()
         {
             unityObject.AddRelativeForce(force, Mode);
+            Complete.Execute();
         }
     }
 }

@@ -14,17 +14,17 @@ namespace Evrofen.Elements
         /// </summary>
         protected override void DoAddForce()
         {
-            DoActionAfterValidation(() => unityObject.AddForce(force, Mode));
+            DoActionAfterValidation(() => { unityObject.AddForce(force, Mode); Complete.Execute(); });
         }
 
         protected override void DoAddForceAtPos()
         {
-            DoActionAfterValidation(() => unityObject.AddForceAtPosition(force, position, Mode));
+            DoActionAfterValidation(() => { unityObject.AddForceAtPosition(force, position, Mode); Complete.Execute(); });
         }
 
         protected override void DoAddRelativeForce()
         {
-            DoActionAfterValidation(() => unityObject.AddRelativeForce(force, Mode));
+            DoActionAfterValidation(() => { unityObject.AddRelativeForce(force, Mode); Complete.Execute(); });
         }
     }
 }
