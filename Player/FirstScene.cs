@@ -15,15 +15,19 @@ namespace Player
     /// <summary>
     /// The game's first scene as the Unity scene would hold it: a root object with the DiagramController, whose scene
     /// diagram is saved with Evrofen.Serialization and handed over as a TextAsset, and the objects it links: the
-    /// launch (settings, external resources, language, country, analytics, push, ads, A/B test, network check,
-    /// purchases, the launch message), the loading screen, the main screen and the menu's windows with their widgets,
-    /// the audio, the level and shop controllers.
+    /// launch (settings, language, country, GDPR request, analytics, push, network check, ads, A/B test, purchases,
+    /// external resources with the store's catalogue, the launch message), the loading screen, the main screen and the
+    /// menu's windows with their widgets, the audio, the level and shop controllers, and the app-wide elements
+    /// (analytics events, the mobile-data question, the internet check that restarts the game, graphics and GUI scale).
     /// </summary>
     public static class FirstScene
     {
         public const string DiagramName = "Launch";
 
         public const string UnlockProduct = "unlock_all";
+
+        /// <summary>The store's catalogue: the asset bundle that ExternalResourcesSetting names (IAPCatalog) and locates.</summary>
+        public const string CatalogBundle = "iap_catalog";
 
         /// <summary>The level scenes, one a vehicle, in the order of the level cards.</summary>
         public static readonly string[] Levels = { "Bulldozer", "Crane", "Destructor", "Garbagetruck", "Helicopter", "Kapa", "Mixer", "Roller", "WaterMachine", "Wrecker" };
@@ -38,6 +42,8 @@ namespace Player
         /// <summary>The first scene, with each Setting asset handed to <paramref name="adjustSetting"/> as it is loaded.</summary>
         public static DiagramController Load(Action<Setting> adjustSetting)
         {
+            // The first scene is the build's scene 0: a restart loads it again.
+            SceneManager.RegisterScene(DiagramName, () => Load(adjustSetting));
             var scene = new SceneBuilder(DiagramName);
             var canvas = SceneBuilder.Canvas();
 
@@ -102,7 +108,10 @@ namespace Player
             var country = scene.Add(typeof(CountryDetector));
             var externalResources = ScriptableObject.CreateInstance<ExternalResourcesInfo>();
             externalResources.name = "ExternalResources";
-            externalResources.Resources = new ExternalResourcesInfo.ExternalResourceInfo[0];
+            externalResources.Resources = new[]
+            {
+                new ExternalResourcesInfo.ExternalResourceInfo { Id = CatalogBundle, ResourceType = ExternalResourceManager.ResourceEnumType.AssetBundle, LoadOnStart = true }
+            };
             var resources = scene.Add(typeof(ExternalResources), new { Resources = scene.Link(externalResources) });
             var analytics = scene.Add(typeof(GamesAnalytics));
             var push = scene.Add(typeof(GamesPushNotification));
@@ -111,23 +120,39 @@ namespace Player
             var network = scene.Add(typeof(NetworkChecking));
             var purchases = scene.Add(typeof(PurchaseManager), new { ProductsPlatform = scene.Link(Products()) });
             var launch = scene.Add(typeof(GameAppLaunchMessage));
+            var gdpr = scene.Add(typeof(GDPRRequest));
+            var internetChecking = scene.Add(typeof(InternetChecking), new { InternetRespawnTag = new { Tag = "InternetBack" } });
+            var restart = scene.Add(typeof(Evrofen.Elements.LoadSceneElement), new { Scene = new { _sceneId = DiagramName } });
+            scene.Add(typeof(BaseAnalyticsEventHandler));
+            scene.Add(typeof(MobileQuestionHandler), new { QuestionTag = new { Tag = "UseMobileQuestion" } });
+            scene.Add(typeof(GraphicsSetup));
+            scene.Add(typeof(GUIScaleAdapter), new { CurrentCanvasScaler = scene.Link(canvas.GetComponent<CanvasScaler>()) });
 
             scene.Connect(start, "DoStart", settingDb, "Load");
             scene.Connect(settingDb, "Loaded", audio, "Prepare", 0);
             scene.Connect(settingDb, "Loaded", language, "Prepare", 1);
-            scene.Connect(settingDb, "Loaded", resources, "Prepare", 2);
-            scene.Connect(settingDb, "Loaded", country, "Detect", 3);
-            scene.Connect(country, "Complete", push, "PreInitialize", 0);
-            scene.Connect(country, "Complete", analytics, "Prepare", 1);
+            scene.Connect(settingDb, "Loaded", country, "Detect", 2);
+            // The GDPR answer is asked for once the country is known, before the services that read it start.
+            scene.Connect(country, "Complete", gdpr, "Request");
+            foreach (var answered in new[] { "Complete", "Accepted" })
+            {
+                scene.Connect(gdpr, answered, push, "PreInitialize", 0);
+                scene.Connect(gdpr, answered, analytics, "Prepare", 1);
+            }
             scene.Connect(analytics, "Complete", push, "PostInitialize");
-            scene.Connect(push, "Complete", ads, "Prepare");
-            scene.Connect(ads, "Complete", abTest, "Prepare");
-            scene.Connect(abTest, "Complete", network, "Check");
+            // The ads and the store read the internet status, so the network is checked before them.
+            scene.Connect(push, "Complete", network, "Check");
             foreach (var result in new[] { "IsNone", "IsWiFi", "IsMobile" })
             {
-                scene.Connect(network, result, purchases, "Prepare");
+                scene.Connect(network, result, ads, "Prepare", 0);
+                scene.Connect(network, result, internetChecking, "StartChecking", 1);
             }
-            scene.Connect(purchases, "Complete", launch, "Send");
+            scene.Connect(ads, "Complete", abTest, "Prepare");
+            scene.Connect(abTest, "Complete", purchases, "Prepare");
+            // The resources load once the store waits for its catalogue, so it receives the bundle however fast it comes.
+            scene.Connect(purchases, "Complete", resources, "Prepare", 0);
+            scene.Connect(purchases, "Complete", launch, "Send", 1);
+            scene.Connect(internetChecking, "Restart", restart, "Load");
 
             return scene.Load();
         }

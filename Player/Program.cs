@@ -8,9 +8,9 @@ namespace Player
 {
     /// <summary>
     /// The host's part of Unity: loads the first scene, runs the frame loop, prints the log and delivers typed input as
-    /// a finger would. Commands: click &lt;object name&gt;, back, wait &lt;seconds&gt;, quit. When the input ends it runs
-    /// on for the game time given on the command line (3 seconds by default), then exits; it exits too when the game
-    /// quits.
+    /// a finger would. Commands: click &lt;object name&gt; [n], slide &lt;slider name&gt; &lt;value&gt;, back,
+    /// wait &lt;seconds&gt;, quit. When the input ends it runs on for the game time given on the command line (3 seconds
+    /// by default), then exits; it exits too when the game quits.
     /// </summary>
     public static class Program
     {
@@ -75,6 +75,10 @@ namespace Player
                     Click(argument);
                     Run(CommandSettleTime);
                     break;
+                case "slide":
+                    Slide(argument);
+                    Run(CommandSettleTime);
+                    break;
                 case "back":
                     Input.PressKey(KeyCode.Escape);
                     Run(CommandSettleTime);
@@ -83,18 +87,32 @@ namespace Player
                     Run(float.Parse(argument, CultureInfo.InvariantCulture));
                     break;
                 default:
-                    Console.WriteLine("unknown command: " + verb + " (click <object name>, back, wait <seconds>, quit)");
+                    Console.WriteLine("unknown command: " + verb + " (click <object name> [n], slide <slider name> <value>, back, wait <seconds>, quit)");
                     break;
             }
         }
 
-        /// <summary>Presses and releases a finger on the active object of that name, as the EventSystem would.</summary>
-        private static void Click(string name)
+        /// <summary>
+        /// Presses and releases a finger on the active object of that name, as the EventSystem would; a number after the
+        /// name picks the n-th of several (the same button on each card), counting from 1 in the order they stand.
+        /// </summary>
+        private static void Click(string argument)
         {
-            var target = UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).FirstOrDefault(g => g.name == name);
+            var name = argument;
+            var space = argument.LastIndexOf(' ');
+            int n;
+            if (space < 0 || !int.TryParse(argument.Substring(space + 1), out n))
+            {
+                n = 1;
+            }
+            else
+            {
+                name = argument.Substring(0, space).TrimEnd();
+            }
+            var target = UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).Where(g => g.name == name).Skip(n - 1).FirstOrDefault();
             if (target == null)
             {
-                Console.WriteLine("no active object named " + name);
+                Console.WriteLine("no active object named " + name + (n > 1 ? " (" + n + ")" : ""));
                 return;
             }
             var position = Camera.main == null ? Vector3.zero : Camera.main.WorldToScreenPoint(target.transform.position);
@@ -102,6 +120,20 @@ namespace Player
             data.pointerPress = ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerDownHandler) ?? ExecuteEvents.GetEventHandler<IPointerClickHandler>(target);
             ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerUpHandler);
             ExecuteEvents.ExecuteHierarchy(target, data, ExecuteEvents.pointerClickHandler);
+        }
+
+        /// <summary>Drags the handle of the active slider of that name to the value, as a finger would: the slider's own events fire.</summary>
+        private static void Slide(string argument)
+        {
+            var space = argument.LastIndexOf(' ');
+            float value;
+            var slider = space < 0 ? null : UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Slider>().FirstOrDefault(s => s.name == argument.Substring(0, space).TrimEnd());
+            if (slider == null || !float.TryParse(argument.Substring(space + 1), NumberStyles.Float, CultureInfo.InvariantCulture, out value))
+            {
+                Console.WriteLine("no active slider and value in: " + argument);
+                return;
+            }
+            slider.value = value;
         }
     }
 }

@@ -136,13 +136,13 @@ namespace Player
             return FirstScene.Load(Links, Diagram);
         }
 
-        /// <summary>The camera and event system that every scene of the game holds, and its UI canvas.</summary>
+        /// <summary>The camera and event system that every scene of the game holds, and its UI canvas with its scaler.</summary>
         public static Transform Canvas()
         {
             var camera = new GameObject("Main Camera", typeof(Camera)) { tag = "MainCamera" };
             camera.transform.position = new Vector3(0f, 0f, -10f);
             EventSystem.current = new GameObject("EventSystem", typeof(EventSystem)).GetComponent<EventSystem>();
-            return Object("Canvas", null, true, typeof(RectTransform), typeof(Canvas)).transform;
+            return Object("Canvas", null, true, typeof(RectTransform), typeof(Canvas), typeof(UnityEngine.UI.CanvasScaler)).transform;
         }
     }
 }

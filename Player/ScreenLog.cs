@@ -6,14 +6,15 @@ using UnityEngine.UI;
 namespace Player
 {
     /// <summary>
-    /// What a person would see, printed beside the log: a window when it opens or closes, and a text when it changes, shows or hides.
-    /// Nothing is rendered here, so this is the screen.
+    /// What a person would see, printed beside the log: a window when it opens or closes, a text when it changes, shows or hides,
+    /// and the card that a carousel shows. Nothing is rendered here, so this is the screen.
     /// </summary>
     public static class ScreenLog
     {
         private static readonly Dictionary<int, bool> _windows = new Dictionary<int, bool>();
         private static readonly Dictionary<int, string> _texts = new Dictionary<int, string>();
         private static readonly Dictionary<int, string> _names = new Dictionary<int, string>();
+        private static readonly Dictionary<int, string> _cards = new Dictionary<int, string>();
 
         public static void Start()
         {
@@ -48,6 +49,21 @@ namespace Player
             {
                 Console.WriteLine("[Screen] " + _names[id] + " hidden");
                 _texts.Remove(id);
+            }
+            foreach (var carousel in UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Extensions.ScrollSnap>())
+            {
+                var cards = 0;
+                foreach (Transform card in carousel.GetComponent<ScrollRect>().content)
+                {
+                    cards += card.gameObject.activeSelf ? 1 : 0;
+                }
+                var shows = "card " + (carousel.CurrentPage() + 1) + " of " + cards;
+                string shown;
+                if (cards > 0 && (!_cards.TryGetValue(carousel.GetInstanceID(), out shown) || shown != shows))
+                {
+                    Console.WriteLine("[Screen] " + carousel.name + " shows " + shows);
+                }
+                _cards[carousel.GetInstanceID()] = shows;
             }
         }
 

@@ -371,6 +371,8 @@ public class ExternalResourceManager : Singleton<ExternalResourceManager>
 		
 		if (_resources != null)
 			_resources.Clear();
+		// Cleared back to uninitialized, so that the next Initialization registers its resources again.
+		_isInitialized = false;
 	}
 	
 	public bool RawAssetBundleIsCached(string url)

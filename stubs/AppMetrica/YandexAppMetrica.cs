@@ -1,7 +1,8 @@
 // Stand-in for the Yandex AppMetrica Unity plug-in (IYandexAppMetrica, YandexAppMetricaAndroid,
 // YandexAppMetricaConfig), which cannot be had here: no data leaves the machine; the configuration, sessions and the
-// events and errors reported after activation are kept in public static lists a test can read.
+// events and errors reported after activation are kept in public static lists a test can read, and the events are logged.
 using System.Collections.Generic;
+using System.Linq;
 
 public interface IYandexAppMetrica
 {
@@ -61,6 +62,10 @@ public class YandexAppMetricaAndroid : IYandexAppMetrica
     public void ReportEvent(string message, Dictionary<string, object> parameters)
     {
         Record(new YandexAppMetricaReport { Name = message, Parameters = parameters == null ? null : new Dictionary<string, object>(parameters) });
+        if (ActiveConfig != null)
+        {
+            UnityEngine.Debug.Log("[AppMetrica] " + message + (parameters == null ? "" : " (" + string.Join(", ", parameters.Select(p => p.Key + "=" + p.Value)) + ")"));
+        }
     }
 
     public void ReportError(string condition, string stackTrace)

@@ -1,5 +1,5 @@
 // Stand-in for the NativeShare plug-in (NativeShare), which cannot be had here: there is no share sheet on this host;
-// each share is recorded (title and text) where a test can read it.
+// each share is logged and recorded (title and text) where a test can read it.
 using System.Collections.Generic;
 
 public class NativeShare
@@ -25,5 +25,6 @@ public class NativeShare
     public void Share()
     {
         Shared.Add(new KeyValuePair<string, string>(_title, _text));
+        UnityEngine.Debug.Log("[NativeShare] Share " + _title + ": " + _text);
     }
 }

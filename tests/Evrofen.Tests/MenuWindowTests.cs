@@ -22,7 +22,6 @@ namespace Evrofen.Tests
         /// <summary>Loads the scene and runs it to the main screen; with a server, its settings point at it, so the launch finds the network.</summary>
         public MenuScene(DiagramHost host, TestServer server = null)
         {
-            server?.Text("check", "ok");
             // The launch asks the country service over real HTTP (no server there), so frames go on in real time;
             // the requests that find no server log errors, also late ones.
             host.IgnoredErrors.Add("[Netowrk]");
@@ -31,22 +30,27 @@ namespace Evrofen.Tests
         }
 
         /// <summary>
-        /// Points the settings at the server (if any): the connection check, the other games' catalogue and images and
-        /// the purchase validation; no catalogue bundle is asked for, so the store's products come from the scene. The
-        /// other shipped 127.0.0.1:8765 URLs point at a port where nothing listens.
+        /// Points the settings at the server (if any), which answers the connection check and holds the store's
+        /// catalogue (the scene's products in the bundle form, with the manifest that names its hash): the country, the
+        /// other games' catalogue and images and the purchase validation. The other shipped 127.0.0.1:8765 URLs point
+        /// at a port where nothing listens.
         /// </summary>
         public static Action<Setting> PointAt(TestServer server)
         {
             var dead = ServiceFixture.DeadUrl();
             var url = server == null ? null : server.Url;
+            server?.Text("check", "ok")
+                .Text("iap_catalog", "{\"objects\":{\"Catalog\":{\"type\":\"ProductsPlatformInfo\",\"data\":" + JsonUtility.ToJson(Player.FirstScene.Products()) + "}}}")
+                .Text("iap_catalog.manifest", "ManifestFileVersion: 0\nCRC: 1\nHashes:\n  AssetFileHash:\n    serializedVersion: 2\n    Hash: 0123456789abcdef0123456789abcdef\n");
             var settings = new Dictionary<string, string>
             {
                 { "CheckingConnectionUrl", url + "check" },
                 { "CheckingConnectionUrl2", url + "check" },
+                { "CountryDetectUrl", url + "country" },
                 { "AnotherGamesCatalog", url + "catalog" },
                 { "AnotherGamesImages", url + "images/{0}" },
                 { "IAPValidationUrl", url + "validate" },
-                { "IAPCatalog", "" }
+                { "iap_catalog", url + "iap_catalog" }
             };
             return setting =>
             {
@@ -338,6 +342,41 @@ namespace Evrofen.Tests
                 Assert.True(Singleton<GameApp>.Instance.UserPermission.GlobalDisablingDataCollection);
                 MenuScene.Click("AdsDataButton");
                 Assert.True(MenuScene.IsOpen("GDPRWindow"));
+            }
+        }
+
+        [Fact]
+        public void GDPRRequest_OnAFirstStartInAGdprCountryTheLaunchAsks_AndTheServicesUseTheAnswer()
+        {
+            using (var server = new TestServer())
+            using (var host = new DiagramHost())
+            {
+                ServiceFixture.FreshApp();
+                server.Text("country", "{\"country\":{\"code\":\"DE\",\"eu\":true}}");
+                Player.FirstScene.Load(MenuScene.PointAt(server));
+                MenuScene.RunUntil(() => MenuScene.IsOpen("GDPRWindow"));
+                Assert.Null(OneSignal.Initialized);
+                MenuScene.Click("GDPRAgreeButton");
+                MenuScene.Click("GDPRResultCloseButton");
+                MenuScene.RunUntil(() => MenuScene.Window("MainScreen").alpha == 1f);
+                Assert.True(Singleton<GameApp>.Instance.UserPermission.GDPRAccept);
+                Assert.True(OneSignal.UserProvidedConsent);
+                Assert.True(AppodealAds.Unity.Api.Appodeal.HasConsent);
+            }
+        }
+
+        [Fact]
+        public void AnalyticsHandler_TheLaunchAndAStartedLevelReachAnalytics()
+        {
+            using (var host = new DiagramHost())
+            {
+                ServiceFixture.FreshApp();
+                new MenuScene(host).ToMainScreen();
+                MenuScene.Click("PlayButton");
+                MenuScene.Click("Play");
+                var reported = YandexAppMetricaAndroid.Reports.Select(r => r.Name).ToList();
+                Assert.Contains("AppStarted", reported);
+                Assert.Contains("LevelStarted", reported);
             }
         }
 

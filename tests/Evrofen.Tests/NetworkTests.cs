@@ -132,6 +132,32 @@ namespace Evrofen.Tests
         }
 
         [Fact]
+        public void InternetChecking_InThePlayersSceneTheRestartLoadsTheLaunchAgain_WhichLoadsTheCatalogueOnline()
+        {
+            using (var server = new TestServer())
+            using (var host = new DiagramHost())
+            {
+                var pointAt = MenuScene.PointAt(server);
+                server.Routes.TryRemove("check", out _);
+                host.IgnoredErrors.Add("[Netowrk]");
+                Player.FirstScene.Load(setting =>
+                {
+                    pointAt(setting);
+                    setting.Parameters.Where(p => p.Name == "InternetCheckingPeriod").ToList().ForEach(p => p.DefaultValue = "1");
+                });
+                MenuScene.RunUntil(() => MenuScene.IsOpen("AlertWindow"));
+                MenuScene.Click("AlertOkButton");
+
+                server.Text("check", "ok");
+                MenuScene.RunUntil(() => MenuScene.IsOpen("AlertWindow") && MenuScene.Text("AlertWindow/AlertText") == "The internet connection is back. The game will restart.");
+                Assert.DoesNotContain("GET /iap_catalog.manifest ", server.Requests);
+                MenuScene.Click("AlertOkButton");
+                MenuScene.RunUntil(() => server.Requests.Contains("GET /iap_catalog.manifest "));
+                Assert.Single(Object.FindObjectsOfType<DiagramController>());
+            }
+        }
+
+        [Fact]
         public void UseMobileRequest_AsksTheUserAndAfterDontAskAnswersFromTheSavedChoice()
         {
             using (var host = new DiagramHost())

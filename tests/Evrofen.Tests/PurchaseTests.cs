@@ -21,13 +21,18 @@ namespace Evrofen.Tests
         /// <summary>The online launch, the purchase results it announces, and the shop opened from the first paid level's card.</summary>
         private static readonly List<string> results = new List<string>();
 
-        private static MenuScene OpenShopFromAPaidLevel(DiagramHost host, TestServer server)
+        /// <summary>The store's controller stays with the process, as in Unity: a new start of the program has none.</summary>
+        private static void NewStore()
         {
-            // The store's controller stays with the process, as in Unity: a new start of the program has none.
             foreach (var name in new[] { "_storeController", "_storeExtensionProvider" })
             {
                 typeof(UnityIAPWrapper).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             }
+        }
+
+        private static MenuScene OpenShopFromAPaidLevel(DiagramHost host, TestServer server)
+        {
+            NewStore();
             var scene = new MenuScene(host, server).ToMainScreen();
             Assert.True(Singleton<GameApp>.Instance.IAPWrapper.IsInitialized);
             results.Clear();
@@ -62,6 +67,19 @@ namespace Evrofen.Tests
         {
             var card = GameObject.Find("LevelsScroll/Content").transform.Cast<Transform>().Where(c => c.gameObject.activeSelf).ElementAt(7);
             return card.Find("Buy").gameObject.activeSelf && !card.Find("Play").gameObject.activeSelf;
+        }
+
+        [Fact]
+        public void Catalogue_TheLaunchLoadsTheStoresBundleOnceTheStoreWaitsForIt_AndTheStoreIsInitializedFromIt()
+        {
+            using (var server = new TestServer())
+            using (var host = new DiagramHost())
+            {
+                NewStore();
+                new MenuScene(host, server);
+                // The setting names the catalogue, so the scene's own product list is not used.
+                MenuScene.RunUntil(() => Singleton<GameApp>.Instance.IAPWrapper.IsInitialized, 5f);
+            }
         }
 
         [Fact]

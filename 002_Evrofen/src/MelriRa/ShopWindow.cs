@@ -402,6 +402,7 @@ namespace MelriRa
         protected override void LocalizationUnsubscribe()
         {
             InfoPart01Tag.Unsubscribe();
+            InfoPart02Tag.Unsubscribe();
             HeaderTag.Unsubscribe();
         }
 
