@@ -22,8 +22,8 @@ namespace Evrofen.Tests
         /// <summary>Loads the scene and runs it to the main screen; with a server, its settings point at it, so the launch finds the network.</summary>
         public MenuScene(DiagramHost host, TestServer server = null)
         {
-            // The launch asks the country service over real HTTP (no server there), so frames go on in real time;
-            // the requests that find no server log errors, also late ones.
+            // The launch asks the country service over real HTTP (no answer there), so frames go on in real time;
+            // the requests that find no answer log errors, also late ones.
             host.IgnoredErrors.Add("[Netowrk]");
             Controller = Player.FirstScene.Load(PointAt(server));
             RunUntil(() => Window("MainScreen").alpha == 1f && (IsOpen("AlertWindow") || IsOpen("DialogWindow") || IsOpen("MainScreen")));

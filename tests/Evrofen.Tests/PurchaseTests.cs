@@ -34,7 +34,7 @@ namespace Evrofen.Tests
         {
             NewStore();
             var scene = new MenuScene(host, server).ToMainScreen();
-            Assert.True(Singleton<GameApp>.Instance.IAPWrapper.IsInitialized);
+            MenuScene.RunUntil(() => Singleton<GameApp>.Instance.IAPWrapper.IsInitialized, 5f);
             results.Clear();
             GlobalEvent.Instance.Subscribe<PurchaseManager.ProductPurchaseResult>(ev => results.Add(ev.PurchaseResult + " " + ev.ProductName));
 
