@@ -342,6 +342,13 @@ namespace Evrofen.Tests
                 Assert.True(Singleton<GameApp>.Instance.UserPermission.GlobalDisablingDataCollection);
                 MenuScene.Click("AdsDataButton");
                 Assert.True(MenuScene.IsOpen("GDPRWindow"));
+
+                // A second answer in the same session opens the result window again.
+                MenuScene.Click("GDPRAgreeButton");
+                Assert.Equal("Thank you, personalised ads are on.", MenuScene.Text("GDPRResultWindow/GDPRResultText"));
+                MenuScene.Click("GDPRResultCloseButton");
+                Assert.True(Singleton<GameApp>.Instance.UserPermission.GDPRAccept);
+                Assert.False(Singleton<GameApp>.Instance.UserPermission.GlobalDisablingDataCollection);
             }
         }
 

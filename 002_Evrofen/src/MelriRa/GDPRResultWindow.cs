@@ -55,6 +55,8 @@ namespace MelriRa
         {
             _currentResultFeedback = ev.ResultFeedback;
             _currentAgreeState = ev.AgreeState;
+            // Opened first, since a closed window is inactive and its widgets are not found in it.
+            this.OpenWindow(null);
 
             // The agree flag only picks which result text is shown; the close label is set the
             // same way in both cases.
@@ -65,8 +67,6 @@ namespace MelriRa
             }
 
             GUI.SetTextLocalization(CloseWindowContainer.Get<GameObject>().GetComponentInChildren<Text>(), GameLocalization.Instance.GetResourceByTag(CloseWindowTag.Tag));
-
-            this.OpenWindow(null);
         }
 
         #endregion
