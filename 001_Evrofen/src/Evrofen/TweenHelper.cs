@@ -72,7 +72,11 @@ namespace Evrofen
 
                 if (currentTime == targetTime || currentTime == 0f)
                 {
-                    if (direction > 0f)
+                    if (direction > 0f && timeDirection < 0f)
+                    {
+                        timeDirection = 1f;
+                    }
+                    else if (direction > 0f)
                     {
                         direction = -direction;
                         targetTime = downTime;
@@ -95,8 +99,16 @@ namespace Evrofen
                                 targetTime = upTime;
                                 break;
                             case TweenLoopType.PingPong:
-                                timeDirection = -timeDirection;
-                                currentTweenUp = tweenDown;
+                                if (timeDirection > 0f)
+                                {
+                                    timeDirection = -1f;
+                                }
+                                else
+                                {
+                                    direction = 1f;
+                                    targetTime = upTime;
+                                    currentTime = upTime;
+                                }
                                 break;
                         }
                     }
