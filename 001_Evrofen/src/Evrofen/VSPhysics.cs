@@ -178,7 +178,7 @@ namespace Evrofen
                 IPhysicEventHandler eventHandler = (IPhysicEventHandler)go.GetComponent<T>();
                 // The handler component is added lazily on first registration, so at most one
                 // component of each type lives on the object and holds all of its subscribers.
-                if (eventHandler == null)
+                if ((eventHandler as Object) == null)
                 {
                     eventHandler = (IPhysicEventHandler)go.AddComponent<T>();
                 }
