@@ -116,7 +116,7 @@ namespace Evrofen.Elements
                         var texture = renderer.material.mainTexture;
                         _hiddenObjects.Add(temp, renderer.material);
                     
-                        Material mat = ReplacementMaterial.Get<Material>();
+                        Material mat = new Material(ReplacementMaterial.Get<Material>());
                         mat.mainTexture = texture;
 
                         renderer.material = mat;
