@@ -30,8 +30,8 @@ namespace Evrofen.Elements{
 					currentTime = Time;
 				}
 				// Example: From 0, To 10, Time 2, with 0.5 s elapsed gives 0.25 and an output of
-				// 2.5. Time 0 divides by zero.
-				float value = Mathf.Lerp(From, To, currentTime/Time);
+				// 2.5. Time 0 outputs To at once.
+				float value = Time > 0 ? Mathf.Lerp(From, To, currentTime/Time) : To;
 				Value.Execute(value);
 
 				if(currentTime < Time){
