@@ -127,18 +127,18 @@ namespace Evrofen.Elements
                 }
             }
 
+            _storePosition = IsUnityGUI ? _draggedObject.transform.localPosition : _draggedObject.transform.position;
+
             if (UseTouchPoint)
             {
                 if (IsUnityGUI)
                 {
-                    _storePosition = _draggedObject.transform.localPosition;
                     // UI drags work in local position against the screen pointer, so the offset is
                     // only exact when local units match screen pixels.
                     _deltaPosition = _storePosition - (Vector3)eventData.position;
                 }
                 else
                 {
-                    _storePosition = _draggedObject.transform.position;
                     Vector3 store = eventData.position;
                     // ScreenToWorldPoint uses z as the distance from the camera, so the object
                     // depth minus the camera depth keeps the point in the object's plane.
@@ -255,6 +255,7 @@ namespace Evrofen.Elements
                     {
                         Vector3 from = IsUnityGUI ? _draggedObject.transform.localPosition : _draggedObject.transform.position;
                         Vector3 to = _storePosition;
+                        GameObject restored = _draggedObject;
                         _breakRestoration = false;
                         // The restore curve is evaluated at t and used as the Lerp weight, so a
                         // curve past 1 overshoots the stored position.
@@ -263,29 +264,36 @@ namespace Evrofen.Elements
                             return Vector3.Lerp(from, to, RestoreCurve.Evaluate(t));
                         }, (value) =>
                         {
-                            if (_draggedObject != null)
+                            if (restored != null)
                             {
                                 if (IsUnityGUI)
                                 {
-                                    _draggedObject.transform.localPosition = value;
+                                    restored.transform.localPosition = value;
                                 }
                                 else
                                 {
-                                    _draggedObject.transform.position = value;
+                                    restored.transform.position = value;
                                 }
                             }
                             else
                             {
-                                // Returning true stops the tween; it stops when the dragged object
-                                // is gone or a new drag has set the break flag.
+                                // Returning true stops the tween; it stops when the restored object
+                                // is gone or a new drag of the same object has set the break flag.
                                 return true;
                             }
-                            return _breakRestoration;
+                            return _breakRestoration && restored == _draggedObject;
                         }, () => 
                         {
                             // A clone is destroyed only once the restore has finished, so it stays
                             // visible while it moves back.
-                            StopDragging();
+                            if (_draggedObject == restored && !_dragging)
+                            {
+                                StopDragging();
+                            }
+                            else if (UseClone)
+                            {
+                                GameObject.Destroy(restored);
+                            }
                         }));                        
                     }
                     else
