@@ -34,12 +34,13 @@ namespace Evrofen.Elements
         }
 
         /// <summary>
-        /// Called again by UpdateHandler. Each call adds another onValueChanged listener.
+        /// Called again by UpdateHandler. Each call keeps a single onValueChanged listener.
         /// </summary>
         private void Start()
         {
             DoActionAfterValidation(() =>
             {
+                unityObject.onValueChanged.RemoveListener(OnValueChangedHandler);
                 unityObject.onValueChanged.AddListener(OnValueChangedHandler);
             });
         }
