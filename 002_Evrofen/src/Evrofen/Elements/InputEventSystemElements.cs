@@ -93,15 +93,18 @@ namespace Evrofen.Elements {
 
     public VSCore.OUTPUT_POINT Cancel = new VSCore.OUTPUT_POINT();
 
+    private EventTrigger _trigger;
+
     public override void Constructor() {
       Update.Handler = UpdateHandler;
     }
 
     private void Start() {
-      // Every run adds a fresh EventTrigger component, so each Update input stacks another trigger
-      // and its listeners on the object.
+      // Every run replaces the EventTrigger component added by the previous run with a fresh one.
       DoActionAfterValidation(() => {
+        if (_trigger != null) UnityEngine.Object.Destroy(_trigger);
         EventTrigger trigger = unityObject.AddComponent<EventTrigger>();
+        _trigger = trigger;
 
         foreach (var triggerType in Events) {
           EventTrigger.Entry entry = GetEntry(triggerType);
