@@ -27,13 +27,15 @@ namespace Evrofen.Elements
         }
 
         /// <summary>
-        /// Called again by UpdateHandler. Each call adds another listener to both events.
+        /// Called again by UpdateHandler. Each call keeps a single listener on both events.
         /// </summary>
         private void Start()
         {
             DoActionAfterValidation(() =>
             {
+                unityObject.onValueChanged.RemoveListener(OnValueChangedHandler);
                 unityObject.onValueChanged.AddListener(OnValueChangedHandler);
+                unityObject.onEndEdit.RemoveListener(OnEndEditHandler);
                 unityObject.onEndEdit.AddListener(OnEndEditHandler);
             });
         }
