@@ -32,12 +32,13 @@ namespace Evrofen.Elements
         }
 
         /// <summary>
-        /// Called again through the Update input point. Each call adds another listener.
+        /// Called again through the Update input point. Each call leaves a single listener.
         /// </summary>
         void Start()
         {
             DoActionAfterValidation(() =>
             {
+                unityObject.onValueChanged.RemoveListener(OnValueChangedHandler);
                 unityObject.onValueChanged.AddListener(OnValueChangedHandler);
             });
         }
