@@ -77,8 +77,9 @@ namespace Evrofen.Elements{
 			_originalRotation = cacheComponent.eulerAngles;
 			// Example: intensity 2 with AttenuationTime 0.5 gives a decay rate of 4 per second. A
 			// time of 0 gives infinity and the shake ends after one frame.
-			_attenuationPosition = IntensityPosition*(1/AttenuationTime);
-			_attenuationRotation = IntensityRotation*(1/AttenuationTime);
+			float rate = 1/AttenuationTime;
+			_attenuationPosition = float.IsInfinity(rate) ? Vector3.one*float.PositiveInfinity : IntensityPosition*rate;
+			_attenuationRotation = float.IsInfinity(rate) ? Vector3.one*float.PositiveInfinity : IntensityRotation*rate;
 		}
 	}
 }
