@@ -190,7 +190,7 @@ namespace MelriRa
           Logic                  = buildPart,
           UseRootOrientation     = !string.IsNullOrEmpty(part.RootOrientation),
           DontUseColliderForRoot = part.DontUseColliderForRoot,
-          RootOrientation        = buildObject.transform.Find(part.RootOrientation).rotation,
+          RootOrientation        = string.IsNullOrEmpty(part.RootOrientation) ? Quaternion.identity : buildObject.transform.Find(part.RootOrientation).rotation,
           PartNameVoice          = Singleton<GameLocalization>.Instance.GetResourceByTag(part.PartNameTag.Tag) as AudioClip,
           PartRenderers          = new List<Renderer>(source.GetComponentsInChildren<Renderer>()),
           SourceMaterials        = new List<Material>()
