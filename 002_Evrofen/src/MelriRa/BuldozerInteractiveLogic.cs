@@ -543,6 +543,7 @@ namespace MelriRa
         {
             if (state)
             {
+                PlayRobotAngry(false);
                 // Picks an index 0 to Length-1 in hundredths then rounds, so the first and last
                 // clips are half as likely as middle ones: with 3 clips, 0 is 25%, 1 is 50%, 2 is
                 // 25%. An empty array throws.
@@ -552,6 +553,7 @@ namespace MelriRa
                 _currentSoundAngryTask = TaskManager.Task.Create(WaitForEndSound(_currentSoundAngry.clip.length,
                     () =>
                     {
+                        _currentSoundAngryTask = null;
                         PlayRobotAngry();
                     }));
                 _currentSoundAngryTask.Start();
