@@ -137,14 +137,14 @@ namespace MelriRa
         [GlobalEvent.HandlerEvent]
         void OnMovement(Movemenent ev)
         {
-            // Nonzero directions repeated while already moving fall into the else branch and emit
-            // a stop. So Start and Stop alternate on every movement message after the first.
+            // Nonzero directions repeated while already moving emit nothing; only a zero direction
+            // emits a stop.
             if (ev.Direction != 0 && !_movementStarted)
             {
                 _movementStarted = true;
                 MovementStart.Execute();
             }
-            else if (_movementStarted)
+            else if (ev.Direction == 0 && _movementStarted)
             {
                 _movementStarted = false;
                 MovementStop.Execute();
