@@ -74,7 +74,15 @@ namespace MelriRa
                 }
                 else
                 {
-                    CountryData countryData = (CountryData)JsonUtility.FromJson(data, typeof(CountryData));
+                    CountryData countryData = null;
+                    try
+                    {
+                        countryData = (CountryData)JsonUtility.FromJson(data, typeof(CountryData));
+                    }
+                    catch (System.ArgumentException)
+                    {
+                        countryData = null;
+                    }
                     if (countryData != null)
                     {
                         // Detection is switched off only after a body parses, so later Detect
