@@ -399,8 +399,9 @@ namespace MelriRa
                 Utils.Tween.Vector(robotPositionFrom, robotPositionTo, _robotMoveTime,
                 value => {
                     _currentRobot.transform.position = value;
-                    // Play is called on every tween update, not once at the start.
-                    robotEngine.Play();
+                    // Play is only called when the engine is not already playing.
+                    if (!robotEngine.isPlaying)
+                        robotEngine.Play();
                 }),
                 () => {
                     _currentRobot.transform.SetParent(currentInteractiveObject);
