@@ -260,6 +260,7 @@ namespace MelriRa
       // rotate to face +X. Control is restored only after the final rotation.
       _taskManager.AddTask(() =>
       {
+        personageAnimator.SetBool(DESTRUCTION_STATE, false);
         personageAnimator.SetBool(_currentAnimationState = FORWARD_STATE, true);
 
         GlobalEvent.BaseEvent<GameApp.MessageInterface.GamePlay.Interactive.CutSceneMovement>.Call(
