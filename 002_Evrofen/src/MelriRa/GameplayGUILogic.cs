@@ -97,8 +97,8 @@ namespace MelriRa
             Utils.GUI.ButtonSubscribe(ReturnButton, ReturnButtonClick);
             Utils.Animation.ButtonScaling(ReturnButton, 1.125f, 0.15f);
 
-            // Cached so ReturnButtonClick can check interactable and activeSelf on the actual
-            // Button rather than on its container.
+            // Cached so ReturnButtonClick can check interactable and activeInHierarchy on the actual
+            // Button, which also covers its container.
             _returnButton = ReturnButton.Get<GameObject>().GetComponentInChildren<Button>();
 
             // Each child of Progress is one star and must have a "Fill" child with an Image, or
@@ -123,7 +123,7 @@ namespace MelriRa
         {
             // Guards against a double press and against a hardware back press while the button is
             // hidden, for example during a fade or the complete window.
-            if (this._returnButton.interactable == false || this._returnButton.gameObject.activeSelf == false)
+            if (this._returnButton.interactable == false || this._returnButton.gameObject.activeInHierarchy == false)
             {
                 return;
             }
