@@ -173,9 +173,9 @@ namespace MelriRa
 
                 if (rule != null)
                 {
-                    // This dereferences _defaultLocalization, so reaching here with external
-                    // languages but no built-in data throws.
-                    if (rule.LocalizationId < _defaultLocalization.Languages.Count)
+                    // Without built-in data the detected id is selected directly and loaded as an
+                    // external language.
+                    if (_defaultLocalization == null || rule.LocalizationId < _defaultLocalization.Languages.Count)
                     {
                         Singleton<GameApp>.Instance.GameSetting.LanguageId = rule.LocalizationId;
 
@@ -202,7 +202,7 @@ namespace MelriRa
                 Singleton<GameApp>.Instance.GameSetting.Save();
             }
             else if(Singleton<GameApp>.Instance.GameSetting.LanguageId < 0 ||
-                    Singleton<GameApp>.Instance.GameInternal.LanguageNeedDownload && Singleton<GameApp>.Instance.GameSetting.LanguageId >= _defaultLocalization.Languages.Count)
+                    Singleton<GameApp>.Instance.GameInternal.LanguageNeedDownload && (_defaultLocalization == null || Singleton<GameApp>.Instance.GameSetting.LanguageId >= _defaultLocalization.Languages.Count))
             {
                 Singleton<GameApp>.Instance.GameSetting.LanguageId = 0;
                 Singleton<GameApp>.Instance.GameSetting.Save();
