@@ -277,7 +277,7 @@ namespace MelriRa
             GlobalEvent.BaseEvent<GameApp.MessageInterface.Analytics.RateCanceled>.Call();
             if (_currentAlert != null)
             {
-                if (_currentAlert.NeutralButton.Handler != null)
+                if (_currentAlert.NeutralButton != null && _currentAlert.NeutralButton.Handler != null)
                 {
                     _currentAlert.NeutralButton.Handler.Invoke();
                 }
