@@ -155,6 +155,19 @@ namespace SQLite4Unity3d
             transaction.Dispose();
         }
 
+        /// <summary>Rolls back the open transaction, if any.</summary>
+        public void Rollback()
+        {
+            if (_transaction == null)
+            {
+                return;
+            }
+            var transaction = _transaction;
+            _transaction = null;
+            transaction.Rollback();
+            transaction.Dispose();
+        }
+
         /// <summary>Closes the database; an open transaction is rolled back.</summary>
         public void Close()
         {

@@ -362,9 +362,10 @@ namespace MelriRa
 					}
 					_currentConnection.Commit();
 				}
-				catch (Exception )
+				catch (Exception e)
 				{
-
+					_currentConnection.Rollback();
+					Debug.LogException(e);
 				}
 			}
 			
