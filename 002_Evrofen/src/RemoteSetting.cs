@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Globalization;
 using SQLite4Unity3d;
 using static DorvoRix.GlobalEvent;
 
@@ -26,9 +27,9 @@ public sealed class RemoteSetting: Setting
             {
                 case ParameterTypeEnum.Float:
                     float valueFloat;
-                    // A default that won't parse becomes 0 here. It is parsed with the current
+                    // A default that won't parse becomes 0 here. It is parsed with the invariant
                     // culture's number format before being given to RemoteSettings.
-                    if (!float.TryParse(data.DefaultValue, out valueFloat))
+                    if (!float.TryParse(data.DefaultValue, NumberStyles.Float, CultureInfo.InvariantCulture, out valueFloat))
                     {
                         valueFloat = 0f;
                     }
