@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using SQLite4Unity3d;
 using static DorvoRix.GlobalEvent;
@@ -63,7 +64,7 @@ public class Setting: ScriptableObject
             {
                 case ParameterTypeEnum.Float:
                     float valueFloat;
-                    if (!float.TryParse(data.DefaultValue, out valueFloat))
+                    if (!float.TryParse(data.DefaultValue, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out valueFloat))
                     {
                         valueFloat = 0f;
                     }
