@@ -69,6 +69,11 @@ namespace UnityEngine.Events
             Add(call);
         }
 
+        public void RemoveListener(UnityAction call)
+        {
+            Remove(call);
+        }
+
         public void Invoke()
         {
             Call(l => ((UnityAction)l)());

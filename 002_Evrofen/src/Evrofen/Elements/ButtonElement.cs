@@ -16,12 +16,13 @@ namespace Evrofen.Elements
         }
 
         /// <summary>
-        /// Runs from Unity's Start and again on every UpdateHandler call. Each run adds one more
+        /// Runs from Unity's Start and again on every UpdateHandler call. Each run keeps a single
         /// onClick listener.
         /// </summary>
         void Start()
         {
             DoActionAfterValidation(() => {
+                unityObject.onClick.RemoveListener(OnClickHandler);
                 unityObject.onClick.AddListener(OnClickHandler);
             });
         }

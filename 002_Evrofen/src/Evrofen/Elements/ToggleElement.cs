@@ -24,12 +24,13 @@ namespace Evrofen.Elements
         }
 
         /// <summary>
-        /// Called again by UpdateHandler. Each call adds another onValueChanged listener.
+        /// Called again by UpdateHandler. Each call keeps a single onValueChanged listener.
         /// </summary>
         void Start()
         {
             DoActionAfterValidation(() =>
             {
+                unityObject.onValueChanged.RemoveListener(OnValueChangedHandler);
                 unityObject.onValueChanged.AddListener(OnValueChangedHandler);
             });
         }
