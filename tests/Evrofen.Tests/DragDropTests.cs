@@ -49,7 +49,7 @@ namespace Evrofen.Tests
                 hole.transform.position = new Vector3(3f, 1f, 0f);
 
                 var wheelSource = On(host, "DragSourceElement", wheel, new { ObjectId = "wheel", IsUnityGUI = true, UseRestorePosition = true });
-                var doorSource = On(host, "DragSourceElement", door, new { ObjectId = "door", IsUnityGUI = true, UseRestorePosition = true });
+                var doorSource = On(host, "DragSourceElement", door, new { ObjectId = "door", IsUnityGUI = true, UseRestorePosition = true, UseTouchPoint = false });
                 var slotTarget = On(host, "DropGUITargetElement", slot, new { CollectObjectId = new[] { "wheel" } });
                 var boxTarget = On(host, "Drop3DTargetElement", box.gameObject, new { CollectObjectId = new[] { "door" } });
                 var boltSource = On(host, "DragSourceElement", bolt.gameObject, new { ObjectId = "bolt", PlaceSortingOrder = -1 });

@@ -61,15 +61,18 @@ namespace Evrofen.Tests
             {
                 var linear = host.Add("LinearTimerElement", new { Time = 5f, TimeStep = 2 });
                 var change = host.Add("ChangeValueTimer", new { From = 0f, To = 10f, Time = 2f });
+                var instant = host.Add("ChangeValueTimer", new { From = 0f, To = 10f });
                 var breaker = host.Add("DelayElement", new { Delay = 3f });
                 StartInto(host, linear);
                 StartInto(host, change);
+                StartInto(host, instant);
                 StartInto(host, breaker);
                 host.Link(breaker, "Complete", linear, "Break");
                 host.Link(linear, "Step", host.Probe(1), "EmptyMessage");
                 host.Link(linear, "Complete", host.Probe(2), "EmptyMessage");
                 host.Link(change, "Value", host.Probe(3), "DataMessage");
                 host.Link(change, "Complete", host.Probe(4), "EmptyMessage");
+                host.Link(instant, "Value", host.Probe(5), "DataMessage");
 
                 host.Run(8f);
 
@@ -78,6 +81,8 @@ namespace Evrofen.Tests
                 var values = host.Values(3);
                 Assert.Equal(10f, (float)values[values.Length - 1]);
                 Assert.Equal(1, host.Count(4));
+                // A time of zero gives To at once.
+                Assert.Equal(new object[] { 10f }, host.Values(5));
             }
         }
 

@@ -42,6 +42,8 @@ namespace Evrofen.Tests
                 AtStart(host, "SendBool", false, lockedElement, "Interactable");
                 host.Link(playElement, "OnClick", host.Probe(1), "EmptyMessage");
                 host.Link(lockedElement, "OnClick", host.Probe(2), "EmptyMessage");
+                // Update starts the button again, which keeps a single listener.
+                host.Link(host.Add("StartElement"), "DoStart", playElement, "Update");
 
                 host.Run();
                 Click(play);
@@ -80,6 +82,10 @@ namespace Evrofen.Tests
                 var fieldElement = On(host, "InputFieldElement", field);
                 AtStart(host, "SendString", "Ann", fieldElement, "SetValue");
                 host.Link(fieldElement, "OnEndEdit", host.Probe(5), "DataMessage");
+                foreach (var element in new[] { sliderElement, toggleElement, dropdownElement, fieldElement })
+                {
+                    host.Link(host.Add("StartElement"), "DoStart", element, "Update");
+                }
 
                 host.Run();
                 Assert.Equal(4f, slider.value);

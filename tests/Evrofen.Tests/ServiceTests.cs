@@ -258,7 +258,7 @@ namespace Evrofen.Tests
                 host.Link(detector, "Complete", host.Probe(1), "EmptyMessage");
                 host.Run();
                 var found = new List<GameApp.ContryTypeEnum>();
-                foreach (var answer in new[] { "{\"country\":{\"code\":\"DE\",\"eu\":true}}", "{\"country\":{\"code\":\"US\",\"eu\":false}}", "{\"country\":{\"code\":\"BR\",\"eu\":false}}", null })
+                foreach (var answer in new[] { "{\"country\":{\"code\":\"DE\",\"eu\":true}}", "{\"country\":{\"code\":\"US\",\"eu\":false}}", "{\"country\":{\"code\":\"BR\",\"eu\":false}}", "<html>Bad gateway</html>", null })
                 {
                     country = answer;
                     GameApp.Instance.UserPermission.ContryDetectActive = true;
@@ -267,17 +267,17 @@ namespace Evrofen.Tests
                     Restart();
                     found.Add(GameApp.Instance.UserPermission.Country);
                 }
-                Assert.Equal(new[] { GameApp.ContryTypeEnum.GDPR, GameApp.ContryTypeEnum.COPPA, GameApp.ContryTypeEnum.OTHER, GameApp.ContryTypeEnum.UNDEFINED }, found);
+                Assert.Equal(new[] { GameApp.ContryTypeEnum.GDPR, GameApp.ContryTypeEnum.COPPA, GameApp.ContryTypeEnum.OTHER, GameApp.ContryTypeEnum.UNDEFINED, GameApp.ContryTypeEnum.UNDEFINED }, found);
                 Assert.True(GameApp.Instance.UserPermission.ContryDetectActive);
                 host.Errors.Clear();
 
                 // Once detected, the country is kept and not asked again.
                 country = "{\"country\":{\"code\":\"DE\",\"eu\":true}}";
                 ServiceFixture.Fire(100);
-                Assert.True(ServiceFixture.FramesUntil(() => host.Count(1) == 5));
+                Assert.True(ServiceFixture.FramesUntil(() => host.Count(1) == 6));
                 var requests = server.Requests.Count;
                 ServiceFixture.Fire(100);
-                Assert.Equal(6, host.Count(1));
+                Assert.Equal(7, host.Count(1));
                 ServiceFixture.FramesUntil(() => server.Requests.Count > requests, 0.5f);
                 Assert.Equal(requests, server.Requests.Count);
             }

@@ -129,6 +129,8 @@ namespace Evrofen.Tests
                 var broken = Started(host, "TweenQuaternionUpDown", new { LoopType = Loop, UpTime = 1f, DownTime = 1f, DefaultUpValue = V3(0f, 90f, 0f) });
                 host.Link(broken, "Value", host.Probe(4), "DataMessage");
                 BreakAt(host, broken, 0.5f);
+                var pingPong = Started(host, "TweenVector3UpDown", new { LoopType = PingPong, UpTime = 0.25f, DownTime = 0.25f, DefaultUpValue = V3(4f, 0f, 0f), DefaultDownValue = V3(1f, 0f, 0f) });
+                host.Link(pingPong, "Value", host.Probe(5), "DataMessage");
 
                 host.Run(1.9f);
 
@@ -141,6 +143,9 @@ namespace Evrofen.Tests
                 Assert.InRange(reds.Count(r => r == 1f), 3, 4);
                 Assert.True(reds.All(r => r >= 0f && r <= 1f));
                 Assert.InRange(host.Count(4), 29, 31);
+                // Ping-pong plays the down tween back, then the up tween back to the start.
+                var pingPongValues = Xs(host, 5);
+                Assert.Contains(pingPongValues.Skip(Array.IndexOf(pingPongValues, 4f)), x => x < 0.5f);
             }
         }
 
@@ -157,6 +162,8 @@ namespace Evrofen.Tests
                 camera.transform.position = new Vector3(0f, 0f, -10f);
                 var crate = new GameObject("Crate");
                 crate.transform.position = new Vector3(5f, 5f, 5f);
+                var box = new GameObject("Box");
+                box.transform.position = new Vector3(1f, 2f, 3f);
 
                 var translate = On(host, "TweenTranslateElement", car, new { SpaceType = 0, DefaultSpeed = 2f, DefaultDirection = V3(1f, 0f, 0f) });
                 host.Link(host.Add("StartElement"), "DoStart", translate, "StartTranslate");
@@ -180,6 +187,8 @@ namespace Evrofen.Tests
                 var shakeAt = host.Add("DelayElement", new { Delay = 0.05f });
                 host.Link(host.Add("StartElement"), "DoStart", shakeAt, "Start");
                 host.Link(shakeAt, "Complete", shake, "Shake");
+                // With no attenuation time the shake ends at once.
+                host.Link(shakeAt, "Complete", On(host, "TweenShake", box, new { IntensityPosition = V3(0.5f, 0f, 0f) }), "Shake");
 
                 host.Run(0.25f);
                 Assert.NotEqual(new Vector3(5f, 5f, 5f), crate.transform.position);
@@ -191,6 +200,7 @@ namespace Evrofen.Tests
                 Assert.InRange(moon.transform.position.y, 0.99f, 1.001f);
                 Assert.Equal(new Vector3(car.transform.position.x, 0f, -10f), camera.transform.position);
                 Assert.Equal(new Vector3(5f, 5f, 5f), crate.transform.position);
+                Assert.Equal(new Vector3(1f, 2f, 3f), box.transform.position);
             }
         }
 
