@@ -123,7 +123,7 @@ namespace Evrofen.Elements {
 				if (currentTime > Time) {
 					currentTime = Time;
 				}
-				var value = Mathf.Lerp(from, to, currentTime / Time);
+				var value = Time > 0 ? Mathf.Lerp(from, to, currentTime / Time) : to;
 				changeAction(value);
                 
 				// No yield after the final step, so completion happens in the same frame.
