@@ -12,7 +12,7 @@ namespace Evrofen.Elements{
 		public INPUT_POINT Shake = new INPUT_POINT();
 
 		public Vector3 IntensityPosition = Vector3.zero;
-		public Vector3 IntensityRotation = (Vector3)Vector4.zero;
+		public Vector3 IntensityRotation = Vector3.zero;
 		public float AttenuationTime;
 
 		private bool _inWork;
@@ -21,7 +21,7 @@ namespace Evrofen.Elements{
 		private Vector3 _currentIntensityPosition = Vector3.zero;
 		private Vector3 _currentIntensityRotation = Vector3.zero;
 		private Vector3 _attenuationPosition = Vector3.zero;
-		private Vector3 _attenuationRotation = (Vector3)Vector4.zero;
+		private Vector3 _attenuationRotation = Vector3.zero;
 
 		public override void Constructor(){
 			base.Constructor();
