@@ -81,7 +81,7 @@ namespace MelriRa
                     }
                     catch (System.ArgumentException)
                     {
-                        countryData = null;
+                        // A body that is not JSON, such as an error page, leaves countryData null.
                     }
                     if (countryData != null)
                     {
