@@ -349,7 +349,7 @@ public class ExternalResourceManager : Singleton<ExternalResourceManager>
 	
 	public void ClearRawTextureCache(string url)
 	{
-		string textureName = GetFileNameFromUrl(url);
+		string textureName = GetFileNameFromUrl(url).Replace('-',' ');
 		string path = System.IO.Path.Combine(Path.Cache, $"{textureName}.texture");
 		if (File.Exists(path))
 			File.Delete(path);

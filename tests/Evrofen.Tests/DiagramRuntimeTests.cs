@@ -35,13 +35,19 @@ namespace Evrofen.Tests
                 host.Link(host.Add("LateUpdateElement"), "DoLateUpdate", host.Probe(3), "EmptyMessage");
                 host.Link(host.Add("FixedUpdateElement"), "DoFixedUpdate", host.Probe(4), "EmptyMessage");
 
-                host.Run();
+                var controller = host.Run();
                 EngineLoop.Run(1f);
 
                 Assert.Equal(1, host.Count(1));
                 Assert.Equal(61, host.Count(2));
                 Assert.Equal(61, host.Count(3));
                 Assert.Equal(50, host.Count(4));
+
+                // Disabled and enabled again, the controller has let its diagrams go.
+                controller.enabled = false;
+                controller.enabled = true;
+                EngineLoop.Frame();
+                Assert.Equal(61, host.Count(2));
             }
         }
 
@@ -107,6 +113,32 @@ namespace Evrofen.Tests
                 Assert.Equal(new object[] { "payload" }, host.Values(1));
                 Assert.Equal(1, host.Count(3));
                 Assert.Empty(Object.FindObjectsOfType<InstanceDiagram>());
+            }
+        }
+
+        [Fact]
+        public void Instance_RunFromAnInstancesUpdateJoinsTheNextFrame()
+        {
+            using (var host = new DiagramHost())
+            {
+                var controller = host.Run();
+                var instance = Player.FirstScene.NewDiagram("Instance");
+                var update = instance.Elements.AddElement(typeof(UpdateElement).FullName, Vector2.zero, "{}").Id;
+                var updated = instance.Elements.AddElement(typeof(SendMessageElement).FullName, Vector2.zero, "{\"Message\":{\"Id\":1}}").Id;
+                instance.Links.AddLink(update, updated, "DoUpdate", "EmptyMessage");
+                GlobalEvent.Instance.Subscribe<DiagramMessage>(m =>
+                {
+                    if (host.Count(1) == 1)
+                    {
+                        controller.RunDiagramInstance(instance, null);
+                    }
+                });
+
+                controller.RunDiagramInstance(instance, null);
+                EngineLoop.Frame();
+                EngineLoop.Frame();
+
+                Assert.Equal(3, host.Count(1));
             }
         }
 
@@ -191,6 +223,10 @@ namespace Evrofen.Tests
         {
         }
 
+        private class LoudPing : Ping
+        {
+        }
+
         private class Listener
         {
             public int Calls;
@@ -199,6 +235,11 @@ namespace Evrofen.Tests
             private void OnPing(Ping ping)
             {
                 Calls++;
+            }
+
+            [GlobalEvent.HandlerEvent]
+            private void OnLoudPing(LoudPing ping)
+            {
             }
         }
 

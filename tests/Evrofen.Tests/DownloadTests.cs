@@ -100,6 +100,17 @@ namespace Evrofen.Tests
                 ServiceFixture.Fire(100);
                 ServiceFixture.Fire(101);
                 Assert.Equal(new[] { 7, 7 }, new[] { host.Count(1), host.Count(3) });
+
+                // A cleared texture is downloaded again, also when its name holds a dash.
+                var dashed = server.Url + "new-pic.png";
+                server.Bytes("new-pic.png", new Texture2D(4, 2).EncodeToPNG());
+                manager.GetTextureByUrl(dashed, (texture, cached) => answers.Add(texture.width + "" + cached));
+                Assert.True(ServiceFixture.FramesUntil(() => answers.Count == 7));
+                server.Bytes("new-pic.png", new Texture2D(5, 2).EncodeToPNG());
+                manager.ClearRawTextureCache(dashed);
+                manager.GetTextureByUrl(dashed, (texture, cached) => answers.Add(texture.width + "" + cached));
+                Assert.True(ServiceFixture.FramesUntil(() => answers.Count == 8));
+                Assert.Equal(new object[] { "4False", "5False" }, answers.Skip(6));
             }
         }
 

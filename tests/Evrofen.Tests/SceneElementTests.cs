@@ -74,6 +74,10 @@ namespace Evrofen.Tests
                 Target(host, byDistance, a);
                 AtStart(host, byDistance, "Search");
                 host.Link(byDistance, "GameObj", host.Probe(7), "DataMessage");
+                var alone = host.Add("SearchGameObjectByDistance", new { SearchByTag = "Solo", OnlyNearest = true });
+                Target(host, alone, Go("Alone", Vector3.zero, "Solo"));
+                AtStart(host, alone, "Search");
+                host.Link(alone, "Result", host.Probe(8), "DataMessage");
 
                 Object.DestroyImmediate(gone);
                 host.Run();
@@ -86,6 +90,7 @@ namespace Evrofen.Tests
                 Assert.Same(a, ((VSObject)host.Values(5).Single()).Obj);
                 Assert.Equal(3, host.Count(6));
                 Assert.Equal(new[] { near }, host.Values(7).Select(v => ((VSObject)v).Obj));
+                Assert.Equal(new object[] { false }, host.Values(8));
             }
         }
 

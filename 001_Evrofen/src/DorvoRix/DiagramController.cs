@@ -283,8 +283,8 @@ namespace DorvoRix
         }
         
         /// <summary>
-        /// Disposes but does not destroy elements and empties every table; a later Update would
-        /// then throw on the missing key.
+        /// Disposes but does not destroy elements and empties every table; the shared table keeps
+        /// its callback names, so a later Update finds empty lists.
         /// </summary>
         private void OnDisable()
         {
@@ -294,7 +294,10 @@ namespace DorvoRix
             }
 
             _disposableInstances.Clear();
-            _monoBehaviourMethods.Clear();
+            foreach (var methods in _monoBehaviourMethods.Values)
+            {
+                methods.Clear();
+            }
 
             foreach (var instance in _diagramInstances.Values)
             {
@@ -637,7 +640,9 @@ namespace DorvoRix
         /// </summary>
         private void CallMonoBehaviourMethod(string methodName, bool once = false)
         {
-            foreach (var instance in _diagramInstances.Values)
+            // Walks a copy, so a callback may run or stop an instance meanwhile; a new instance
+            // gets its callbacks from the next call on.
+            foreach (var instance in new List<InstanceDiagramData>(_diagramInstances.Values))
             {
                 if (instance.MonoBehaviourMethods.ContainsKey(methodName))
                 {

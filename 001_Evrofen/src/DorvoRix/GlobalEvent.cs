@@ -285,7 +285,7 @@ namespace DorvoRix
             }
 
             private Action<object> MakeHandlerDelegate<T>(object target, MethodInfo method)
-                where T : BaseEvent<T>
+                where T : class
             {
                 Action<T> methodAction = (Action<T>)Delegate.CreateDelegate(typeof(Action<T>), target, method.Name);
 

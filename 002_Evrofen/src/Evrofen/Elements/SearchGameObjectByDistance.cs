@@ -59,18 +59,17 @@ namespace Evrofen.Elements
                     });
                 }
 
+                // The element's own object is dropped so it never matches itself.
+                gameObjects.Remove(this.unityObject);
+
                 if (gameObjects.Count > 0)
                 {
-                    // The element's own object is dropped so it never matches itself.
-                    gameObjects.Remove(this.unityObject);
-
                     // Nearest first, so the first match below is the nearest one.
                     gameObjects.Sort(SortByDistance);
 
                     if (this.OnlyNearest)
                     {
-                        // With a distance of 0 the nearest object is sent; if self was the only
-                        // match, the list is empty here.
+                        // With a distance of 0 the nearest object is sent.
                         if (this._distance == 0)
                         {
                             this.Result.Execute(true);
